@@ -1,0 +1,235 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using System.IO;
+using System.Xml;
+using System.Windows.Forms;
+using Alvovio.Diag.Framework;
+using System.Drawing;
+
+namespace ViewIncidentXML
+{
+    /// <summary>
+    /// Displays an incident XML file as a tree and as text.
+    /// </summary>
+    public partial class UserControl1 : System.Windows.Controls.UserControl
+    {
+        /// <summary>
+        /// Specifies the path to store the temporary files.
+        /// </summary>
+        private string TempLocation;
+        public UserControl1()
+        {
+            InitializeComponent();
+        }
+
+        private void ViewXML_Load(object sender, EventArgs e)
+        {
+            // The TEMP variable plus a trailing backslash gives the folder that holds the copy
+            // shown in the Text tab.
+            string strTempPath = System.Environment.GetEnvironmentVariable("TEMP") + "\\ViewIncident\\";
+            TempLocation = strTempPath;
+            // CreateDirectory does nothing if the folder already exists, so reloading the control
+            // is harmless.
+            System.IO.Directory.CreateDirectory(strTempPath);
+        }
+
+        private void SelectIncidentXML_Click(object sender, EventArgs e)
+        {
+            //Prompt the user to select the incident xml file to load. 
+            System.Windows.Forms.OpenFileDialog dlg = new System.Windows.Forms.OpenFileDialog();
+            dlg.Multiselect = false;
+            dlg.ReadOnlyChecked = true;
+            dlg.Title = "Select Incident XML file";
+
+            dlg.CheckFileExists = true;
+            if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                IncidentXMLFileName.Text = dlg.FileName;
+                // Load stays disabled until a file has been picked, but the path box can still be
+                // edited afterwards.
+                ButtonLoadIncidentXML.IsEnabled = true;
+            }
+        }
+
+        private void ButtonLoadIncidentXML_Click(object sender, EventArgs e)
+        {
+            //Load the incident .xml file 
+            XmlDocument xmlDoc = new XmlDocument();
+            // With no resolver, external DTDs and entities are not fetched while loading.
+            xmlDoc.XmlResolver = null;
+
+            try
+            {
+                // Parse errors return before the tree or the text view is touched, so the previous
+                // file stays on screen.
+                xmlDoc.Load(IncidentXMLFileName.Text);
+            }
+            catch (XmlException xmlError)
+            {
+                Alvovio.Diag.Framework.SdMessageBox.Show(xmlError.Message, "Unable to load XML");
+                return;
+            }
+            catch (Exception generalError)
+            {
+                Alvovio.Diag.Framework.SdMessageBox.Show(generalError.Message, "Unable to load XML");
+                return;
+            }
+
+            //Build the tree with the incident XML. 
+            try
+            {
+
+                treeIncidentXML.Items.Clear();
+
+                // The first item holds the root element name, and the rest of the tree is built
+                // beneath it.
+                treeIncidentXML.Items.Add(new System.Windows.Forms.TreeNode(xmlDoc.DocumentElement.Name));
+
+                System.Windows.Forms.TreeNode tNode = new System.Windows.Forms.TreeNode();
+
+                tNode = (System.Windows.Forms.TreeNode)treeIncidentXML.Items[0];
+            
+
+                // Begin/EndInit wrap the recursive build so the tree is filled in one batch.
+                treeIncidentXML.BeginInit();
+                AddNode(xmlDoc.DocumentElement, tNode);
+                treeIncidentXML.EndInit();
+                treeIncidentXML.UpdateLayout();
+            }
+            catch (XmlException xmlError)
+            {
+                Alvovio.Diag.Framework.SdMessageBox.Show(xmlError.Message);
+            }
+            catch (Exception generalError)
+            {
+                Alvovio.Diag.Framework.SdMessageBox.Show(generalError.Message);
+            }
+            //Save the XmlDocument and add it to the 'Text' tab. 
+
+            try
+            {
+                richTextXml.Document.Blocks.Clear();
+
+                // Normalize merges adjacent text nodes before the document is written out for the
+                // Text tab.
+                xmlDoc.Normalize();
+                // The document is saved to a temp file and read back as plain text, so the Text
+                // tab shows the saved form rather than the raw input.
+                xmlDoc.Save(TempLocation + "\\xml_test_sfc.xml");
+                
+                // Create a TextRange over the whole document. 
+
+                TextRange documentTextRange = new TextRange(richTextXml.Document.ContentStart, richTextXml.Document.ContentEnd);
+
+                // Open a file stream for reading.
+
+                FileStream fileStream = new FileStream(System.IO.Path.Combine(TempLocation, "xml_test_sfc.xml"),
+                    FileMode.Open
+                    );
+
+                // Load the file into the TextRange. ;
+                documentTextRange.Load(fileStream, System.Windows.DataFormats.Text);
+
+                // Close the file stream.
+
+                fileStream.Close();
+            }
+            catch(XmlException xmlError)
+            {
+                Alvovio.Diag.Framework.SdMessageBox.Show(xmlError.Message);
+            }
+            catch (Exception generalError)
+            {
+                Alvovio.Diag.Framework.SdMessageBox.Show(generalError.Message);
+            }
+            
+
+            
+           
+        }
+
+        /// <summary>
+        /// Nodes with children are labelled by their name. A leaf overwrites its label with its
+        /// trimmed OuterXml, so &lt;id&gt;7&lt;/id&gt; becomes node "id" with child "7".
+        /// </summary>
+        private void AddNode(XmlNode inXmlNode, TreeNode inTreeNode)
+        {
+            if (inXmlNode.HasChildNodes)
+            {
+                XmlNode xNode;
+                System.Windows.Forms.TreeNode tNode;
+                XmlNodeList nodeList;
+                nodeList = inXmlNode.ChildNodes;
+                for (int i = 0; i <= (nodeList.Count - 1); i++)
+                {
+                    xNode = inXmlNode.ChildNodes[i];
+                    inTreeNode.Nodes.Add(new System.Windows.Forms.TreeNode(xNode.Name));
+                    // Children are appended in order, so index i matches the node just added.
+                    tNode = inTreeNode.Nodes[i];
+                    AddNode(xNode, tNode);
+                }
+
+            }
+            else
+                inTreeNode.Text = inXmlNode.OuterXml.Trim();
+        }
+
+        public void LT_To_File_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            SdMessageBox.Show("Tools plugin menu works");
+        }
+
+        private void buttonSearch_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            foreach (TreeNode treeNode in treeIncidentXML.Items)
+            {
+                FindRecursive(treeNode);
+            }
+        }
+
+        private void FindRecursive(System.Windows.Forms.TreeNode treeNode)
+        {
+            // The root item itself is never tested, only its descendants.
+            foreach (System.Windows.Forms.TreeNode tn in treeNode.Nodes)
+            {
+                // This is a case-insensitive match on the whole label, not a substring. An empty
+                // search matches only nodes with empty labels, and earlier highlights stay until
+                // Clear.
+                if (tn.Text.ToUpper() == textSearchString.Text.ToUpper())
+                {
+                    tn.BackColor = System.Drawing.Color.Yellow;
+                }
+                FindRecursive(tn);
+            }
+        }
+
+        private void button3_Click(object sender, RoutedEventArgs e)
+        {
+            ClearBackColor();
+        }
+        private void ClearBackColor()
+        {
+            foreach (TreeNode treeNode in treeIncidentXML.Items)
+            {
+                ClearRecursive(treeNode);
+            }
+        }
+
+        private void ClearRecursive(System.Windows.Forms.TreeNode treeNode)
+        {
+            foreach (System.Windows.Forms.TreeNode tn in treeNode.Nodes)
+            {
+                // Every descendant is reset to white, whether or not it was highlighted.
+                tn.BackColor = System.Drawing.Color.White;
+                ClearRecursive(tn);
+            }
+        }
+        
+    }
+}

@@ -1,0 +1,59 @@
+namespace Alvovio.Help.DC
+{
+	using System.Runtime.CompilerServices;
+
+	using Alvovio.Diag.Framework;
+	using Alvovio.Diag.Os;
+	using Alvovio.Diag.Os.Linux;
+    using Alvovio.Diag.Os.Windows.Registry;
+	using Alvovio.Diag.Os.Windows.Registry.ActiveDirectory;
+	using Alvovio.Diag.Os.Windows.Registry.CurrentUser;
+	using Alvovio.Diag.Tables;
+
+	using Alvovio.Help;
+	using Alvovio.Help.DC.Files;
+	using Alvovio.Help.IO.File;
+    using Alvovio.Help.Diag.Tables;
+	using Alvovio.Help.Diag;
+	using Alvovio.Help.Log;
+	using Alvovio.Help.Process;
+	using Alvovio.Help.ReportException;
+	using Alvovio.Help.Runtime;
+	using Alvovio.Help.Globals;
+	using System.Resources;
+    using Alvovio.Diag.SystemInfo;
+    using System.Diagnostics.CodeAnalysis;
+    using System.Runtime;
+	using Alvovio.Help.DC.Nix.FileSystem;
+
+    /// <summary>
+    /// Describes a Linux command to run and where its output goes: a parsed table, a product
+    /// variable, or a file.
+    /// </summary>
+    public class ScNixCommand2 : ScriptItem
+    {
+        /// <summary>
+        /// The command to run, with its arguments in CmdArgs.
+        /// </summary>
+        public string CmdLine { get; set; }
+        public string CmdArgs { get; set; }
+        public OutputType DataDestination { get; set; }
+        public string FileName { get; set; }
+        /// <summary>
+        /// Names the lookup entry associated with this command's output.
+        /// </summary>
+        public string LookupName { get; set; }
+ 
+        /// <summary>
+        /// Picks the destination; FileName applies with ToFile.
+        /// </summary>
+        public enum OutputType
+        {
+            ToNixParsedTbl,
+            ToSdProdVarTbl,
+            ToFile
+        }
+    }
+
+
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace Alvovio.Diag.Ui.Net4
+{
+    public enum CompareCmdAction
+    {
+        Connect,
+        Disconnect,
+        Selectview,
+        ExpandView,
+        SortViewItem,
+        SelectComparison,
+    }
+
+    [Serializable]
+    public class SortColumnCmdData
+    {
+        public String ColumnName;
+        public bool bIsAscending;
+    }
+    
+    [Serializable]
+    public struct CompareCmd
+    {
+        public CompareCmdAction action;
+        public Object data;
+
+        public CompareCmd(CompareCmdAction action, Object data)
+        {
+            this.action = action;
+            this.data = data;
+        }
+    }
+}

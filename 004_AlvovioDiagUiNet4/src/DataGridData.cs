@@ -1,0 +1,24 @@
+using Alvovio.Diag.Ui.Net4;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+namespace Alvovio.Diag.Ui.Net4
+{
+    /// <summary>
+    /// Plain holder passed to SdDataGridVm.Data; SortDescriptions is left null by the constructor
+    /// and must be set before use.
+    /// </summary>
+    public class DataGridData : IDataGridData
+    {
+        public List<SdDataGridHeader> Headers { get; set; }
+        public Collection<SortDescription> SortDescriptions { get; set; }
+        public IEnumerable<object> Items { get; set; }
+
+        public DataGridData(List<SdDataGridHeader> headers, IEnumerable<object> items)
+        {
+            Headers = headers;
+            Items = items;
+        }
+    }
+}

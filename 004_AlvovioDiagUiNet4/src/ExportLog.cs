@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+
+namespace Alvovio.Diag.Ui.Net4
+{
+    public class ExportLog
+    {
+        public bool IsChecked { get; set; }
+        public string LogName { get; set; }
+        public string FileName { get; set; }
+
+        /// <summary>
+        /// A name with spaces keeps only the part after its last space, for example "Microsoft
+        /// Windows Application" gives "Application.evt".
+        /// </summary>
+        public ExportLog(string logName)
+        {
+            this.LogName = logName;
+            if (this.LogName.Contains(' '))
+            {
+                string temp = string.Empty;
+                this.LogName.BisectAtLast(' ', out temp);
+                this.FileName = temp + ".evt";
+            }
+            else
+            {
+                this.FileName = this.LogName + ".evt";
+            }
+
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.SystemSummary;
+
+
+namespace Alvovio.Diag.Ui.Net4
+{
+    public partial class GridControl : UserControl
+    {
+        private GridControlVM _ViewModel;
+        public GridControlVM ViewModel { get { return _ViewModel; } }
+
+        public GridControl()
+        {
+            InitializeComponent();
+
+
+            DataContext = _ViewModel = new GridControlVM(this);
+        }
+
+
+        private void DataGrid_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            // Ctrl+C is only handled when Control is the sole modifier, so Ctrl+Shift+C still
+            // reaches the grid.
+            if (e.Key == Key.C && Keyboard.Modifiers == ModifierKeys.Control)
+            {
+                ViewModel.CopySelectedCells();
+                e.Handled = true;
+            }
+        }
+
+        private void ShowColumnsMenu_Opening(object sender, ContextMenuEventArgs e)
+        {
+            System.Windows.Controls.Primitives.DataGridColumnHeader header = sender as System.Windows.Controls.Primitives.DataGridColumnHeader;
+            if (header != null)
+            {
+                // The column header holds the GridControlColumn; if it is some other object, null
+                // is passed on.
+                GridControlColumn column = header.Column.Header as GridControlColumn;
+                ViewModel.ContextMenuColumn = column;
+            }
+        }
+
+        private void CellContextMenu_Opening(object sender, ContextMenuEventArgs e)
+        {
+            ViewModel.RefreshCellContextMenu();
+        }
+
+
+        public event SelectedCellsChangedEventHandler SelectionChanged;
+        private void DataGrid_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
+        {
+            ViewModel.RefreshSelectedRowCount();
+            if (SelectionChanged != null)
+                SelectionChanged(sender, e);
+        }
+
+
+        /// <summary>
+        /// Hides the inherited CellDoubleClick name, so subscribers only receive the cell
+        /// double-clicks raised from the cell style.
+        /// </summary>
+        public new event MouseButtonEventHandler CellDoubleClick;
+        private void Cell_DoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (CellDoubleClick != null)
+                CellDoubleClick(sender, e);
+        }
+    }
+}
