@@ -36,8 +36,14 @@ namespace Alvovio.Diag.Os.Linux
       }
     }
 
+    /// <summary>
+    /// Runs every listed collector, one after another, on one connection to the report.
+    /// </summary>
     public void RunCollectors()
     {
+      using (Db db = Alvovio.Help.Globals.UserSdb.Current.OpenDb())
+        foreach (var collector in MultiThreadCollectors)
+          collector.Collect(db);
     }
   }
   /// <summary>
