@@ -23,7 +23,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
     {
         static char[] _Wildcards = new char[] { '?', '*' };
 
-        static bool _is_64bit_os = BrileRoProperties.Current.Architecture == SdOs.OsArchitecture.Os64;
+        static bool _is_64bit_os = BrileRoProperties.Current.Architecture == SdOs.OsArchitecture.x64;
         Db _db;
         /// <summary>
         /// Caches of at most 50 entries; the uid cache maps directory uids to paths once confirmed.
@@ -263,7 +263,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                     {
 						UnixFileInfo ufi = new UnixFileInfo(info.NativePath);
 						switch (CompareContentParts(info, part, (uint)contents.Length,
-							(ulong)(ufi.BlockSize * ufi.BlocksAllocated)))
+							(ulong)ufi.Length))
 						{
 							case ContentPartComparison.Hopeless:
 							case ContentPartComparison.Smaller:
@@ -775,7 +775,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 						CollectDirectoriesInfoRecursive(subdir, parts, start_at, view, exclude, collect, collect_file_info, uids, root_uids);
 				}
 			}
-			else foreach (string subdir in Directory.GetDirectories(UnixPath.Combine(basepath, parts[start_at])))
+			else foreach (string subdir in Directory.GetDirectories(basepath, parts[start_at]))
 			{
 				if (!IsExcluded(subdir, exclude))
 					CollectDirectoriesInfoRecursive(subdir, parts, start_at+1, view, exclude, collect, collect_file_info, uids, root_uids);
@@ -848,7 +848,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 					}
 					else
 					{
-						CmdLogEntry cld = new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "CollectFilesInfo() path not found: " + path);
+						SdCmdLog cld = new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "CollectFilesInfo() path not found: " + path);
                         cld.Write(_db);
 					}
 				}
@@ -1061,7 +1061,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
         {
             uid_wow64 = -1;
             // Delegates with the Wow64 view, which this collector does not use for path lookups.
-            return CollectFileInfo(path, SystemView.Wow64);
+            return CollectFileInfo(path, SystemView.Wow);
         }
 
         public void CollectFileInfo(string path)
@@ -1172,7 +1172,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 				// A missing path stores nothing, leaving the uid unused.
 				if (new UnixFileInfo(path).Exists)
 				{
-					UnixFileInfoSd newFile = new UnixFileInfoSd(path, uid, parent_uid);
+					UnixFileInfoSd newFile = new UnixFileInfoSd(path, uid, parent_uid) { ContentsID = blob_id, ContentsPart = part, Format = format };
 					ufv = new UnixFileVersion(uid);
 					newFile.Store(_db);
 					ufv.Store(_db);
@@ -1213,7 +1213,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 		    // Blob id 0 means no contents were stored, so there is nothing to transform.
 		    if (blob_id == 0) return;
 
-		    if (encoding == Blob.EncodingType.Ascii)
+		    if (encoding == Blob.EncodingType.ANSI)
 			{
 				Blob blob = Blob.GetBlob(_db, blob_id);
 				string s = System.Text.Encoding.Default.GetString(blob.data);
@@ -1223,12 +1223,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 				// bytes, and that copy is stored as the ReplaceNuls transform.
 				if(Encoding.UTF8.GetByteCount(s) < Encoding.Unicode.GetByteCount(s))
 				{
-					new_encoding = Blob.EncodingType.Utf8WithoutBOM;
+					new_encoding = Blob.EncodingType.UTF8;
 					new_encoder = Encoding.UTF8;
 				}
 				else
 				{
-					new_encoding = Blob.EncodingType.Utf16LEWithoutBOM;
+					new_encoding = Blob.EncodingType.UCS2;
 					new_encoder = Encoding.Unicode;
 				}
 				byte[] new_data = new_encoder.GetBytes(s);
@@ -1343,11 +1343,11 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             Sql<FsFiles> sql = new Sql<FsFiles>(db);
             sql.AddField(FsDirectories.Path_LTH);
             sql.AddField(FsFiles.Filename_LTH);
-            sql.Join(SqlInst.JoinType.Joined, FsDirectories.UID, FsFiles.ParentDirectory_LTH);
+            sql.Join(SqlInst.JoinType.Inner, FsDirectories.UID, FsFiles.ParentDirectory_LTH);
             sql.Where.And(FsFiles.UID, SqlWhere.Operator.Equals, uid);
             foreach (DataRow row in sql.ExecuteRows(1).Rows)
             {
-                return String.Format(@"{0}/{1}", row.ItemArray[0], row.ItemArray[1]);
+                return UnixPath.Combine(row.ItemArray[0].ToString(), row.ItemArray[1].ToString());
             }
             return String.Empty;
 		}
@@ -1538,7 +1538,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                         CollectDirectoryStatsRecursive(subdir, parts, start_at, disable_wow64, exclude_directories);
                 }
             }
-            else foreach (string subdir in Directory.GetDirectories(UnixPath.Combine(basepath, parts[start_at])))
+            else foreach (string subdir in Directory.GetDirectories(basepath, parts[start_at]))
             {
                 if (!IsExcluded(subdir, exclude_directories))
                     CollectDirectoryStatsRecursive(subdir, parts, start_at + 1, disable_wow64, exclude_directories);
@@ -1608,7 +1608,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             });
             stats.SubdirCount += subdirs.Count;
             stats.FileCount += Directory.GetFiles(path, "*").Length;
-            foreach (UnixFileSystemInfo fsobj in new UnixDirectoryInfo(path).GetFileSystemEntries("*"))
+            foreach (UnixFileSystemInfo fsobj in new UnixDirectoryInfo(path).GetFileSystemEntries())
             {
                 if (fsobj.IsRegularFile)
                 {
@@ -1645,6 +1645,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             }
 
             return names;
+        }
+
+        /// <summary>Linux has no WOW64 view: both are the canonical path.</summary>
+        public void GetNativePathsFromViews(string path, out string native_path_for_wow64, out string native_path)
+        {
+            native_path_for_wow64 = native_path = UnixPath.GetCanonicalPath(path);
         }
 
         public static void GetNativePathsFromViews(Db db, string path, out string native_path_for_wow64, out string native_path)

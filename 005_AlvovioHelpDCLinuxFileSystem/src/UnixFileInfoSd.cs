@@ -70,7 +70,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             this.SHA256 = row[offset + 21].ToString();
             // This is a direct unboxing cast, so a DBNull or a stored type other than the enum's
             // underlying type throws here, unlike the converted columns around it.
-            this.SigStatus = (SigStatusType)(row[offset + 22]);
+            this.SigStatus = (SigStatusType)SdConvert.ChangeType(row[offset + 22], 0);
 
             // Unix specific piece 
             this.BlocksAllocate = SdConvert.ChangeType(row[offset + 24], 0L);
@@ -313,7 +313,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                         if (this.AreContentsCollectedInArchive)
                         {
                             string path_to_unpack = GetPathInArchive();
-                            IArchive archive_7z = SdFactory.CreateArgs<IArchive>(TranslationContext.Collector, UnixPath.Combine(Alvovio.Help.Globals.BrileRoProperties.Current.PrivateTempDir.Path, "Files.7z"));
+                            IArchive archive_7z = SdFactory.CreateArgs<IArchive>(TranslationContext.Cmd, UnixPath.Combine(BrileRoProperties.Current.PrivateTempDir.Path, "Files.7z"));
 
                             String tempfilename;
                             int i = 0;
@@ -321,7 +321,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                             // in the private temp folder.
                             do
                             {
-                                tempfilename = UnixPath.Combine(Alvovio.Help.Globals.BrileRoProperties.Current.PrivateTempDir.Path, "__temp" + (++i) + ".txt");
+                                tempfilename = UnixPath.Combine(BrileRoProperties.Current.PrivateTempDir.Path, "__temp" + (++i) + ".txt");
                             } while (File.Exists(tempfilename));
 
                             if (archive_7z.ExtractFile(path_to_unpack, tempfilename, null))
@@ -343,7 +343,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                                 });
                             // Blobs with no detected text encoding are treated as binary and give
                             // a null text.
-                            if (blob.Encoding != Blob.EncodingType.NoEncoding)
+                            if (blob.Encoding != Blob.EncodingType.Binary)
                             {
                                 this._collected_text = blob.ToString();
                             }
@@ -378,12 +378,11 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             {
                 switch (Blob.DetectEncoding(temp))
                 {
-                    case Blob.EncodingType.SingleByte: return System.Text.Encoding.Default.GetString(temp);
+                    case Blob.EncodingType.ANSI: return System.Text.Encoding.Default.GetString(temp);
                     case Blob.EncodingType.UTF8: return System.Text.Encoding.UTF8.GetString(temp);
-                    case Blob.EncodingType.UTF16LE: return System.Text.Encoding.Unicode.GetString(temp);
-                    case Blob.EncodingType.ASCII: return System.Text.Encoding.Default.GetString(temp);
-                    case Blob.EncodingType.MultiByte: return System.Text.Encoding.Default.GetString(temp);
-                    case Blob.EncodingType.NoEncoding:
+                    case Blob.EncodingType.UCS2: return System.Text.Encoding.Unicode.GetString(temp);
+                    case Blob.EncodingType.Locale: return System.Text.Encoding.Default.GetString(temp);
+                    case Blob.EncodingType.Binary:
                     default:
                         return null;
                 }

@@ -85,22 +85,22 @@ namespace ViewIncidentXML
             try
             {
 
-                treeIncidentXML.Items.Clear();
+                treeIncidentXML.Nodes.Clear();
 
                 // The first item holds the root element name, and the rest of the tree is built
                 // beneath it.
-                treeIncidentXML.Items.Add(new System.Windows.Forms.TreeNode(xmlDoc.DocumentElement.Name));
+                treeIncidentXML.Nodes.Add(new System.Windows.Forms.TreeNode(xmlDoc.DocumentElement.Name));
 
                 System.Windows.Forms.TreeNode tNode = new System.Windows.Forms.TreeNode();
 
-                tNode = (System.Windows.Forms.TreeNode)treeIncidentXML.Items[0];
+                tNode = (System.Windows.Forms.TreeNode)treeIncidentXML.Nodes[0];
             
 
                 // Begin/EndInit wrap the recursive build so the tree is filled in one batch.
-                treeIncidentXML.BeginInit();
+                treeIncidentXML.BeginUpdate();
                 AddNode(xmlDoc.DocumentElement, tNode);
-                treeIncidentXML.EndInit();
-                treeIncidentXML.UpdateLayout();
+                treeIncidentXML.EndUpdate();
+                treeIncidentXML.Refresh();
             }
             catch (XmlException xmlError)
             {
@@ -187,7 +187,7 @@ namespace ViewIncidentXML
 
         private void buttonSearch_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            foreach (TreeNode treeNode in treeIncidentXML.Items)
+            foreach (TreeNode treeNode in treeIncidentXML.Nodes)
             {
                 FindRecursive(treeNode);
             }
@@ -215,7 +215,7 @@ namespace ViewIncidentXML
         }
         private void ClearBackColor()
         {
-            foreach (TreeNode treeNode in treeIncidentXML.Items)
+            foreach (TreeNode treeNode in treeIncidentXML.Nodes)
             {
                 ClearRecursive(treeNode);
             }

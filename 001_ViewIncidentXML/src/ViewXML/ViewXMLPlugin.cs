@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 
-using LibShared;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Plugins;
 
@@ -26,7 +25,7 @@ namespace ViewXML
             UserControl1 IncidentViewer = new UserControl1();
            // One entry is added on every call, each bound to the click handler of the viewer
            // created in that call.
-           ViewXMLMenuList.Add(new ToolsMenuInfo(MenuIDs.FileData, "File Export", new RoutedEventHandler(IncidentViewer.LT_To_File_Click), true, true));
+           ViewXMLMenuList.Add(new ToolsMenuInfo(MenuIDs.ID_EXPORT_FILE, "File Export", new RoutedEventHandler(IncidentViewer.LT_To_File_Click), true, true));
             return IncidentViewer;
         }
 

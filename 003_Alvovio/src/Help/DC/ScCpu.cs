@@ -24,7 +24,7 @@ namespace Alvovio.Help.DC
       SdConsole.WriteLine("Collecting CPU infomation...");
       _CpuModelInfo.Store ( Db );
       _NixCpuInfo.Db = Db;
-      _NixCpuInfo.Insert(DbException.Throw);
+      _NixCpuInfo.Insert(DbException.Throw.Yes);
       _lscpuExe.Write(Db);
       _dmidecodeExe.Write(Db);
       return SdCmdTbl.Status.OK;

@@ -28,11 +28,11 @@ namespace Alvovio.Help.DC
             var dpkgExe = new NixExe("dpkg-query", "--show --showformat='${Package}#${Version}\n'");
 
             var packages = Diag.Os.Linux.NixCmd.StringsOut(rpmExe, StringSplitOptions.RemoveEmptyEntries);
-            // An empty rpm result is taken to mean rpm is absent, so dpkg-query is tried and the
-            // dpkg view (name and version only) is chosen even if dpkg also yields nothing.
-            if (packages.Length == 0)
+            // A missing or empty rpm result is taken to mean rpm is absent, so dpkg-query is tried
+            // and the dpkg view (name and version only) is chosen even if dpkg also yields nothing.
+            if (packages == null || packages.Length == 0)
             {
-                rpmExe.Status = NixExeTbl.Status.FAILED;
+                rpmExe.Status = NixExeTbl.Status.Failed;
                 packages = Diag.Os.Linux.NixCmd.StringsOut(dpkgExe, StringSplitOptions.RemoveEmptyEntries);
                 isUbuntu = true;
             }

@@ -19,7 +19,7 @@ namespace Alvovio.Help.DC
             var lines = Diag.Os.Linux.NixCmd.StringsOut(route, StringSplitOptions.RemoveEmptyEntries);
             // A null result marks route as failed and leaves no rows, so Run inserts nothing but
             // still writes the view.
-            if (lines == null) { route.Status = NixExeTbl.Status.FAILED; route.Write(Db); return; }
+            if (lines == null) { route.Status = NixExeTbl.Status.Failed; route.Write(Db); return; }
 
             route.Write(Db);
             // Starts at 2 to skip the title line and the column header line of the route output.

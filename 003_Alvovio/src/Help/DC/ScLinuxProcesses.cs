@@ -22,7 +22,7 @@ namespace Alvovio.Help.DC
             NixExe prs = new NixExe("ps", "-axl");
             var lines = Diag.Os.Linux.NixCmd.StringsOut(prs, StringSplitOptions.RemoveEmptyEntries);
             // A null result marks ps as failed; the run still writes the view and returns SUCCESS.
-            if (lines == null) { prs.Status = NixExeTbl.Status.FAILED; }
+            if (lines == null) { prs.Status = NixExeTbl.Status.Failed; }
             else
             {
                 using (var sqlProcesses = new Sql<NixProcesses>(Db))
@@ -45,10 +45,10 @@ namespace Alvovio.Help.DC
                             // The nice value is kept as text because ps may print a non-numeric
                             // value in that column.
                             sqlProcesses.AddField(NixProcesses.NiceValue_LTH, parts[5]);
-                            // VSZ and RSS are parsed as int, widened to long and stored as
-                            // formatted size strings rather than numbers.
-                            sqlProcesses.AddField(NixProcesses.VSZ_LTH, SdConvert.FormatSize((long)int.Parse(parts[6])));
-                            sqlProcesses.AddField(NixProcesses.RSS_LTH, SdConvert.FormatSize((long)int.Parse(parts[7])));
+                            // VSZ and RSS are in KiB; they are stored as formatted size strings
+                            // rather than numbers.
+                            sqlProcesses.AddField(NixProcesses.VSZ_LTH, SdConvert.FormatSize(long.Parse(parts[6]) * 1024));
+                            sqlProcesses.AddField(NixProcesses.RSS_LTH, SdConvert.FormatSize(long.Parse(parts[7]) * 1024));
                             sqlProcesses.AddField(NixProcesses.WChan_LTH, parts[8]);
                             sqlProcesses.AddField(NixProcesses.Status_LTH, parts[9]);
                             sqlProcesses.AddField(NixProcesses.Tty_LTH, parts[10]);

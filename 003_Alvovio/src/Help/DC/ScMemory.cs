@@ -68,9 +68,8 @@ namespace Alvovio.Help.DC
         {
             _Memory.TotalPhysStr = SdConvert.FormatSize((long)_Memory.TotalPhys);
             _Memory.AvailPhysStr = SdConvert.FormatSize((long)_Memory.AvailPhys);
-            // MemoryLoad is a percentage but is passed through the same size formatter as the byte
-            // counts.
-            _Memory.MemoryLoadStr = SdConvert.FormatSize((long)_Memory.MemoryLoad);
+            // MemoryLoad is a percentage.
+            _Memory.MemoryLoadStr = _Memory.MemoryLoad + " %";
 
             _Memory.TotalPageFileStr = SdConvert.FormatSize((long)_Memory.TotalPageFile);
             _Memory.AvailPageFileStr = SdConvert.FormatSize((long)_Memory.AvailPageFile);

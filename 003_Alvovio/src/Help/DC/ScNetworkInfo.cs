@@ -7,19 +7,12 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Os.Windows.Registry;
-using Alvovio.Diag.Os.Windows.Registry.ActiveDirectory;
-using Alvovio.Diag.Os.Windows.Registry.CurrentUser;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.AD;
 
 using Alvovio.Help;
 using Alvovio.Help.ReportException;
-using Alvovio.Help.Process;
 using Alvovio.Help.DC.Files;
-using Alvovio.Help.Diag;
-using Alvovio.Help.Diag.Tables;
 using Alvovio.Help.Globals;
 using Alvovio.Diag.Os.Linux;
 

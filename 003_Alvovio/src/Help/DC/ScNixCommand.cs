@@ -44,9 +44,9 @@ namespace Alvovio.Help.DC
     /// 
     /// Example usage:
     /// 
-    /// <Nix.ParseCmds Name="OsReleaseType">
-    /// <Nx Name="OsReleaseVersion" LookupName="NixReleaseVersion" CmdLine="uname" CmdArgs="-r" ToSdProdVar="True" />
-    /// </Nix.ParseCmds>
+    /// <ScNixParse Name="OsReleaseType">
+    /// <ScNixCommand Name="OsReleaseVersion" LookupName="NixReleaseVersion" CmdLine="uname" CmdArgs="-r" ToSdProdVar="True" />
+    /// </ScNixParse>
     /// </summary>
     [ContentProperty("NixCommands")]
     public class ScNixParse : Collector

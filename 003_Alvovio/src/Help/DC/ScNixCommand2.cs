@@ -5,23 +5,13 @@ namespace Alvovio.Help.DC
 	using Alvovio.Diag.Framework;
 	using Alvovio.Diag.Os;
 	using Alvovio.Diag.Os.Linux;
-    using Alvovio.Diag.Os.Windows.Registry;
-	using Alvovio.Diag.Os.Windows.Registry.ActiveDirectory;
-	using Alvovio.Diag.Os.Windows.Registry.CurrentUser;
 	using Alvovio.Diag.Tables;
 
 	using Alvovio.Help;
 	using Alvovio.Help.DC.Files;
-	using Alvovio.Help.IO.File;
-    using Alvovio.Help.Diag.Tables;
-	using Alvovio.Help.Diag;
-	using Alvovio.Help.Log;
-	using Alvovio.Help.Process;
 	using Alvovio.Help.ReportException;
-	using Alvovio.Help.Runtime;
 	using Alvovio.Help.Globals;
 	using System.Resources;
-    using Alvovio.Diag.SystemInfo;
     using System.Diagnostics.CodeAnalysis;
     using System.Runtime;
 	using Alvovio.Help.DC.Nix.FileSystem;

@@ -12,8 +12,8 @@ using Alvovio.Help.Globals;
 namespace Alvovio.Help.DC
 {
     //Represents a single nix command
-    //<Nx Name="GetHosts" LookupName="nixhosts" CmdLine="cat" CmdArgs="/etc/hosts" DataDestination="ToSdProdVarTbl" />
-    //<Nx Name="WirelessSettings"  CmdLine="iwconfig" DataDestination="ToFile" FileName="WirelessSettings"/>
+    //<ScNixCommand2 Name="GetHosts" LookupName="nixhosts" CmdLine="cat" CmdArgs="/etc/hosts" DataDestination="ToSdProdVarTbl" />
+    //<ScNixCommand2 Name="WirelessSettings"  CmdLine="iwconfig" DataDestination="ToFile" FileName="WirelessSettings"/>
 
     /// <summary>
     /// Runs a set of nix commands.
@@ -361,7 +361,7 @@ namespace Alvovio.Help.DC
             ObjectName lTreeViewName = new ObjectName();
             Sql lSql = new Sql(Db, NixFilesystemTbl.ToString());
             lSql.AddFields(NixFilesystemTbl.Device_LTH, NixFilesystemTbl.MountPoint_LTH, NixFilesystemTbl.FilesystemType_LTH, NixFilesystemTbl.Options_LTH);
-            lSql.AddOrderBy(NixFilesystemTbl.Device_LTH, Sql.OrderBy.ASC);
+            lSql.AddOrderBy(NixFilesystemTbl.Device_LTH, SqlInst.OrderBy.Ascending);
             // The empty object name and this path place the grid under the OS filesystem node.
             ScGridView lGridView = new ScGridView(lSql, lTreeViewName, "Os_LT\\Filesystem_LT");
             lGridView.Write(Db);

@@ -4,17 +4,11 @@ using System.Diagnostics.CodeAnalysis;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 
-using Alvovio.Help.DC.Interfaces;
 using Alvovio.Help.DC.Files;
-using Alvovio.Help.IO.File;
-using Alvovio.Help.Diag.Tables;
-using Alvovio.Help.Diag;
 using Alvovio.Help;
 using Alvovio.Diag.Os;
 
 
-using Alvovio.Help.Log;
-using Alvovio.Help.Runtime;
 using Alvovio.Help.Globals;
 using Alvovio.Help.ReportException;
 using Alvovio.Diag.Os.Linux;

@@ -39,6 +39,7 @@ namespace Alvovio.Diag.Framework
             if (value is T) return (T)value;
             try
             {
+                if (typeof(T).IsEnum) return (T)Enum.ToObject(typeof(T), Convert.ToInt64(value, CultureInfo.InvariantCulture));
                 return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
             }
             catch (Exception) { return fallback; }

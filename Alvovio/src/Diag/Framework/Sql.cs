@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Framework
             foreach (var f in fields) AddField(f);
         }
 
-        public void AddFieldKeyword(Keyword keyword, Field field)
+        public void AddFieldKeyword(Field field, Keyword keyword)
         {
             _SelectFields.Add(field);
             _Select.Add(keyword == Keyword.COUNT ? "COUNT(" + field.FullName + ") AS [" + field.Name + "]" : "DISTINCT " + field.FullName);
@@ -137,9 +137,29 @@ namespace Alvovio.Diag.Framework
             return Db.Rows(StatementSelect, WhereValues);
         }
 
+        /// <summary>At most limit rows; 0 gives them all.</summary>
+        public DataTable ExecuteRows(int limit)
+        {
+            Prepare();
+            return Db.Rows(StatementSelect + (limit > 0 ? " LIMIT " + limit : ""), WhereValues);
+        }
+
         public object ExecuteScalar()
         {
             return Scalar(StatementSelect, WhereValues);
+        }
+
+        public T ExecuteScalar<T>()
+        {
+            return SdConvert.ChangeType<T>(ExecuteScalar());
+        }
+
+        /// <summary>Deletes the rows that Where selects; returns how many went.</summary>
+        public int Delete()
+        {
+            string statement = "DELETE FROM [" + TableName + "]";
+            if (_Where != null && !_Where.IsEmpty) statement += " WHERE " + _Where.Text(0);
+            return Run(statement, WhereValues);
         }
 
         public bool IsRowsReturned

@@ -60,8 +60,6 @@ namespace Alvovio.Diag.Framework
 
 namespace Alvovio.Help.Startup
 {
-    using Alvovio.Help.Globals;
-
     /// <summary>The start of a platform: it sets the run's properties, then finishes in the background.</summary>
     public interface IStartupForOs
     {
@@ -69,12 +67,19 @@ namespace Alvovio.Help.Startup
         void BackgroundInit();
     }
 
+}
+
+namespace Alvovio.Help.DC.Startup
+{
+    using Alvovio.Diag.Framework;
+
+    /// <summary>The part of a platform's start that every platform shares.</summary>
     public abstract class StartupForOs
     {
-        /// <summary>Makes the private temp folder of this run.</summary>
+        /// <summary>Makes a new private temp folder for this run.</summary>
         public virtual void RegisterBrileRoProperties()
         {
-            var unused = BrileRoProperties.Current.PrivateTempDir;
+            BrileRoProperties.Current.PrivateTempDir = null;
         }
     }
 }

@@ -113,5 +113,14 @@ namespace Alvovio.Diag.Framework
                 DbVar.Set(db, typeof(T).Name, writer.ToString(), source);
             }
         }
+
+        /// <summary>The object last stored for T, or default when there is none; T's assembly is loaded already, so executionDir is not searched.</summary>
+        public static T Lookup(Db db, string executionDir)
+        {
+            string xml = DbVar.Get<string>(db, typeof(T).Name);
+            if (string.IsNullOrEmpty(xml)) return default(T);
+            using (var reader = new System.IO.StringReader(xml))
+                return (T)new System.Xml.Serialization.XmlSerializer(typeof(T)).Deserialize(reader);
+        }
     }
 }

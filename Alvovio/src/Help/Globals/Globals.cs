@@ -13,16 +13,24 @@ namespace Alvovio.Help.Globals
             Sdb = new Sdb(path);
         }
 
+        /// <summary>A report database to come: the viewer sets Sdb when it opens a report.</summary>
+        public UserSdb()
+        {
+        }
+
         public static UserSdb Current { get; set; }
 
-        public Sdb Sdb { get; private set; }
+        public Sdb Sdb { get; set; }
 
         public Db OpenDb()
         {
             return Sdb.OpenDb();
         }
     }
+}
 
+namespace Alvovio.Diag.Framework
+{
     /// <summary>Properties of this run: the machine's architecture and the private temp folder.</summary>
     public class BrileRoProperties
     {
@@ -34,7 +42,7 @@ namespace Alvovio.Help.Globals
             set { _Current = value; }
         }
 
-        public SdOs.OsArchitecture Architecture { get; set; }
+        public Alvovio.Diag.Tables.SdOs.OsArchitecture Architecture { get; set; }
 
         public bool Is32BitProcess { get { return IntPtr.Size == 4; } }
 
@@ -61,10 +69,7 @@ namespace Alvovio.Help.Globals
             public string Path { get; private set; }
         }
     }
-}
 
-namespace Alvovio.Diag.Framework
-{
     /// <summary>A report database file.</summary>
     public class Sdb
     {
@@ -73,7 +78,7 @@ namespace Alvovio.Diag.Framework
             Path = path;
         }
 
-        public string Path { get; private set; }
+        public string Path { get; protected set; }
 
         public Db OpenDb()
         {

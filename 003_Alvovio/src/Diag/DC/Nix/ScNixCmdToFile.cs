@@ -58,7 +58,7 @@ namespace Alvovio.Diag.DC.Nix
         // deleted.
         var scr = new ScBinaryFile
         { Path = outTemp
-        , ExpandBy = ExpandBy.NoExpansion
+        , ExpandBy = ExpandBy.None
         , SystemView = SystemView.Bundle
         , DeleteAfterCollecting = true
         , Views = Views

@@ -8,7 +8,7 @@ using Alvovio.Help.Globals;
 
 namespace Alvovio.Help.DC.Startup
 {
-    public class StartupForLinuxOs : IStartupForOs
+    public partial class StartupForLinuxOs : IStartupForOs
     {
         public void BackgroundInit()
         {
@@ -23,9 +23,9 @@ namespace Alvovio.Help.DC.Startup
             var lCmd = new NixExe(lExeName, lArgs);
             string lExeReturn = NixCmd.StringOut(lCmd);
             lExeReturn = lExeReturn.Trim();
-            // Only an exact x86_64 counts as 64-bit; every other answer, including other 64-bit
-            // names, is recorded as x86.
-            if (lExeReturn == "x86_64")
+            // A machine name ending in 64 (x86_64, aarch64, ppc64, ...) counts as 64-bit; every
+            // other answer is recorded as x86.
+            if (lExeReturn.EndsWith("64"))
             {
                 BrileRoProperties.Current.Architecture = SdOs.OsArchitecture.x64;
             }

@@ -8,14 +8,13 @@ namespace Alvovio.Help.DC.Startup
     using Alvovio.Help;
     using Alvovio.Help.DC;
     using Alvovio.Help.DC.Files;
-    using Alvovio.Help.Diag;
     using Alvovio.Help.DC.Nix.FileSystem;
 
     /// <summary>
     /// Linux startup: sets the architecture from the process bitness and registers the Linux file
     /// system.
     /// </summary>
-    public class StartupForLinuxOs : StartupForOs
+    public partial class StartupForLinuxOs : StartupForOs
     {
         #region Public Methods
 
@@ -23,7 +22,7 @@ namespace Alvovio.Help.DC.Startup
         {
             // Set before the base call so base registration sees the architecture; a 32-bit
             // process reports x86 even on a 64-bit OS.
-            BrileRoProperties.Current.Architecture = BrileRoProperties.Current.Is32BitProcess ? ArchitectureEnum.x86 : ArchitectureEnum.x64;
+            BrileRoProperties.Current.Architecture = BrileRoProperties.Current.Is32BitProcess ? SdOs.OsArchitecture.x86 : SdOs.OsArchitecture.x64;
             base.RegisterBrileRoProperties();
 
             GpTypes.Add(typeof(IFileSystem), typeof(LinuxFileSystemUtils));

@@ -1,7 +1,7 @@
 using System;
 
 using Alvovio.Diag.Os.Linux;
-using Alvovio.Diag.Tables;
+using Alvovio.Diag.Framework;
 
 using Alvovio.Help.DC;
 

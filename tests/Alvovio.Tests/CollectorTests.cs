@@ -1,0 +1,149 @@
+using System;
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Alvovio.Diag.Framework;
+using Xunit;
+
+// The collector's start uses the process' report and temp folder: its runs must not overlap.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Alvovio.Tests
+{
+    /// <summary>Runs the Linux collector's start once and keeps its report's database for the tests.</summary>
+    public class CollectorReport : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "collector-test-" + Guid.NewGuid().ToString("N"));
+        public readonly Db Db;
+        public readonly int ExitCode;
+
+        public CollectorReport()
+        {
+            Directory.CreateDirectory(Dir);
+            string sdr = Path.Combine(Dir, "report.sdr");
+            ExitCode = Help.DC.Nix.Program.Main(new[] { sdr });
+            ZipFile.ExtractToDirectory(sdr, Path.Combine(Dir, "x"));
+            Db = new Db(Path.Combine(Dir, "x", "Report.sdb"));
+        }
+
+        public DataRowCollection Rows(string statement)
+        {
+            return Db.Rows(statement, null).Rows;
+        }
+
+        public string ViewOf(string path)
+        {
+            var rows = Rows("SELECT v.DisplayedBy FROM SdViewPathTbl p JOIN SdViewTbl v ON v.RowId = p.ViewRowIdFK WHERE p.Path = '" + path + "'");
+            return rows.Count == 0 ? null : (string)rows[0][0];
+        }
+
+        public void Dispose()
+        {
+            Db.Dispose();
+            Directory.Delete(Dir, true);
+        }
+    }
+
+    public class CollectorTests : IClassFixture<CollectorReport>
+    {
+        private readonly CollectorReport _Report;
+
+        public CollectorTests(CollectorReport report)
+        {
+            _Report = report;
+        }
+
+        private object One(string statement)
+        {
+            var rows = _Report.Rows(statement);
+            Assert.NotEmpty(rows.Cast<DataRow>());
+            return rows[0][0];
+        }
+
+        [Fact]
+        public void WritesAReportWithAPathForEveryView()
+        {
+            Assert.Equal(0, _Report.ExitCode);
+            long views = (long)One("SELECT COUNT(*) FROM SdViewTbl");
+            Assert.True(views > 5);
+            Assert.Equal(views, (long)One("SELECT COUNT(DISTINCT ViewRowIdFK) FROM SdViewPathTbl"));
+            Assert.Equal(0L, One("SELECT COUNT(*) FROM SdCmdTbl WHERE Status_LTH = 'Fail'"));
+        }
+
+        [Fact]
+        public void Memory()
+        {
+            var row = _Report.Rows("SELECT TotalPhys_LTH, MemoryLoad_LTH, MemoryLoadStr_LTH FROM Memory")[0];
+            Assert.True((long)row[0] > 0);
+            Assert.Equal(row[1] + " %", row[2]);
+        }
+
+        [Fact]
+        public void EnvironmentVariables()
+        {
+            Assert.Equal(Environment.GetEnvironmentVariable("PATH"), One("SELECT Value_LTH FROM OsVarTbl WHERE Name_LTH = 'PATH' AND VarType_LTH = 'Process'"));
+        }
+
+        [Fact]
+        public void SystemAndSystemInformation()
+        {
+            Assert.False(string.IsNullOrEmpty((string)One("SELECT Name_LTH FROM SdSystem")));
+            Assert.Equal(Environment.MachineName, One("SELECT Value_LTH FROM DbVarTbl WHERE Name_LTH = 'ComputerName'"));
+            Assert.Equal("SdvData.Grid", _Report.ViewOf(@"Os_LT\SystemInformation_LT"));
+        }
+
+        [Fact]
+        public void Cpu()
+        {
+            Assert.Equal(Environment.ProcessorCount.ToString(), One("SELECT CpuCounts_LTH FROM NixCpuInfo"));
+            Assert.Equal((long)Environment.ProcessorCount, One("SELECT Count_LTH FROM CpuModelInfo"));
+        }
+
+        [Fact]
+        public void KernelRoutes()
+        {
+            One("SELECT Status_LTH FROM NixExeTbl WHERE Exe_LTH = 'route'");
+            Assert.Equal("SdvData.Grid", _Report.ViewOf(@"Os_LT\Network_LT\KernelRoute_LT"));
+        }
+
+        [Fact]
+        public void Network()
+        {
+            Assert.Equal("127.0.0.1", One("SELECT Address_LTH FROM NicIpTbl WHERE Address_LTH = '127.0.0.1'"));
+            Assert.Equal("SdvData.Grid", _Report.ViewOf(@"Os_LT\Network_LT\Ips_LT"));
+            Assert.Equal("SdvData.TextFile", _Report.ViewOf(@"Os_LT\Network_LT\IpAddress_LT"));
+            Assert.Equal("SdvData.TextFile", _Report.ViewOf(@"Os_LT\Network_LT\NameServer1_LT"));
+        }
+
+        [Fact]
+        public void InstalledPackagesFromDpkgWhenRpmIsAbsent()
+        {
+            Assert.Equal("dpkg", One("SELECT PkgName_LTH FROM NixInstalledPkg WHERE PkgName_LTH = 'dpkg'"));
+            Assert.Equal("SdvData.Grid", _Report.ViewOf(@"Os_LT\Packages_LT\Installed_LT"));
+        }
+
+        [Fact]
+        public void Processes()
+        {
+            // ps gives sizes in KiB: the init process' resident size is far more than 1 KB.
+            string rss = (string)One("SELECT RSS_LTH FROM NixProcesses WHERE PID_LTH = 1");
+            Assert.DoesNotContain(" B", rss);
+            Assert.Equal("SdvData.Grid", _Report.ViewOf(@"Os_LT\Processes_LT\Processes_LT"));
+        }
+
+        [Fact]
+        public void ServicesOrTheReasonThereAreNone()
+        {
+            string view = _Report.ViewOf(@"Os_LT\Services_LT");
+            Assert.Contains(view, new[] { "SdvData.Grid", "SdvData.ExceptionError" });
+        }
+
+        [Fact]
+        public void OsSummary()
+        {
+            Assert.Contains("FlowDocument", (string)One("SELECT Doc_LTH FROM FlowDoc WHERE Name_LTH = 'OsSummary'"));
+            Assert.Equal("SdvData.FlowDoc", _Report.ViewOf("Os"));
+        }
+    }
+}
