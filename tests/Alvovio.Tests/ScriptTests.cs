@@ -92,6 +92,8 @@ namespace Alvovio.Tests
         public void CmdToFileCollectsTheOutputWithItsView()
         {
             Assert.Equal(new object[] { "cmdfile" }, _Report.Values("SELECT Filename_LTH FROM FsFiles WHERE Filename_LTH = 'cmdfile'"));
+            using (var zip = ZipFile.OpenRead(Path.Combine(_Report.Dir, "report.sdr")))
+                Assert.NotNull(zip.GetEntry("Files.7z"));
             Assert.Equal(new object[] { "SdvData.TextFile" }, _Report.Values(@"SELECT v.DisplayedBy FROM SdViewPathTbl p JOIN SdViewTbl v ON v.RowId = p.ViewRowIdFK WHERE p.Path = 'Test_LT\CmdFile_LT'"));
         }
 
