@@ -135,8 +135,11 @@ namespace Alvovio.Tests
         [Fact]
         public void ServicesOrTheReasonThereAreNone()
         {
+            // This machine has `service` (and no running systemd): its services are listed.
             string view = _Report.ViewOf(@"Os_LT\Services_LT");
             Assert.Contains(view, new[] { "SdvData.Grid", "SdvData.ExceptionError" });
+            if (view == "SdvData.Grid")
+                Assert.NotEmpty(_Report.Rows("SELECT ServiceName_LTH FROM NixServiceTbl WHERE ServiceName_LTH <> ''").Cast<DataRow>());
         }
 
         [Fact]

@@ -113,7 +113,10 @@ namespace Alvovio.Diag.Os.Linux
       new LinuxServiceText(" is not operational", NixServiceTbl.ServiceStatus.NotOperational),
       new LinuxServiceText(" not loaded", NixServiceTbl.ServiceStatus.Disabled),
       new LinuxServiceText(" is disabled", NixServiceTbl.ServiceStatus.Disabled),
-      new LinuxServiceText(" is installed", NixServiceTbl.ServiceStatus.Installed)
+      new LinuxServiceText(" is installed", NixServiceTbl.ServiceStatus.Installed),
+      // Debian's service prints the status before the name: " [ + ]  cron".
+      new LinuxServiceText("[ + ]", NixServiceTbl.ServiceStatus.Running),
+      new LinuxServiceText("[ - ]", NixServiceTbl.ServiceStatus.Stopped)
     };
 
     internal class LinuxServiceTextRunning : LinuxServiceText
@@ -333,10 +336,12 @@ namespace Alvovio.Diag.Os.Linux
     /// <summary>
     /// The name is the text before the first status marker in the line. The marker is "(pid" when a
     /// pid is shown, " not " for not loaded lines, " is not " for not operational lines, and " is "
-    /// in all other cases.
+    /// in all other cases. After a leading "[ + ]" status the name is the rest of the line.
     /// </summary>
     string GetName(string s)
     {
+      if (s.TrimStart().StartsWith("["))
+        return s.Substring(s.IndexOf(']') + 1).Trim();
       string search = " is ";
       if (s.Contains("pid", StringComparison.OrdinalIgnoreCase))
         search = " [(]pid";
