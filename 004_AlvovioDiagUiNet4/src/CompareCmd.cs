@@ -2,16 +2,6 @@ using System;
 
 namespace Alvovio.Diag.Ui.Net4
 {
-    public enum CompareCmdAction
-    {
-        Connect,
-        Disconnect,
-        Selectview,
-        ExpandView,
-        SortViewItem,
-        SelectComparison,
-    }
-
     [Serializable]
     public class SortColumnCmdData
     {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Db;
 using Alvovio.Diag.Ui.Net3;
-using Alvovio.Help.Client;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;

@@ -7,7 +7,6 @@ using Alvovio.Diag.Ui.Elements;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using System.Text;
-using Alvovio.Diag.Md;
 using Alvovio.Diag.Ui.Net3;
 
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Md;
 using Alvovio.Diag.Ui.Net3;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -12,7 +11,6 @@ using System.Windows.Data;
 using Alvovio.Diag.Ui.Elements;
 using Alvovio.Diag.Viewer.Ui;
 using Alvovio.Help;
-using Alvovio.Help.Client;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -546,7 +544,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 // Disconnected, Failed and Listening all count as "not comparing", so the item
                 // offers to turn comparison on. Any other state offers to turn it off.
-                if (ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Disconnected ||
+                if (ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Stopped ||
                     ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Failed ||
                     ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Listening)
                 {
@@ -560,7 +558,7 @@ namespace Alvovio.Diag.Ui.Net4
 
             void ToggleComparisonPipeState()
             {
-                if (ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Disconnected ||
+                if (ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Stopped ||
                     ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Failed ||
                     ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Listening)
                 {

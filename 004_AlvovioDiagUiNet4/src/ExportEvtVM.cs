@@ -104,7 +104,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 // DISTINCT on the log name gives one row per log, so each log is listed once.
                 getEvtLogs.AddFieldKeyword(EventLogTbl.LogName_LTH, Sql<EventLogTbl>.Keyword.DISTINCT);
-                logs = getEvtLogs.ExecuteRows(DbException.Throw.Yes, 0);
+                logs = getEvtLogs.ExecuteRows(0);
             }
 
             foreach (DataRow row in logs.Rows)

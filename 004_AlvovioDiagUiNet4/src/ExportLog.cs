@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -188,11 +188,11 @@ namespace Alvovio.Diag.Ui.Net4
             get
             {
                 // Export options depend on model:
-                ExportableViewOptions what = ExportableViewOptions.ExportTableRowsCsv | ExportableViewOptions.ExportTableRowsClipboard;
+                ExportableViewOptions what = ExportableViewOptions.ExportTable | ExportableViewOptions.ExportRows;
 
                 if (this.GridModel.CanExportFiles)
                 {
-                    what |= ExportableViewOptions.OpenExternal | ExportableViewOptions.ExportFiles;
+                    what |= ExportableViewOptions.ExportItemToApp | ExportableViewOptions.ExportItems;
                 }
 
                 return what;
@@ -222,17 +222,17 @@ namespace Alvovio.Diag.Ui.Net4
         {
             switch (which)
             {
-                case ExportableViewOptions.ExportTableRowsCsv:
+                case ExportableViewOptions.ExportTable:
                     this.Grid.GridBase.ViewModel.ExportTableRows(true);
                     break;
-                case ExportableViewOptions.ExportTableRowsClipboard:
+                case ExportableViewOptions.ExportRows:
                     this.Grid.GridBase.ViewModel.ExportTableRows(false);
                     break;
 
-                case ExportableViewOptions.ExportFiles: // different modes to export files
+                case ExportableViewOptions.ExportItems: // different modes to export files
                     if (this.GridModel.CanExportFiles) this.ExportItems();
                     break;
-                case ExportableViewOptions.OpenExternal:
+                case ExportableViewOptions.ExportItemToApp:
                     if (this.GridModel.CanExportFiles) this.OpenItemsExternal();
                     break;
             }

@@ -61,10 +61,10 @@ namespace Alvovio.Diag.Ui.Net4
         {
             get 
             {
-                var exportType = ExportableViewOptions.TableRows | ExportableViewOptions.TableRowsTS;
+                var exportType = ExportableViewOptions.ExportRows | ExportableViewOptions.ExportTable;
                 if (Model.CanExportFiles)
                 {
-                    exportType |= ExportableViewOptions.Files | ExportableViewOptions.FilesExternal;
+                    exportType |= ExportableViewOptions.ExportItems | ExportableViewOptions.ExportItemToApp;
                 }
                 return exportType;
             }
@@ -90,19 +90,19 @@ namespace Alvovio.Diag.Ui.Net4
         {
             switch (which)
             {
-                case ExportableViewOptions.TableRowsTS:
+                case ExportableViewOptions.ExportTable:
                     Files.GridBase.ViewModel.ExportTableRows(true);
                     break;
-                case ExportableViewOptions.TableRows:
+                case ExportableViewOptions.ExportRows:
                     Files.GridBase.ViewModel.ExportTableRows(false);
                     break;
-                case ExportableViewOptions.Files:
+                case ExportableViewOptions.ExportItems:
                     if (Model.CanExportFiles)
                     {
                         ExportItems();
                     }
                     break;
-                case ExportableViewOptions.FilesExternal:
+                case ExportableViewOptions.ExportItemToApp:
                     if (Model.CanExportFiles)
                     {
                         OpenItemsExternal();

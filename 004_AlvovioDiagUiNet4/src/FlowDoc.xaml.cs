@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using EO.WebBrowser;
-using Alvovio.Help.SystemHelper;
 using Alvovio.Diag.Ui.Net4;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// </summary>
         static GridControlColumn()
         {
-            UiProperties.Current.InvokeUiThread(new SdAction(CreateHeaderTemplate), async:true);
+            UiProperties.Current.InvokeUiThread(new Action(CreateHeaderTemplate), async:true);
         }
 
         /// <summary>

@@ -419,10 +419,10 @@ namespace Alvovio.Diag.Ui.Net4
     {
         public override bool Accept( object obj )
         {
-            // Only date-time cells can match. Values are compared by the cell's FilterValue, not
-            // by the cell object.
+            // Values are compared by the cell's FilterValue, not by the cell object; an empty
+            // cell is looked up as DBNull.Value, as the pick list stores it.
             var cell = obj as GridControlDateTimeCell;
-            return cell != null && IncludedValues.Contains( cell.FilterValue );
+            return IncludedValues.Contains( cell != null ? ( object )cell.FilterValue : DBNull.Value );
         }
     }
 }

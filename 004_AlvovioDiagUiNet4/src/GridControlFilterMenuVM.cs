@@ -416,7 +416,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// <summary>Pick dropdown pop-up implementation</summary>
         public class FilterChoice
         {
-            public FilterChoice(string id, SdAction action)
+            public FilterChoice(string id, Action action)
             {
                 FilterLtid = id;
                 Command = new RelayCommand(o => action());

@@ -629,6 +629,7 @@ namespace Alvovio.Diag.Ui.Net4
 			{
 				// make sure all rows are displayed
 				CollectionViewSource.GetDefaultView(View.DataGrid.ItemsSource).Filter = null;
+				DisplayedCount = View.DataGrid.Items.Count;
 			}
 			else
 			{

@@ -87,7 +87,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         void ExportSelectedRows(GridControlVM vm)
         {
-            Export(ExportableViewOptions.ExportTableSelectedRows);
+            Export(ExportableViewOptions.ExportRows);
         }
 
         /// <summary>
@@ -98,12 +98,12 @@ namespace Alvovio.Diag.Ui.Net4
         {
             get
             {
-                var type = ExportableViewOptions.ExportTableRows
-                        | ExportableViewOptions.ExportTableSelectedRows;
+                var type = ExportableViewOptions.ExportTable
+                        | ExportableViewOptions.ExportRows;
 
                 if(TabView.ViewTreeItem.DisplayedBy.Equals("SdvData.WinEvtLog"))
                 {
-                    type |= ExportableViewOptions.SpecificLogExport;
+                    type |= ExportableViewOptions.ExportWinLogEvt;
                 }
 
                 return type;
@@ -131,15 +131,15 @@ namespace Alvovio.Diag.Ui.Net4
         {
             switch (which)
             {
-                case ExportableViewOptions.ExportTableRows:
-                    View.GridBase.ViewModel.ExportTableRows();
-                    break;
-
-                case ExportableViewOptions.ExportTableSelectedRows:
+                case ExportableViewOptions.ExportTable:
                     View.GridBase.ViewModel.ExportTableRows(true);
                     break;
 
-                case ExportableViewOptions.SpecificLogExport:
+                case ExportableViewOptions.ExportRows:
+                    View.GridBase.ViewModel.ExportTableRows(false);
+                    break;
+
+                case ExportableViewOptions.ExportWinLogEvt:
                     // The event log export runs through its own dialog and does not use the grid
                     // rows.
                     var exportEvtVM = new ExportEvtVM();

@@ -151,7 +151,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         ExportableViewOptions ExportType
         {
-            get { return ExportableViewOptions.ExportTable | ExportableViewOptions.ExportView; }
+            get { return ExportableViewOptions.ExportTable | ExportableViewOptions.ExportRows; }
         }
 
         public SaveFormat DefaultExportFormat
@@ -165,7 +165,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// ExportTable exports every table row and ExportView only the rows as displayed; other
+        /// ExportTable exports every table row and ExportRows only the selected rows; other
         /// flag values do nothing.
         /// </summary>
         public void Export(ExportableViewOptions which)
@@ -173,10 +173,10 @@ namespace Alvovio.Diag.Ui.Net4
             switch (which)
             {
                 case ExportableViewOptions.ExportTable:
-                    GridBaseVM.ExportTableRows(false);
-                    break;
-                case ExportableViewOptions.ExportView:
                     GridBaseVM.ExportTableRows(true);
+                    break;
+                case ExportableViewOptions.ExportRows:
+                    GridBaseVM.ExportTableRows(false);
                     break;
             }
         }

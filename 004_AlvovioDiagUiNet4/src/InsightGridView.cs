@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Ui.Net4
     {
         InsightGridVM _grid;
 
-        public InsightGridView(ViewTreeItem item) : base(item, sort_rows: true)
+        public InsightGridView(ViewTreeItem item) : base(item)
         {
         }
 

@@ -5,10 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Forms;
 using ScintillaNET;
-using Alvovio.Diag.Ui.Net3.Xaml;
-using SSS = Alvovio.Diag.Ui.Net3.Xaml.Scintilla.SssConverter;
 using System.Windows.Threading;
-using Alvovio.Diag.Ui.Net3.Xaml.Scintilla;
 using System.Windows.Forms.Integration;
 
 namespace Alvovio.Diag.Ui.Net4
@@ -75,7 +72,10 @@ namespace Alvovio.Diag.Ui.Net4
                 catch
                 {
                 }
-                _Scintilla.IsReadOnly = true;
+                finally
+                {
+                    _Scintilla.IsReadOnly = true;
+                }
             }
         }
         private static void FontSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -72,7 +72,7 @@ namespace Alvovio.Diag.Ui.Net4
                             EncryptedData.StateType.IsDisabled :
                             isDecryptionKeyValid ?
                                 EncryptedData.StateType.IsAccessible :
-                                EncryptedData.StateType.IsEncrypted;
+                                EncryptedData.StateType.IsNotAccessible;
                         if (state == EncryptedData.StateType.IsAccessible)
                             iencrypt.Decrypt(Help.Globals.UserSdb.Current.Sdb.UserSdbKey);
                     }

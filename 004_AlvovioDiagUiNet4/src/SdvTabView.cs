@@ -26,7 +26,9 @@ namespace Alvovio.Diag.Ui.Net4
 
         public void Close(object sender)
         {
-
+            var model = Control == null ? null : Control.DataContext;
+            if (model is Alvovio.Diag.Ui.Net3.UserControlViewModel) ((Alvovio.Diag.Ui.Net3.UserControlViewModel)model).Close(sender);
+            else if (model is SdViewModel) ((SdViewModel)model).Close(sender);
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.TextFileTransform;
+using Transform = Alvovio.Diag.Tables.TextFileTransform.Transform;
 using Alvovio.Help;
 using FileInfo = Alvovio.Diag.Os.FileInfo;
 
@@ -157,7 +157,7 @@ namespace Alvovio.Diag.Ui.Net4
                 }
                 else if (fileInfo.AreContentsCollectedInArchive && App.Current.IsArchivePresent)
                 {
-                    bReturn = FileDirItemModel.ExportToFile(fileInfo.GetPathInArchive(), file);
+                    bReturn = FileDirItemModel.ExportToFile(fileInfo.GetPathInArchive(), file, fileInfo.IsEncrypted, Help.Globals.UserSdb.Current.Sdb.UserSdbKey);
                 }
                 else
                 {

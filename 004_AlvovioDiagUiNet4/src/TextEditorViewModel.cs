@@ -11,8 +11,6 @@ using System.Windows.Media;
 using System.Data;
 using Microsoft.Win32;
 
-using Alvovio.DC;
-
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Os;
@@ -59,6 +57,24 @@ namespace Alvovio.Diag.Ui.Net4
             Initialize();
         }
 
+        /// <summary>
+        /// The collected file the view row names (its TextFileSerialize), or null when there is no
+        /// view row, as for a file of the archive explorer. The collector's views name no font.
+        /// </summary>
+        FileDirItemModel GetFileFromViewtbl(ViewTreeItem viewTreeItem, out DisplayFont display_font)
+        {
+            display_font = null;
+            var view = viewTreeItem == null ? null : viewTreeItem.GetViewObject() as TextFileSerialize;
+            if (view == null)
+                return null;
+
+            using (Db db = App.Current.Sdb.OpenDb())
+            {
+                IFileInfo fi = Alvovio.Diag.Os.FileInfo.Lookup(db, view.FileUID);
+                return fi == null ? null : new FileDirItemModel(fi);
+            }
+        }
+
         internal void Initialize(FileDirItemModel file)
         {
             this.File = file;
@@ -82,6 +98,12 @@ namespace Alvovio.Diag.Ui.Net4
             _FontFamilies.Sort((a, b) => { return a.ToString().CompareTo(b.ToString()); });
 
             CreateExportMenus(ExportType, ViewSpecificMenuItems.ExportMenuItems);
+
+            if (File != null)
+            {
+                ViewSpecificMenuItems.ViewMenuItems.Add(new SdMenuItem("ExportToFile_LT", () => LT_To_File_Click(this, null)));
+                ViewSpecificMenuItems.ViewMenuItems.Add(new SdMenuItem("ExportToApplication_LT", () => LT_To_Application_Click(this, null)));
+            }
         }
 
         public Alvovio.Diag.Ui.Net4.FileDirItemModel File { get; set; }
@@ -158,19 +180,19 @@ namespace Alvovio.Diag.Ui.Net4
         {
             switch(which)
             {
-            case ExportableViewOptions.File:
+            case ExportableViewOptions.ExportItems:
                 ExportItem();
                 return;
 
-            case ExportableViewOptions.Application:
+            case ExportableViewOptions.ExportItemToApp:
                 OpenExternal();
                 return;
 
-            case ExportableViewOptions.Selection:
+            case ExportableViewOptions.ExportText:
                 ExportText(false);
                 return;
 
-            case ExportableViewOptions.AllItems:
+            case ExportableViewOptions.ExportAllText:
                 ExportText(true);
                 return;
             }
@@ -187,11 +209,11 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 switch (item.ExportType)
                 {
-                case ExportableViewOptions.Selection:
+                case ExportableViewOptions.ExportText:
                     BindingOperations.SetBinding(item, SdMenuItem.IsEnabledProperty, new Binding("HasSelectedText") {  Source = this});
                     break;
 
-                case ExportableViewOptions.AllItems:
+                case ExportableViewOptions.ExportAllText:
                     BindingOperations.SetBinding(item, SdMenuItem.IsEnabledProperty, new Binding("HasText") {  Source = this});
                     break;
                 }
@@ -205,10 +227,10 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 // Text export is always offered. Export to a file or to an application is added
                 // only for exportable files.
-                ExportableViewOptions options = ExportableViewOptions.Selection | ExportableViewOptions.AllItems;
+                ExportableViewOptions options = ExportableViewOptions.ExportText | ExportableViewOptions.ExportAllText;
 
                 if (File != null && File.IsExportable)
-                    options |= ExportableViewOptions.Application | ExportableViewOptions.File;
+                    options |= ExportableViewOptions.ExportItemToApp | ExportableViewOptions.ExportItems;
 
                 return options;
             }
@@ -258,7 +280,7 @@ namespace Alvovio.Diag.Ui.Net4
 
                     // When this flag is set, the HTML rendering is fetched in addition to the
                     // plain text, and the 1 MB text limit below is skipped.
-                    if (fi.Format.HasFlag(FormatType.HTMLPicture))
+                    if (fi.Format.HasFlag(FormatType.Html))
                         _preloaded_format_html = true;
 
                     // Contents collected in the archive are exported to the private temp dir and
@@ -267,7 +289,7 @@ namespace Alvovio.Diag.Ui.Net4
                     if(App.Current.IsArchivePresent && fi.AreContentsCollectedInArchive) // file is collected
                     {
                         // Archive files only set the encryption state here. The export call gets
-                        // the key and runs in non-admin mode when the file is encrypted.
+                        // the key and decrypts the copy when the file is encrypted.
                         if(fi.IsEncrypted)
                         {
                             bool valid = DecryptKeys.IsDecryptionKeyValid;
@@ -275,12 +297,12 @@ namespace Alvovio.Diag.Ui.Net4
                             if (EncryptedData.IsDisabled)
                                 EncryptedData.State = EncryptedData.StateType.IsDisabled;
                             else
-                                EncryptedData.State = valid ?  EncryptedData.StateType.IsValid : EncryptedData.StateType.IsNotAccessible;
+                                EncryptedData.State = valid ?  EncryptedData.StateType.IsAccessible : EncryptedData.StateType.IsNotAccessible;
                         }
                         else
                             EncryptedData.State = EncryptedData.StateType.NotEncrypted;
 
-                        string path = new FileDirItemModel(fi).ExportToDir(fi.GetPathInArchive(), App.Current.PrivateTempDir,  firlter_for_fileviewer:true, nonAdmin_mode:fi.IsEncrypted, key:Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey);
+                        string path = new FileDirItemModel(fi).ExportToDir(fi.GetPathInArchive(), App.Current.PrivateTempDir,  resolve_conflict:true, isEncrypted:fi.IsEncrypted, userSdbKey:Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey);
 
                         return PreloadFileFromFileSystem(path, delete_file:true);
                     }
@@ -289,7 +311,7 @@ namespace Alvovio.Diag.Ui.Net4
 
                     Tables.TextFileTransform.Transform? may_be_encrypted;
 
-                    Blob blob = TextFileCollector.GetFileData(db, FileId, out may_be_encrypted, FormatType.Plaintext, new []{Transform.MalwareSanitization, Transform.StraightCopy});
+                    Blob blob = TextFileCollector.GetFileData(db, FileId, out may_be_encrypted, FormatType.Text, new []{Transform.MalwareSanitization, Transform.StraightCopy, Transform.ReplaceNuls});
 
                     // A null blob leaves _preloaded_text null, which ends as Error further down,
                     // unless the transform reported possible encryption. In that case the message
@@ -317,7 +339,7 @@ namespace Alvovio.Diag.Ui.Net4
                             if(DecryptKeys.IsDecryptionKeyValid)
                             {
                                 blob.data = UserSdbEncryption.DecryptAsBytes(blob.data, Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey);
-                                EncryptedData.State = EncryptedData.IsDisabled ? EncryptedData.StateType.IsDisabledButValid : EncryptedData.StateType.IsValid;
+                                EncryptedData.State = EncryptedData.IsDisabled ? EncryptedData.StateType.IsDisabled : EncryptedData.StateType.IsAccessible;
                             }
                             else
                             {
@@ -335,7 +357,7 @@ namespace Alvovio.Diag.Ui.Net4
 
                     if(need_html)
                     {
-                        blob = TextFileCollector.GetFileData(db, FileId, out may_be_encrypted, FormatType.HTMLPicture, new []{Transform.MalwareSanitization, Transform.StraightCopy});
+                        blob = TextFileCollector.GetFileData(db, FileId, out may_be_encrypted, FormatType.Html, new []{Transform.MalwareSanitization, Transform.StraightCopy});
 
                         // If no HTML rendering exists, the plain raw bytes are shown in the
                         // browser instead.
@@ -359,7 +381,7 @@ namespace Alvovio.Diag.Ui.Net4
                                 if(DecryptKeys.IsDecryptionKeyValid)
                                 {
                                     blob.data = UserSdbEncryption.DecryptAsBytes(blob.data, Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey);
-                                    EncryptedData.State = EncryptedData.IsDisabled ? EncryptedData.StateType.IsDisabledButValid : EncryptedData.StateType.IsValid;
+                                    EncryptedData.State = EncryptedData.IsDisabled ? EncryptedData.StateType.IsDisabled : EncryptedData.StateType.IsAccessible;
                                 }
                                 else
                                     EncryptedData.State = EncryptedData.StateType.IsNotAccessible;
@@ -1013,7 +1035,7 @@ namespace Alvovio.Diag.Ui.Net4
                 }
             }
                 
-            File.ExportToFile(tgtPath, strip_rtf:false, transforms:new [] {Transform.MalwareSanitization} );
+            File.ExportToFile(tgtPath, resolve_conflict:false, preferred_transforms:new [] {Transform.MalwareSanitization} );
         
         }
 

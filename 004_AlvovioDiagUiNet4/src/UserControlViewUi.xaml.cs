@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework;
 using System.Runtime.Remoting;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Diag.Framework.Views;
-using Alvovio.Diag.Framework.Serialization;
 
 namespace Alvovio.Diag.Ui.Net4
 {

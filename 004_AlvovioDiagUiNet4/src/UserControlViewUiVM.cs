@@ -1,8 +1,5 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Serialization;
-using Alvovio.Diag.Framework.Views;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
 using System;
 using System.IO;
 using System.Runtime.Remoting;
@@ -19,7 +16,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// Subscribes to Created and Closed; ViewClosed removes both handlers, so each tab holds
         /// them for its lifetime only.
         /// </summary>
-        internal void Initialize(Alvovio.Diag.Ui.ViewModel.ViewTreeItem viewTreeItem)
+        internal void Initialize(ViewTreeItem viewTreeItem)
         {           
             ViewTreeItem = viewTreeItem;
             Created += ViewCreated;

@@ -2,8 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using WinApi = Alvovio.Win.Api;
-using Alvovio.Win.Api;
+using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -28,8 +27,8 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Everything up to the first CR or LF is copied verbatim. With no line break, copying runs
-        /// up to the end of the "?&gt;" declaration. With neither, the input is returned unchanged.
+        /// Everything up to the first CR or LF, or up to the end of the "?&gt;" declaration when that
+        /// comes first, is copied verbatim. With neither, the input is returned unchanged.
         /// </summary>
         public static string FormatXml(string input)
         {
@@ -70,11 +69,12 @@ namespace Alvovio.Diag.Ui.Net4
         {
             _ElementEnd = _Input.IndexOfAny(new char[]
             { '\r', '\n' });
-            if (_ElementEnd < 0)
+            int declarationEnd = _Input.IndexOf("?>") + 2;
+            if (_ElementEnd < 0 || (declarationEnd >= 2 && declarationEnd < _ElementEnd))
             {
                 // The +2 moves past "?>". When it is not found, IndexOf gives -1, so the result is
                 // 1, and anything below 2 means there is no declaration.
-                _ElementEnd = _Input.IndexOf("?>") + 2;
+                _ElementEnd = declarationEnd;
                 if (_ElementEnd < 2)
                 {
                     return _Input;
@@ -109,6 +109,8 @@ namespace Alvovio.Diag.Ui.Net4
                         _Indent--;
                         _Indent = _Indent.Constrain(0, Int32.MaxValue);
                         WriteElement();
+                        // The tag is closed, so a closing tag after it goes on its own line.
+                        _OpenTagName = null;
                         break;
                     case ElementType.ClosingTag:
                         _Indent--;
@@ -186,7 +188,7 @@ namespace Alvovio.Diag.Ui.Net4
 
             // "</" makes a closing tag. Otherwise, a '/' just before '>' makes a self-closed tag,
             // and anything else is an opening tag.
-            if (_Input[_ElementStart + 1] == '/')
+            if (_ElementStart + 1 < _Input.Length && _Input[_ElementStart + 1] == '/')
             {
                 type = ElementType.ClosingTag;
                 // A closing tag stays on the same line only if its name equals the last opening
@@ -196,7 +198,7 @@ namespace Alvovio.Diag.Ui.Net4
                     type = ElementType.ClosingTagSameLine;
                 }
             }
-            else if (_Input[_ElementEnd - 2] == '/')
+            else if (_ElementEnd - 2 > _ElementStart && _Input[_ElementEnd - 2] == '/')
             {
                 type = ElementType.SelfClosed;
             }

@@ -111,6 +111,21 @@ namespace Alvovio.Diag.Framework
             return s + string.Concat(parts);
         }
 
+        /// <summary>Replaces oldValue until none is left: a run of backslashes, with "\\" to "\", becomes one.</summary>
+        public static string ReplaceRecursive(this string s, string oldValue, string newValue)
+        {
+            while (s.Contains(oldValue)) s = s.Replace(oldValue, newValue);
+            return s;
+        }
+
+        /// <summary>Splits at the first separator: "A\B\C" gives "A" and after = "B\C"; no separator gives s and null.</summary>
+        public static string BisectAt(this string s, char separator, out string after)
+        {
+            int i = s.IndexOf(separator);
+            after = i < 0 ? null : s.Substring(i + 1);
+            return i < 0 ? s : s.Substring(0, i);
+        }
+
         /// <summary>Splits at the last separator: "A\B\C" gives "A\B" and after = "C"; no separator gives s and null.</summary>
         public static string BisectAtLast(this string s, char separator, out string after)
         {

@@ -243,7 +243,8 @@ namespace Alvovio.Diag.Framework
     /// <summary>The WHERE clause: conditions joined by AND or OR, values as parameters.</summary>
     public class SqlWhere
     {
-        public enum Operator { Equals, NotEquals, Less, Greater, LessOrEqual, GreaterOrEqual, Like }
+        /// <summary>In takes a collection of values: field IN (each value as a parameter).</summary>
+        public enum Operator { Equals, NotEquals, Less, Greater, LessOrEqual, GreaterOrEqual, Like, In }
 
         private readonly List<string> _Parts = new List<string>();
         private readonly List<object> _Values = new List<object>();
@@ -259,23 +260,50 @@ namespace Alvovio.Diag.Framework
             return Add(" OR ", field, op, value);
         }
 
+        /// <summary>Adds the conditions of group, in brackets, as one condition.</summary>
+        public SqlWhere And(SqlWhere group)
+        {
+            if (group.IsEmpty) return this;
+            int shift = _Values.Count;
+            _Parts.Add(" AND (" + group.Joined(group._Values.Select((v, i) => "{" + (shift + i) + "}").ToArray()) + ")");
+            _Fields.AddRange(group._Fields);
+            _Values.AddRange(group._Values);
+            return this;
+        }
+
         internal bool IsEmpty { get { return _Parts.Count == 0; } }
         internal IEnumerable<object> Values { get { return _Values; } }
         internal IEnumerable<Field> Fields { get { return _Fields; } }
 
         internal string Text(int firstParameter)
         {
+            return Joined(_Values.Select((v, i) => "@p" + (firstParameter + i)).ToArray());
+        }
+
+        /// <summary>The conditions with each value's {n} mark replaced by names[n].</summary>
+        private string Joined(string[] names)
+        {
             var sb = new StringBuilder();
-            for (int i = 0; i < _Parts.Count; i++)
-                sb.Append(string.Format(_Parts[i], "@p" + (firstParameter + i)));
+            foreach (string part in _Parts) sb.Append(string.Format(part, names));
             return sb.ToString().Substring(_Parts[0].StartsWith(" AND ") ? 5 : 4);
         }
 
         private SqlWhere Add(string conj, Field field, Operator op, object value)
         {
             _Fields.Add(field);
+            if (op == Operator.In)
+            {
+                var marks = new List<string>();
+                foreach (object v in (System.Collections.IEnumerable)value)
+                {
+                    marks.Add("{" + _Values.Count + "}");
+                    _Values.Add(v);
+                }
+                _Parts.Add(conj + field.FullName + (marks.Count == 0 ? " IN (NULL)" : " IN (" + string.Join(", ", marks) + ")"));
+                return this;
+            }
+            _Parts.Add(conj + field.FullName + " " + OperatorText(op) + " {" + _Values.Count + "}");
             _Values.Add(value);
-            _Parts.Add(conj + field.FullName + " " + OperatorText(op) + " {0}");
             return this;
         }
 

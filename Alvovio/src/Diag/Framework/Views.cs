@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;
@@ -122,6 +123,15 @@ namespace Alvovio.Diag.Framework
         }
 
         public string Statement { get; set; }
+
+        /// <summary>Per field: its name, the converter's type name and the assembly file it is in (beside the viewer).</summary>
+        public List<string[]> FieldConverters { get; set; }
+
+        /// <summary>The type a field is shown as, where it is not the type the database gives.</summary>
+        public List<FieldDisplayType> FieldDisplayTypes { get; set; }
+
+        /// <summary>Whether the rows hold values encrypted with the report's key.</summary>
+        public bool HasEncryptedData { get; set; }
 
         public Sql GetSql(Db db)
         {

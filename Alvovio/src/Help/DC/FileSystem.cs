@@ -11,7 +11,7 @@ namespace Alvovio.Help.DC
 
     /// <summary>What a file's collected contents are; Html is added as a flag when an HTML copy exists.</summary>
     [Flags]
-    public enum FormatType { None = 0, Text = 1, Xml = 2, Html = 4, Binary = 8, HTMLPicture = 16, Unknown = 32 }
+    public enum FormatType { None = 0, Text = 1, Xml = 2, Html = 4, Binary = 8, Unknown = 32 }
 
     /// <summary>Which part of a file its stored contents hold.</summary>
     public enum ContentPart { None, Normal, Entirely, Beginning, Tail }

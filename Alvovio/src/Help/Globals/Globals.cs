@@ -80,6 +80,9 @@ namespace Alvovio.Diag.Framework
 
         public string Path { get; protected set; }
 
+        /// <summary>The key of the report's encrypted data, once the key service gave it.</summary>
+        public UserSdbKey UserSdbKey { get; } = new UserSdbKey();
+
         public Db OpenDb()
         {
             return new Db(Path);

@@ -151,7 +151,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             switch (cmd.action)
             {
-                case CompareCmdAction.compare:
+                case CompareCmdAction.Connect:
                     //
                     // If we're already on the data viewer page, just clear the in-progress flag
                     // and return.  If we're anywhere else, navigate to the data viewer page.

@@ -149,7 +149,7 @@ namespace Alvovio.Diag.Ui.Net4
 			BrileRoV.Current.InitApp( DummyDisplayUiElement, InitMenu );
 			BrileRoV.Current.InitMenu();
 
-			Globals.UserSdb.Current.Sdb = new Alvovio.Help.DC.SdbFile(true);
+			Help.Globals.UserSdb.Current.Sdb = new Alvovio.Help.DC.SdbFile(true);
 
 			DebugLog.Current.Write( DebugLog.EntryType.MethodComment, "Start background check for new version" );
             // Start the web version check.
