@@ -4,6 +4,7 @@ using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -43,7 +44,7 @@ namespace Alvovio.Diag.Ui.Net4
             foreach (IZipFileInfo file in items)
             {
                 ArchiveItemModel item = new ArchiveItemModel(file, uid);
-                _items.Add(Path.GetDirectoryName(file.filename), item);
+                _items.Add(System.IO.Path.GetDirectoryName(file.filename), item);
                 ++uid;
             }
 
@@ -57,15 +58,14 @@ namespace Alvovio.Diag.Ui.Net4
         {
             foreach (Tree<ArchiveItemModel>.Node child in node.Children)
             {
-                string childPath = Path.Combine(path, child.Name);
-                ArchiveItemModel item = new ArchiveItemModel(childPath, child, next_uid);
+                string childPath = System.IO.Path.Combine(path, child.Name);
+                ArchiveItemModel item = new ArchiveItemModel(childPath, child, next_uid++);
                 _dirs.Add(item);
                 node.Contents.Add(item);
 
-                // The child subtree is numbered before this uid is advanced, so a folder's
-                // descendants can take the same uid values its later siblings receive.
+                // The uid is advanced before the child subtree is numbered, so every folder gets
+                // its own uid.
                 CreateDirItemsRecursive(child, childPath, ref next_uid);
-                ++next_uid;
             }
         }
 

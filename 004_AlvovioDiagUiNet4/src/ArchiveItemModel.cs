@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.App_Specific.Gui;
+using Alvovio.Help.DC;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
@@ -214,7 +214,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 				viewer.CreateUI();
 				var tempfname = ExportToDir(_file.filename, App.Current.PrivateTempDir, true, false);
 				var loadresult = viewer.PreloadFileFromFileSystem(tempfname, true);
-				if (loadresult != TextEditor.LoadFileResult.Success)
+				if (loadresult != TextEditor.LoadFileResult.Ok)
 				{
 					if (loadresult == TextEditor.LoadFileResult.FileTooLarge)
 					{

@@ -62,9 +62,9 @@ namespace Alvovio.Diag.Ui.Net4
                 using (var sql = new Sql(db, SdGroupsTbl.ToString()))
                 {
                     sql.AddFields(SdGroupsTbl.ItemUID_LTH);
-                    sql.Where.And(SdGroupsTbl.TypeI_LTHD, SqlWhere.Operator.EQUAL, 1);
+                    sql.Where.And(SdGroupsTbl.TypeI_LTHD, SqlWhere.Operator.Equals, SdGroupsTbl.ItemType.File);
                     // Only group rows of type 1 whose group is in the list are read.
-                    sql.Where.And(SdGroupsTbl.Group_LTH, SqlWhere.Operator.IN, Sql.EscapeValues(list.Groups));
+                    sql.Where.And(SdGroupsTbl.Group_LTH, SqlWhere.Operator.In, list.Groups);
 
                     var table = sql.ExecuteRows();
                     if (table != null && table.Rows.Count > 0)

@@ -242,7 +242,7 @@ namespace Alvovio.Diag.Ui.Net4
             }
             catch (Exception)
             {
-                LtMessageBoxEx.Show(new LtStringEx("ConnectingErrorSymDiagViewer_LT"), "CompareDatabase_LT", System.Windows.Forms.MessageBoxButtons.OK);
+                LtMessageBox.Show(new LtString("ConnectingErrorSymDiagViewer_LT"), "CompareDatabase_LT", System.Windows.Forms.MessageBoxButtons.OK);
                 return; 
             }
 

@@ -6,8 +6,7 @@ using System.ComponentModel;
 namespace Alvovio.Diag.Ui.Net4
 {
     /// <summary>
-    /// Plain holder passed to SdDataGridVm.Data; SortDescriptions is left null by the constructor
-    /// and must be set before use.
+    /// Plain holder passed to SdDataGridVm.Data; SortDescriptions starts empty (no sort).
     /// </summary>
     public class DataGridData : IDataGridData
     {
@@ -19,6 +18,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             Headers = headers;
             Items = items;
+            SortDescriptions = new Collection<SortDescription>();
         }
     }
 }

@@ -569,7 +569,7 @@ namespace Alvovio.Diag.Ui.Net4
                     // are there any instances that we can connect to
                     if (pipenames == null || pipenames.Count <= 0)
                     {
-                        LtMessageBoxEx.Show(new LtStringEx("NoInstanceOtherDalreLinViewer_LT"), "CompareDatabase_LT", System.Windows.Forms.MessageBoxButtons.OK);
+                        LtMessageBox.Show(new LtString("NoInstanceOtherDalreLinViewer_LT"), "CompareDatabase_LT", System.Windows.Forms.MessageBoxButtons.OK);
                     }
                     else
                     {

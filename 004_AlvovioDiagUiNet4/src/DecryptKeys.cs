@@ -1,6 +1,7 @@
 using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
+using Alvovio.Diag.DC.Nix;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -143,7 +143,7 @@ namespace Alvovio.Diag.Ui.Net4
                     SdMessageBox.Show(LtStringEx.Translate(DecryptKeys.IsDecryptionKeyValid ? 
                         "ConnectedDecryptionService_LT" : "UnableToConnectDecryptionService_LT"),
                         "Alvovio Diagnostic Tool Viewer",
-                        System.Windows.Forms.MessageBoxButtons.OK);
+                        System.Windows.MessageBoxButton.OK);
 
                     SetDisplayList();
                 });
@@ -168,7 +168,7 @@ namespace Alvovio.Diag.Ui.Net4
             IsInternalChecked = false;
             IsDisabledChecked = false;
 
-            if (Help.Globals.UserSdb.Current?.Sdb?.FileNameInTemp.IsNullOrEmpty() == true)
+            if (Help.Globals.UserSdb.Current?.Sdb?.Path.IsNullOrEmpty() != false)
             {
                 DisplayList.Add(new AboutData("NoDatabaseFile_LT", ""));
                 IsConnectEnabled = false;

@@ -96,7 +96,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 SqlWhere where = new SqlWhere();
 
-                where.And(FsDirectories.ParentDirectory_LTH, SqlWhere.Operator.EQUALS, 0);
+                where.And(FsDirectories.ParentDirectory_LTH, SqlWhere.Operator.Equals, 0);
 
                 // The filter clauses are ORed inside their own group and then ANDed with the
                 // parent condition, so for example Collected plus Errors means "top level and
@@ -186,13 +186,13 @@ namespace Alvovio.Diag.Ui.Net4
                     switch (f.Code)
                     {
                         case FilterBy.Filters.Collected:
-                            sqlWhere.Or(FsDirectories.Exists_LTHD, SqlWhere.Operator.EQUALS, true);
+                            sqlWhere.Or(FsDirectories.Exists_LTHD, SqlWhere.Operator.Equals, true);
                             break;
                         case FilterBy.Filters.NotExists:
-                            sqlWhere.Or(FsDirectories.Exists_LTHD, SqlWhere.Operator.EQUALS, false);
+                            sqlWhere.Or(FsDirectories.Exists_LTHD, SqlWhere.Operator.Equals, false);
                             break;
                         case FilterBy.Filters.Errors:
-                            sqlWhere.Or(FsDirectories.Error_LTHD, SqlWhere.Operator.EQUALS, true);
+                            sqlWhere.Or(FsDirectories.Error_LTHD, SqlWhere.Operator.Equals, true);
                             break;
                     }
                 }
@@ -210,7 +210,7 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     SqlWhere where = new SqlWhere();
 
-                    where.And(FsDirectories.ParentDirectory_LTH, SqlWhere.Operator.EQUALS, node.ItemUid);
+                    where.And(FsDirectories.ParentDirectory_LTH, SqlWhere.Operator.Equals, node.ItemUid);
                     node.Fill(DirectoryInfo.LookupWithConditions(db, where), DirsWithChildren);
                 }
                 // Expansion is set after Fill so the children are already present when the node

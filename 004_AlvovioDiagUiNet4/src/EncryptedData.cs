@@ -98,15 +98,15 @@ namespace Alvovio.Diag.Ui.Net4
                 return;
             }
 
-            using (var db = Globals.UserSdb.Current.OpenDb())
+            using (var db = Alvovio.Help.Globals.UserSdb.Current.OpenDb())
             {
-                if (!Globals.UserSdb.Current.Sdb.UserSdbKey.IsDecryptable(db))
+                if (!Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey.IsDecryptable(db))
                 {
                     State = StateType.NotEncrypted;
                     return;
                 }
 
-                if (Globals.UserSdb.Current.Sdb.UserSdbKey.IsValid)
+                if (Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey.IsValid)
                 {
                     State = StateType.IsAccessible;
                     return;
@@ -114,12 +114,12 @@ namespace Alvovio.Diag.Ui.Net4
 
                 // A connection is tried at most once; after a failed try the state goes straight
                 // to IsNotAccessible.
-                if (!Globals.UserSdb.Current.Sdb.UserSdbKey.HasTriedConnection)
+                if (!Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey.HasTriedConnection)
                 {
-                    var decryptKeys = new DecryptKeys(Globals.UserSdb.Current);
+                    var decryptKeys = new DecryptKeys(Alvovio.Help.Globals.UserSdb.Current);
                     decryptKeys.Decrypt(false, decryptSource);
                 }
-                State = Globals.UserSdb.Current.Sdb.UserSdbKey.IsValid ? StateType.IsAccessible : StateType.IsNotAccessible;
+                State = Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey.IsValid ? StateType.IsAccessible : StateType.IsNotAccessible;
             }
         }
         public enum StateType

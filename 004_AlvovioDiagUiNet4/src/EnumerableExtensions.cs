@@ -12,5 +12,10 @@ namespace Alvovio.Diag.Ui.Net4
                 if (match(item)) return true;
             return false;
         }
+
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (T item in items) collection.Add(item);
+        }
     }
 }

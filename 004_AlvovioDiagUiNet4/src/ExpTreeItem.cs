@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -249,7 +250,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// <returns>Requested instance if found, else null</returns>
         public ExpTreeItem FindChild(string name)
         {
-            foreach (ExpTreeItem instance in this.Items)
+            foreach (ExpTreeItem instance in this.Items.OfType<ExpTreeItem>())
             {
                 if (instance.Name == name) return instance;
             }

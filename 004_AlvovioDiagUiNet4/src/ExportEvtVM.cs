@@ -221,7 +221,7 @@ namespace Alvovio.Diag.Ui.Net4
         private void _BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.Exporting = string.Empty;
-            SdMessageBox.Show(LtStringEx.Translate("LogsExported_LT"), "Alvovio Diagnostic Tool Viewer", MessageBoxButton.OK);
+            SdMessageBox.Show(LtString.GetText("LogsExported_LT"), "Alvovio Diagnostic Tool Viewer", MessageBoxButton.OK);
             base.View.Close();
         }
 

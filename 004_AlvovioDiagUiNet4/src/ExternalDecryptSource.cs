@@ -4,7 +4,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui.Net3;
 using Newtonsoft.Json;
 using Alvovio.Help;
-using DecryptKeys;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -21,7 +20,7 @@ namespace Alvovio.Diag.Ui.Net4
             get { return SourceType.External; }
         }
 
-        internal override Decryption GetDecryption(string urlParameters)
+        internal override DecryptKeys.Decryption GetDecryption(string urlParameters)
         {
             // The sign-in page is shown in a dialog; a null return means the user cancelled or the
             // page never reached the result address.

@@ -8,7 +8,6 @@ using EO.Wpf;
 using Newtonsoft.Json;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
-using DecryptKeys;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -53,7 +52,7 @@ namespace Alvovio.Diag.Ui.Net4
                 // Hidden first so the raw JSON is not shown before the window closes.
                 WebControl.Visibility = Visibility.Hidden;
                 var result = WebControl.WebView.GetDOMWindow().document.body.innerText;
-                ViewModel.Decryption = JsonConvert.DeserializeObject<Decryption>(result);
+                ViewModel.Decryption = JsonConvert.DeserializeObject<DecryptKeys.Decryption>(result);
                 DialogResult = true;
                 Close();
             }
@@ -83,7 +82,7 @@ namespace Alvovio.Diag.Ui.Net4
             // again.
             if (DialogResult == false)
             {
-                Globals.UserSdb.Current.Sdb.UserSdbKey.HasTriedConnection = false;
+                Alvovio.Help.Globals.UserSdb.Current.Sdb.UserSdbKey.HasTriedConnection = false;
             }
             BottomBorder.MouseEnter -= BottomBorder_MouseEnter;
             // Stops the browser engine so no page keeps loading after the dialog is gone.

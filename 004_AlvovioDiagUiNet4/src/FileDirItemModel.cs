@@ -9,7 +9,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Tables.TextFileTransform;
+using Transform = Alvovio.Diag.Tables.TextFileTransform.Transform;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Help;
 using Alvovio.Help.DC;
@@ -167,7 +167,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         /// <summary>
         /// Archived contents are reported as "All" without looking at ContentsPart. Values outside
-        /// the four listed parts give an empty string.
+        /// the three listed parts give an empty string.
         /// </summary>
         public static string TranslateContentsPart(IFileInfo info, string archive_path)
         {
@@ -180,13 +180,11 @@ namespace Alvovio.Diag.Ui.Net4
             ContentPart p = info.ContentsPart;
             switch (p)
             {
-                case ContentPart.End:
+                case ContentPart.Tail:
                     return info.ContentsPart.ToString();
-                case ContentPart.Beginnings:
+                case ContentPart.Beginning:
                     return info.ContentsPart.ToString();
-                case ContentPart.Middle:
-                    return info.ContentsPart.ToString();
-                case ContentPart.All:
+                case ContentPart.Entirely:
                     return info.ContentsPart.ToString();
             }
             return "";
@@ -245,7 +243,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 // The Format switch below runs after this check and replaces ExeFile whenever the
                 // format is Binary, Html, Text or Xml.
-                if (info.ExeFileType != ExecutableFileType.none)
+                if (info.ExeFileType != ExecutableFileType.NotExecutable)
                     fmt = FileDirListModel.FileType.ExeFile;
                 switch (info.Format)
                 {
@@ -276,12 +274,9 @@ namespace Alvovio.Diag.Ui.Net4
             SigStatusType s = file.SigStatus;
             switch (s)
             {
-                case SigStatusType.Trustworthy_GR:
-                case SigStatusType.Trustworthy_LT:
-                case SigStatusType.Untrustworthy_GR:
-                case SigStatusType.Untrustworthy_LT:
-                    // The suffix "_LT" is appended to every status, including the _GR ones; the
-                    // result reads like a resource key, not display text.
+                case SigStatusType.Valid:
+                case SigStatusType.Invalid:
+                    // The result is a text id, such as "SigStatus_Valid_LT".
                     return "SigStatus_" + file.SigStatus.ToString() + "_LT";
             }
             return "";
@@ -465,7 +460,7 @@ namespace Alvovio.Diag.Ui.Net4
 
                 // Attempt to load file
                 TextEditor.LoadFileResult result = ctrl.PreloadFile();
-                if (result != TextEditor.LoadFileResult.Success)
+                if (result != TextEditor.LoadFileResult.Ok)
                 {
                     // An oversized file returns true even when the user declines to open it
                     // externally, so callers see it as handled.
@@ -482,7 +477,7 @@ namespace Alvovio.Diag.Ui.Net4
                 }
 
                 // Open window
-                IStvTab tab = dataviewtab.Add(ctrl, viewpath);
+                DockingTabItem tab = dataviewtab.Add(ctrl, viewpath);
                 tab.TabName = finfo.Name;
                 return true;
                                        
@@ -518,7 +513,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 // Content that turns out to be an executable is not opened; the user gets the same
                 // message as on any other failure.
-                if (FileInfoCollector.GetExecutableFileType(placepath, false) != ExecutableFileType.none)
+                if (FileInfoCollector.GetExecutableFileType(placepath, false) != ExecutableFileType.NotExecutable)
                 {
                     Framework.SdMessageBox.Show("Failed to open file.");
                     return false;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Help.SystemHelper;
 using System.Xml.Serialization;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

@@ -128,7 +128,7 @@ namespace Alvovio.Diag.Ui.Net4
                             _AvailableColumns.Add(lth_colname);
                             break;
 
-                        case GridColumnType.Standard:
+                        case GridColumnType.Visible:
                         default:
                             _AvailableColumns.Add(lth_colname);
                             break;
@@ -177,23 +177,23 @@ namespace Alvovio.Diag.Ui.Net4
                             continue;
 
                         case GridColumnType.Hidden:
-                            listColumns.Add(new GridColumn(key, lth_colname, visible: false, show_in_header_popup: false));
+                            listColumns.Add(new GridColumn(key, lth_colname, is_visible: false, default_visible: false));
                             break;
 
                         case GridColumnType.HiddenInExplorer:
                             bool bVisible = !IsExplorerView;
-                            listColumns.Add(new GridColumn(key, lth_colname, visible: bVisible, show_in_header_popup: bVisible));
+                            listColumns.Add(new GridColumn(key, lth_colname, is_visible: bVisible, default_visible: bVisible));
                             break;
 
-                        case GridColumnType.Standard:
+                        case GridColumnType.Visible:
                         default:
-                            listColumns.Add(new GridColumn(key, lth_colname, visible: true, show_in_header_popup: true));
+                            listColumns.Add(new GridColumn(key, lth_colname, is_visible: true, default_visible: true));
                             break;
                     }
                 }
                 else
                 {
-                    listColumns.Add(new GridColumn(key, lth_colname, visible: true, show_in_header_popup: true));
+                    listColumns.Add(new GridColumn(key, lth_colname, is_visible: true, default_visible: true));
                 }
             }
 

@@ -482,9 +482,7 @@ namespace Alvovio.Diag.Ui.Net4
                                 break;
 
                             case MessageBoxResult.No:
-                                // "No" copies the existing file to the name the user picks. The
-                                // export then still writes to the original filename, which was not
-                                // deleted.
+                                // "No" exports to the name the user picks instead; no pick skips the file.
                                 SaveFileDialog dialog = new SaveFileDialog
                                                         {
                                                             FileName = filename,
@@ -493,8 +491,10 @@ namespace Alvovio.Diag.Ui.Net4
                                                             RestoreDirectory = true,
                                                             Filter = "All files (*.*)|*.*"
                                                         };
-                                if (dialog.ShowDialog() == true)
-                                    File.Copy(filename, dialog.FileName);
+                                if (dialog.ShowDialog() != true)
+                                    return 0;
+                                filename = dialog.FileName;
+                                File.Delete(filename);
                                 break;
 
                             case MessageBoxResult.Cancel:

@@ -66,9 +66,8 @@ namespace Alvovio.Diag.Ui.Net4
                     // A multi-directory root lists only its directories and no files.
                     if (item is DirFileExpModel.MultiDirRootItem)
                     {
-                        // The UIDs are joined into one IN list for a single query.
-                        string dirUids = SqlWhere.InString((item as DirFileExpModel.MultiDirRootItem).DirUids);
-                        SqlWhere conditions = new SqlWhere().And<string>(Tables.FsDirectories.UID, SqlWhere.Operator.in_, dirUids);
+                        // The UIDs go in one IN list for a single query.
+                        SqlWhere conditions = new SqlWhere().And(Tables.FsDirectories.UID, SqlWhere.Operator.In, (item as DirFileExpModel.MultiDirRootItem).DirUids);
 
                         foreach (IDirectoryInfo dirInfo in DirectoryInfo.LookupWithConditions(sdb, conditions))
                         {
@@ -80,14 +79,14 @@ namespace Alvovio.Diag.Ui.Net4
                     {
                         // Otherwise the direct child directories and files of the node are listed,
                         // keyed by the node UID as parent.
-                        SqlWhere conditions = new SqlWhere().And<long>(FsDirectories.ParentDirectory_LTH, SqlWhere.Operator.eq, item.ItemUid);
+                        SqlWhere conditions = new SqlWhere().And(FsDirectories.ParentDirectory_LTH, SqlWhere.Operator.Equals, item.ItemUid);
 
                         foreach (IDirectoryInfo dirInfo in DirectoryInfo.LookupWithConditions(sdb, conditions))
                         {
                             _dirs[dirInfo.UID] = new FileDirItemModel(dirInfo);
                         }
 
-                        conditions = new SqlWhere().And<long>(FsFiles.ParentDirectory_LTH, SqlWhere.Operator.eq, item.ItemUid);
+                        conditions = new SqlWhere().And(FsFiles.ParentDirectory_LTH, SqlWhere.Operator.Equals, item.ItemUid);
 
                         foreach (IFileInfo fileInfo in FileInfo.LookupWithConditions(sdb, conditions))
                         {

@@ -50,16 +50,16 @@ namespace Alvovio.Diag.Ui.Net4
             {
 
                 SqlWhere sql = new SqlWhere();
-                sql.Or(Tables.FsDirectories.Exists_LTHD, SqlWhere.Operator.IsEqual, false);
-                sql.Or(Tables.FsDirectories.Error_LTHD, SqlWhere.Operator.IsNotEqual, 0);
+                sql.Or(Tables.FsDirectories.Exists_LTHD, SqlWhere.Operator.Equals, false);
+                sql.Or(Tables.FsDirectories.Error_LTHD, SqlWhere.Operator.NotEquals, 0);
 
                 foreach (IDirectoryInfo dir_info in DirectoryInfo.LookupWithConditions(db, sql))
                 {
                     _DirList[dir_info.UID] = new FileDirItemModel(dir_info);
                 }
                 sql = new SqlWhere();
-                sql.Or(Tables.FsFiles.Exists_LTHD, SqlWhere.Operator.IsEqual, false);
-                sql.Or(Tables.FsFiles.Error_LTHD, SqlWhere.Operator.IsNotEqual, 0);
+                sql.Or(Tables.FsFiles.Exists_LTHD, SqlWhere.Operator.Equals, false);
+                sql.Or(Tables.FsFiles.Error_LTHD, SqlWhere.Operator.NotEquals, 0);
 
                 foreach (IFileInfo file_info in FileInfo.LookupWithConditions(db, sql))
                 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.SystemSummary;
 
 
 namespace Alvovio.Diag.Ui.Net4

@@ -10,9 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.Win32;
 using Alvovio.Diag.Ui.Net3;
-using Alvovio.Help.Database;
 using Alvovio.Help.UI;
 
 namespace Alvovio.Diag.Ui.Net4

@@ -7,7 +7,6 @@ using System.Text;
 using System.Data;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Model;
 using LTString = Alvovio.Diag.Framework.LtString;
 
 namespace Alvovio.Diag.Ui.Net4
@@ -202,7 +201,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             for (int i = 0; i < Columns.Count; ++i)
             {
-                row[i] = Columns[i].ConvertValue(row[i], dblang);
+                row[Columns[i].DataIndex] = Columns[i].ConvertValue(row[Columns[i].DataIndex], dblang);
             }
         }
 

@@ -148,7 +148,7 @@ namespace Alvovio.Diag.Ui.Net4
             }
         }
 
-        [Language.Localize]
+        [Framework.Language.Localize]
         public ViewSpecificMenuItems ViewSpecificMenuItems
         {
             get { return _ViewSpecificMenuItems; }
@@ -176,7 +176,7 @@ namespace Alvovio.Diag.Ui.Net4
 
                     var where = new SqlWhere();
 
-                    where.And(Tables.SdVarClassTbl.Source, SqlWhere.Operator.Eq, viewObject.ViewType);
+                    where.And(Tables.SdVarClassTbl.Source, SqlWhere.Operator.Equals, viewObject.ViewType);
 
                     var sidVarc = Tables.SdVarClass.Lookup(db, where);
 
@@ -250,7 +250,7 @@ namespace Alvovio.Diag.Ui.Net4
                         sql.AddField(ScheduledTasks.NextRunTime_LTH);
                         sql.AddField(ScheduledTasks.Flags_LTH);
 
-                        sql.Join(Sql.JoinType.LeftOuter,
+                        sql.Join(SqlInst.JoinType.Left,
                             ScheduledTaskTriggers.TaskPath_LTH,
                             ScheduledTasks.Path_LTH);
 
@@ -522,7 +522,7 @@ namespace Alvovio.Diag.Ui.Net4
 
                             using (var db = Globals.UserSdb.Current.Sdb.OpenDb())
                             {
-                                var dataTable = DataReaderToDataTableStreaming.SetDataTable(Globals.UserSdb.Current.Sdb.OpenDb(), statement);
+                                var dataTable = DataReaderToDataTableStreaming.SetDataTable(db, statement);
                                 if (isDecryptable)
                                 {
                                     // With converters, only their columns are decrypted and the

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Globals;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Globals;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui.Net3;
 using System.ComponentModel;

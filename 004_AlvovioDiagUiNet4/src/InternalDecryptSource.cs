@@ -1,4 +1,4 @@
-using DecryptKeys;
+using System;
 using Newtonsoft.Json;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
@@ -13,9 +13,10 @@ namespace Alvovio.Diag.Ui.Net4
     {
         private const string KeyDecryptServer = "https://keys.vendor.example";
 
+        /// <summary>The key service; the setting ALVOVIO_KEY_DECRYPT_SERVER (environment) points it at another server, such as a test's.</summary>
         internal override string Url
         {
-            get { return KeyDecryptServer; }
+            get { return Environment.GetEnvironmentVariable("ALVOVIO_KEY_DECRYPT_SERVER") ?? KeyDecryptServer; }
         }
 
         internal override SourceType UrlType
@@ -23,12 +24,12 @@ namespace Alvovio.Diag.Ui.Net4
             get { return SourceType.Internal; }
         }
 
-        internal override Decryption GetDecryption(string urlParameters)
+        internal override DecryptKeys.Decryption GetDecryption(string urlParameters)
         {
             // Blocking call with a 60000 ms timeout; the reply is deserialized straight into the
             // key set.
             var json = JsonWebRequest.Get(CreateUrl(Url, urlParameters), 60000);
-            return JsonConvert.DeserializeObject<Decryption>(json);
+            return JsonConvert.DeserializeObject<DecryptKeys.Decryption>(json);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Globals;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net4

@@ -4,12 +4,8 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Alvovio.Diag.Ui.Net3.Xaml;
 using Newtonsoft.Json;
-using Alvovio.Diag.Ui.Net3.Data.ProductClass;
 using System.ComponentModel;
-using Alvovio.Diag.Ui.Net3.Xaml.Scintilla;
-using ScintillaText = Alvovio.Diag.Ui.Net3.Xaml.Scintilla.TextMarker.Text;
 using System.Windows.Threading;
 using System.Reflection.Emit;
 

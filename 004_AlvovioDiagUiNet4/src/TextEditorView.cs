@@ -1,7 +1,6 @@
 using System.Windows;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
-using Alvovio.Diag.Ui.Net3.Xaml;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -568,7 +568,7 @@ namespace Alvovio.Diag.Ui.Net4
                     SdView viewInfo = SdView.Lookup(db, ViewRowId);
                     // Only views that name an XML assembly produce an object. Errors are shown to
                     // the user and give null.
-                    if (!String.IsNullOrEmpty(viewInfo.XmlAssembly))
+                    if (!String.IsNullOrEmpty(viewInfo.ObjectType))
                         return viewInfo.GetObject(App.Current.ExecutionDir);
                 }
                 return null;
@@ -768,7 +768,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// <param name="items"></param>
         private void ExportToFolder(List<ViewTreeItem> items)
         {
-            string folder = Ui.SdFolderBrowserDialog.ShowDialog(LtStringEx.Translate("ExportViewsToFolderDescription_LT"));
+            string folder = Ui.SdFolderBrowserDialog.ShowDialog(LtString.GetText("ExportViewsToFolderDescription_LT"));
             // A cancelled or empty folder choice exports nothing.
             if (!String.IsNullOrEmpty(folder))
             {
@@ -796,7 +796,7 @@ namespace Alvovio.Diag.Ui.Net4
             // Overwrite is confirmed here, so ViewExporter can delete an existing archive at this
             // path without asking.
             dialog.OverwritePrompt = true;
-            dialog.Title = LtStringEx.Translate("Export_LT");
+            dialog.Title = LtString.GetText("Export_LT");
 
             if (dialog.ShowDialog() == true)
                 return dialog.FileName;

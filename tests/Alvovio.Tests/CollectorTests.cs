@@ -4,6 +4,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using Alvovio.Diag.Framework;
+using Alvovio.Help;
+using CmdLine = Alvovio.Diag.Framework.CmdLine;
 using Xunit;
 
 // The collector's start uses the process' report and temp folder: its runs must not overlap.
@@ -15,15 +17,15 @@ namespace Alvovio.Tests
     public class CollectorReport : IDisposable
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "collector-test-" + Guid.NewGuid().ToString("N"));
+        public string Sdr { get { return Path.Combine(Dir, "report.sdr"); } }
         public readonly Db Db;
         public readonly int ExitCode;
 
         public CollectorReport()
         {
             Directory.CreateDirectory(Dir);
-            string sdr = Path.Combine(Dir, "report.sdr");
-            ExitCode = Help.DC.Nix.Program.Main(new[] { sdr });
-            ZipFile.ExtractToDirectory(sdr, Path.Combine(Dir, "x"));
+            ExitCode = Help.DC.Nix.Program.Main(new[] { Sdr });
+            ZipFile.ExtractToDirectory(Sdr, Path.Combine(Dir, "x"));
             Db = new Db(Path.Combine(Dir, "x", "Report.sdb"));
         }
 
@@ -147,6 +149,30 @@ namespace Alvovio.Tests
         {
             Assert.Contains("FlowDocument", (string)One("SELECT Doc_LTH FROM FlowDoc WHERE Name_LTH = 'OsSummary'"));
             Assert.Equal("SdvData.FlowDoc", _Report.ViewOf("Os"));
+        }
+
+        [Fact]
+        public void TheViewerOpensTheReportAndExtractsItsFiles()
+        {
+            App.Current = new TestApp { CmdLine = new CmdLine(new[] { _Report.Sdr, "-extract" }) };
+            try
+            {
+                App.Current.Sdb = StartupManager.EndOpenSdb(_Report.Sdr);
+                Assert.True(App.Current.IsArchivePresent);
+                using (Db sdb = App.Current.Sdb.OpenDb())
+                {
+                    var sql = new Sql<Diag.Tables.SdViewPathTbl>(sdb);
+                    sql.AddFields(Diag.Tables.SdViewPathTbl.Path, Diag.Tables.SdViewTbl.DisplayedBy);
+                    sql.Join(SqlInst.JoinType.Inner, Diag.Tables.SdViewTbl.RowId, Diag.Tables.SdViewPathTbl.ViewRowIdFK);
+                    Assert.Contains(sql.ExecuteRows().Rows.Cast<DataRow>(), r => (string)r[1] == "SdvData.FlowDoc");
+                }
+                App.Current.ExtractFiles();
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(_Report.Dir, "report_Files"), "*", SearchOption.AllDirectories));
+            }
+            finally
+            {
+                App.Current = null;
+            }
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Alvovio.Help
     /// </summary>
     public class DebugLog
     {
-        public enum EntryType { MethodEnter, MethodExit, MethodComment, Error }
+        public enum EntryType { MethodEnter, MethodExit, MethodComment, Warning, Error }
 
         private static readonly DebugLog _Current = new DebugLog();
         private readonly object _Lock = new object();

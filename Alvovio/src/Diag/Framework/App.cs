@@ -46,6 +46,8 @@ namespace Alvovio.Diag.Framework
 
         public bool IsArchivePresent { get { return Sdb != null && Sdb.IsArchivePresent; } }
 
+        public VarList VarList { get; } = new VarList();
+
         public DisplayUiElementHandler DisplayUiElement { get; private set; }
 
         /// <summary>Keeps the user interface's callbacks and runs InitAppInBackground on a worker thread.</summary>

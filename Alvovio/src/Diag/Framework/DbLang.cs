@@ -67,6 +67,14 @@ namespace Alvovio.Diag.Framework
             DebugLog.Current.Write(path + ": " + languages.Count + " languages");
         }
 
+        /// <summary>Opens the language database Load made the program's.</summary>
+        public static DbLang Open()
+        {
+            string path = _LoadedPath;
+            if (path == null) throw new FileNotFoundException("No language database is loaded.");
+            return new DbLang(path);
+        }
+
         /// <summary>The text of id in iso, else in the default language, else id itself.</summary>
         public static string Translate(string id, string iso)
         {

@@ -43,6 +43,7 @@ namespace Alvovio.Diag.Framework
         public SqlWhere Where
         {
             get { return _Where ?? (_Where = new SqlWhere()); }
+            set { _Where = value; }
         }
 
         public void AddField(Field field)

@@ -86,6 +86,8 @@ namespace Alvovio.Help.DC
 
     public interface IDirectoryInfo : IFsObject
     {
+        /// <summary>True when all the folder's files were collected.</summary>
+        bool IsComplete { get; }
         void Store(Db db);
     }
 

@@ -33,6 +33,12 @@ namespace Alvovio.Help.DC
 
         public bool IsArchivePresent { get { return Files7z != null; } }
 
+        /// <summary>The language database that gives the texts of the report's ids (its views' names).</summary>
+        public DbLang OpenDbLang()
+        {
+            return DbLang.Open();
+        }
+
         public void Open(string sdrFile)
         {
             string dir = System.IO.Path.Combine(BrileRoProperties.Current.PrivateTempDir.Path, Guid.NewGuid().ToString("N"));

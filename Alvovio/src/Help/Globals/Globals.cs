@@ -80,6 +80,12 @@ namespace Alvovio.Diag.Framework
 
         public string Path { get; protected set; }
 
+        /// <summary>What the report says of the system it was collected on.</summary>
+        public Alvovio.Help.Globals.SdbSettings Settings
+        {
+            get { using (Db db = OpenDb()) return new Alvovio.Help.Globals.SdbSettings(db); }
+        }
+
         /// <summary>The key of the report's encrypted data, once the key service gave it.</summary>
         public UserSdbKey UserSdbKey { get; } = new UserSdbKey();
 

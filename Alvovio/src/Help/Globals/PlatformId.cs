@@ -1,0 +1,5 @@
+namespace Alvovio.Help.Globals
+{
+    /// <summary>The kind of system a report was collected on.</summary>
+    public enum PlatformId { Windows, Unix }
+}
