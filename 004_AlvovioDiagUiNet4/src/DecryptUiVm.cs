@@ -140,7 +140,7 @@ namespace Alvovio.Diag.Ui.Net4
                     OnPropertyChanged("DisplayList");
                     UpdateIsoText();
 
-                    SdMessageBox.Show(LtStringEx.Translate(DecryptKeys.IsDecryptionKeyValid ? 
+                    SdMessageBox.Show(LtString.GetText(DecryptKeys.IsDecryptionKeyValid ? 
                         "ConnectedDecryptionService_LT" : "UnableToConnectDecryptionService_LT"),
                         "Alvovio Diagnostic Tool Viewer",
                         System.Windows.MessageBoxButton.OK);

@@ -8,6 +8,7 @@ using Alvovio.Help.DC;
 using Alvovio.Diag.Os;
 using System.Windows.Controls.Primitives;
 using Alvovio.Diag.Ui;
+using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using Alvovio.Diag.Ui;
-using Alvovio.Help;
 
 namespace Alvovio.Diag.Framework
 {
@@ -20,28 +18,6 @@ namespace Alvovio.Diag.Framework
                 exc = e;
                 return false;
             }
-        }
-    }
-
-    public static class SdException
-    {
-        /// <summary>Marks an exception that is dropped on purpose; it is noted in the debug log.</summary>
-        public static void DoNothing()
-        {
-            DebugLog.Current.Write("An exception was dropped on purpose.");
-        }
-    }
-}
-
-namespace Alvovio.Help
-{
-    public static class ReportToAlvovioExtensions
-    {
-        /// <summary>Logs the exception with where it happened, and shows it to the user.</summary>
-        public static void ReportToAlvovio(this Exception e, string message, string where = "")
-        {
-            DebugLog.Current.Write(message + (string.IsNullOrEmpty(where) ? "" : " (" + where + ")") + ": " + e);
-            e.ReportToUser(message);
         }
     }
 }

@@ -62,8 +62,21 @@ namespace Alvovio.Diag.Ui.Net4
             Initialize();
         }
 
+        /// <summary>Writes the selection (ExportText) or all the text to a UTF-8 file the user picks.</summary>
         public void Export(ExportableViewOptions which)
         {
+            string text = which == ExportableViewOptions.ExportText ? SelectedText : View.EditControl.Text;
+            var dlg = new Microsoft.Win32.SaveFileDialog { Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*", Title = "Export text..." };
+            if (dlg.ShowDialog() != true)
+                return;
+            try
+            {
+                System.IO.File.WriteAllText(dlg.FileName, text ?? "", System.Text.Encoding.UTF8);
+            }
+            catch (Exception ex)
+            {
+                ex.ReportToUser();
+            }
         }
 
 
@@ -108,6 +121,8 @@ namespace Alvovio.Diag.Ui.Net4
             }
 
             FontFamilies.Sort((a, b) => a.ToString().CompareTo(b.ToString()));
+
+            CreateExportMenus(ExportableViewOptions.ExportText | ExportableViewOptions.ExportAllText, ViewSpecificMenuItems.ExportMenuItems);
         }
     }
 

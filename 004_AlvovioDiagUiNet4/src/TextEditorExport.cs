@@ -131,11 +131,11 @@ namespace Alvovio.Diag.Ui.Net4
             }
             catch (InvalidOperationException ioex)
             {
-                ioex.ReportToUser("Invalid Operation error:", ShowCallStack: true);
+                ioex.ReportToUser("Invalid Operation error:", showCallStack: true);
             }
             catch (System.ComponentModel.Win32Exception wex)
             {
-                wex.ReportToUser("Win32Exception error:", ShowCallStack: true);
+                wex.ReportToUser("Win32Exception error:", showCallStack: true);
             }
         }
 

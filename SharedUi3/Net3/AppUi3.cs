@@ -154,6 +154,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             foreach (var page in _Pages) page.RefreshTitle();
             App.Current.InitMenu();
+            UiPropertyChange.RaiseIsoChanged();
         }
 
         public bool IsOnAlvovioNetwork()

@@ -54,6 +54,18 @@ namespace Alvovio.Diag.Ui.Net3
         {
             get { return _Children; }
         }
+
+        /// <summary>The states of the viewer in which the entry is shown; by default all.</summary>
+        public Alvovio.Help.OpenReportFileStatus VisibleForReportFileStatuses { get; set; } = Alvovio.Help.OpenReportFileStatus.NotOpen | Alvovio.Help.OpenReportFileStatus.Open_BaseZip;
+
+        public Visibility Visibility
+        {
+            get
+            {
+                var status = App.Current != null && App.Current.Sdb != null ? Alvovio.Help.OpenReportFileStatus.Open_BaseZip : Alvovio.Help.OpenReportFileStatus.NotOpen;
+                return (VisibleForReportFileStatuses & status) != 0 ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
     }
 
     /// <summary>A CollectionContainer of menu entries, for the bound parts of a menu's CompositeCollection.</summary>

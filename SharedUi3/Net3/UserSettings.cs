@@ -36,6 +36,12 @@ namespace Alvovio.Diag.Ui.Net3
             set { this["LastReportFolder"] = value; }
         }
 
+        /// <summary>The folder of the user's own report files (such as flow documents kept as files).</summary>
+        public string UserDataReportsFolder
+        {
+            get { return System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), Alvovio.Help.UiNames.ThisApp ?? "Viewer", "Reports"); }
+        }
+
         public bool HasChanged { get; private set; }
 
         public List<IReportPlugin> Plugins { get { return _Plugins; } }

@@ -152,6 +152,18 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void DefaultScriptWritesEveryFamilyAndTheFileViews()
+        {
+            One("SELECT Value_LTH FROM SdProdVarTbl WHERE Name_LTH = 'OsReleaseVersion.0'");
+            One("SELECT Value_LTH FROM SdProdVarTbl WHERE LookupName_LTH = 'nixhosts'");
+            One("SELECT DataLine_LTH FROM NixParsed WHERE CmdName_LTH = 'Uptime'");
+            One("SELECT Filename_LTH FROM FsFiles WHERE Filename_LTH = 'lsblk'");
+            One("SELECT MountPoint_LTH FROM NixFilesystemTbl");
+            Assert.Equal("SdvData.FileExp", _Report.ViewOf(@"Files_LT\FileExplorer_LT"));
+            Assert.Equal("SdvData.CollectedFiles", _Report.ViewOf(@"Files_LT\CollectedFiles_LT"));
+        }
+
+        [Fact]
         public void TheViewerOpensTheReportAndExtractsItsFiles()
         {
             App.Current = new TestApp { CmdLine = new CmdLine(new[] { _Report.Sdr, "-extract" }) };

@@ -10,6 +10,7 @@ using System.IO;
 using System.Xml;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Ui;
 using System.Drawing;
 
 namespace ViewIncidentXML
@@ -72,12 +73,12 @@ namespace ViewIncidentXML
             }
             catch (XmlException xmlError)
             {
-                Alvovio.Diag.Framework.SdMessageBox.Show(xmlError.Message, "Unable to load XML");
+                Alvovio.Diag.Ui.SdMessageBox.Show(xmlError.Message, "Unable to load XML");
                 return;
             }
             catch (Exception generalError)
             {
-                Alvovio.Diag.Framework.SdMessageBox.Show(generalError.Message, "Unable to load XML");
+                Alvovio.Diag.Ui.SdMessageBox.Show(generalError.Message, "Unable to load XML");
                 return;
             }
 
@@ -104,11 +105,11 @@ namespace ViewIncidentXML
             }
             catch (XmlException xmlError)
             {
-                Alvovio.Diag.Framework.SdMessageBox.Show(xmlError.Message);
+                Alvovio.Diag.Ui.SdMessageBox.Show(xmlError.Message);
             }
             catch (Exception generalError)
             {
-                Alvovio.Diag.Framework.SdMessageBox.Show(generalError.Message);
+                Alvovio.Diag.Ui.SdMessageBox.Show(generalError.Message);
             }
             //Save the XmlDocument and add it to the 'Text' tab. 
 
@@ -142,11 +143,11 @@ namespace ViewIncidentXML
             }
             catch(XmlException xmlError)
             {
-                Alvovio.Diag.Framework.SdMessageBox.Show(xmlError.Message);
+                Alvovio.Diag.Ui.SdMessageBox.Show(xmlError.Message);
             }
             catch (Exception generalError)
             {
-                Alvovio.Diag.Framework.SdMessageBox.Show(generalError.Message);
+                Alvovio.Diag.Ui.SdMessageBox.Show(generalError.Message);
             }
             
 

@@ -118,6 +118,13 @@ namespace Alvovio.Diag.Framework
             return s;
         }
 
+        /// <summary>Appends text, after delimiter unless the builder is still empty.</summary>
+        public static StringBuilder AppendDelimited(this StringBuilder sb, string text, string delimiter)
+        {
+            if (sb.Length > 0) sb.Append(delimiter);
+            return sb.Append(text);
+        }
+
         /// <summary>Splits at the first separator: "A\B\C" gives "A" and after = "B\C"; no separator gives s and null.</summary>
         public static string BisectAt(this string s, char separator, out string after)
         {

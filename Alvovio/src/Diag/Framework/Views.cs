@@ -80,7 +80,9 @@ namespace Alvovio.Diag.Framework
             Path = path;
         }
 
+        [XmlIgnore]
         public ObjectName Source { get; set; }
+        [XmlIgnore]
         public string Path { get; set; }
 
         public abstract string DisplayedBy { get; }
@@ -260,6 +262,46 @@ namespace Alvovio.Diag.Tables
             public override string DisplayedBy { get { return "SdvData.FlowDoc"; } }
 
             protected override object ViewObject { get { return _Doc; } }
+        }
+    }
+}
+
+namespace Alvovio.Diag.Framework
+{
+    using System.Collections.Generic;
+    using System.Windows.Markup;
+
+    /// <summary>A view with no view object of its own, such as the list of collected files.</summary>
+    public class ScPlainView : ScView
+    {
+        public ScPlainView() : base(null, null)
+        {
+        }
+
+        /// <summary>Who shows the view, such as SdvData.CollectedFiles.</summary>
+        public string DisplayedByName { get; set; }
+
+        public override string DisplayedBy { get { return DisplayedByName; } }
+
+        protected override object ViewObject { get { return null; } }
+    }
+
+    /// <summary>A script's collector of views over what the report holds, such as its files.</summary>
+    [ContentProperty("Views")]
+    public class ScViews : Collector
+    {
+        private readonly List<ScView> _Views = new List<ScView>();
+
+        public List<ScView> Views { get { return _Views; } }
+
+        public override Tables.SdCmdTbl.Status Run()
+        {
+            foreach (ScView view in Views)
+            {
+                if (view.Source == null) view.Source = new ObjectName(this);
+                view.Write(Db);
+            }
+            return Tables.SdCmdTbl.Status.Done;
         }
     }
 }

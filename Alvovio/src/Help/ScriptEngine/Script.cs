@@ -7,6 +7,7 @@ using Alvovio.Diag.Tables;
 [assembly: XmlnsDefinition(Alvovio.Help.ScriptEngine.Script.XmlNamespace, "Alvovio.Help.DC")]
 [assembly: XmlnsDefinition(Alvovio.Help.ScriptEngine.Script.XmlNamespace, "Alvovio.Diag.DC.Nix")]
 [assembly: XmlnsDefinition(Alvovio.Help.ScriptEngine.Script.XmlNamespace, "Alvovio.Diag.Framework")]
+[assembly: XmlnsDefinition(Alvovio.Help.ScriptEngine.Script.XmlNamespace, "Alvovio.Diag.Tables")]
 
 namespace Alvovio.Help.ScriptEngine
 {
