@@ -65,6 +65,12 @@ namespace Alvovio.Diag.Ui.Net4
             }
 
             txtFilename.Text = _Filename;
+
+            // Only the original data and the editor's text can be written; the original data and
+            // Notepad are chosen until the user picks others.
+            btnFormat3.Visible = btnFormat4.Visible = btnFormat5.Visible = false;
+            btnFormat1.Checked = true;
+            btnApp1.Checked = true;
         }
 
         private void btnDirPick_Click(object sender, EventArgs e)

@@ -149,7 +149,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         void LT_To_File_Click(object sender, RoutedEventArgs e)
         {
-            using(TextEditorExport dlg = new TextEditorExport(TextEditorExport.ExportDestinationTypes.File, View.EditControl, FileId, TabName))
+            using(TextEditorExport dlg = new TextEditorExport(TextEditorExport.ExportDestinationTypes.File, View.EditControl, FileId, File.ItemName))
             {
                 dlg.ShowDialog();
             }
@@ -157,7 +157,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         void LT_To_Application_Click(object sender, RoutedEventArgs e)
         {
-            using (TextEditorExport dlg = new TextEditorExport(TextEditorExport.ExportDestinationTypes.Application, View.EditControl, FileId, TabName))
+            using (TextEditorExport dlg = new TextEditorExport(TextEditorExport.ExportDestinationTypes.Application, View.EditControl, FileId, File.ItemName))
             {
                 dlg.ShowDialog();
             }
@@ -428,15 +428,15 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Only reads files under PrivateTempDir. For any other path _preloaded_text stays "" and
-        /// the result is Ok with empty content. The on-disk limit is 2 MB, and the decoded text
-        /// limit is 1 M characters.
+        /// Only reads files under PrivateTempDir. Any other path, or none (as when the export to the
+        /// temp dir failed), gives Error. The on-disk limit is 2 MB, and the decoded text limit is
+        /// 1 M characters.
         /// </summary>
         public TextEditor.LoadFileResult PreloadFileFromFileSystem(string file_path, bool delete_file = false)
         {
             try
             {
-                _preloaded_text = "";
+                _preloaded_text = null;
                 _preloaded_format_html = false;
 
                 try
