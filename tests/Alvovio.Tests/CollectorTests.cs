@@ -163,6 +163,30 @@ namespace Alvovio.Tests
             Assert.Equal("SdvData.CollectedFiles", _Report.ViewOf(@"Files_LT\CollectedFiles_LT"));
         }
 
+        private object ViewObject(string path)
+        {
+            long id = (long)One("SELECT ViewRowIdFK FROM SdViewPathTbl WHERE Path = '" + path + "'");
+            return Diag.Tables.SdView.Lookup(_Report.Db, id).GetObject(AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        [Fact]
+        public void AGridViewGivesItsRows()
+        {
+            var select = (SqlSelectSerialize)ViewObject(@"Os_LT\Processes_LT\Processes_LT");
+            var rows = select.GetSql(_Report.Db).ExecuteRows();
+            Assert.Equal("Command_LTH", rows.Columns[0].ColumnName);
+            Assert.Contains(rows.Rows.Cast<DataRow>(), r => (long)r["PID_LTH"] == 1);
+        }
+
+        [Fact]
+        public void ATextFileViewGivesItsText()
+        {
+            var file = (TextFileSerialize)ViewObject(@"Os_LT\Network_LT\NameServer1_LT");
+            Diag.Tables.TextFileTransform.Transform? transform;
+            var blob = Help.DC.TextFileCollector.GetFileData(_Report.Db, file.FileUID, out transform, Help.DC.FormatType.Text, new Diag.Tables.TextFileTransform.Transform[0]);
+            Assert.Equal(File.ReadAllText("/etc/resolv.conf"), blob.ToString());
+        }
+
         [Fact]
         public void TheViewerOpensTheReportAndExtractsItsFiles()
         {

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -19,12 +18,7 @@ namespace Alvovio.Diag.Framework
                 throw new InvalidOperationException("No valid decryption key.");
             using (var aes = Aes.Create())
             using (var decryptor = aes.CreateDecryptor(UserSdbKey.Decode(key.Key), UserSdbKey.Decode(key.IV)))
-            using (var output = new MemoryStream())
-            {
-                using (var crypto = new CryptoStream(new MemoryStream(data), decryptor, CryptoStreamMode.Read))
-                    crypto.CopyTo(output);
-                return output.ToArray();
-            }
+                return decryptor.TransformFinalBlock(data, 0, data.Length);
         }
 
         /// <summary>
@@ -44,6 +38,9 @@ namespace Alvovio.Diag.Framework
             {
                 return text;
             }
+            // Cipher text is whole blocks.
+            if (data.Length == 0 || data.Length % 16 != 0)
+                return text;
             try
             {
                 return new UTF8Encoding(false).GetString(DecryptAsBytes(data, key));

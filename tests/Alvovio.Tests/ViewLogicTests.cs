@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using Alvovio.Diag.DC.Nix;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Os;
+using Alvovio.Diag.Tables;
+using Alvovio.Diag.Ui.Net4;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>The viewer's plain logic: what touches no WPF type.</summary>
+    public class ViewLogicTests
+    {
+        [Fact]
+        public void EventLogExport()
+        {
+            Assert.Equal("Application.evt", new ExportLog("Microsoft Windows Application").FileName);
+            Assert.Equal("System.evt", new ExportLog("System").FileName);
+
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sdb");
+            try
+            {
+                using (var db = new Db(path))
+                {
+                    foreach (long number in new[] { 7L, 8L })
+                    {
+                        var sql = new Sql<EventLogTbl>(db);
+                        sql.AddField(EventLogTbl.LogName_LTH, "System");
+                        sql.AddField(EventLogTbl.RecordNumber_LTH, number);
+                        sql.AddField(EventLogTbl.TimeGenerated_LTH, new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc));
+                        sql.AddField(EventLogTbl.EventId_LTH, 1000L + number);
+                        sql.AddField(EventLogTbl.Source_LTH, "test");
+                        sql.Insert();
+                    }
+                    var stream = new MemoryStream();
+                    using (var writer = new EventLogFileWriter(stream)) writer.Write(db, "System");
+                    byte[] evt = stream.ToArray();
+                    Assert.Equal(0x654c664c, BitConverter.ToInt32(evt, 4));
+                    Assert.Equal(9, BitConverter.ToInt32(evt, 24));
+                    Assert.Equal(7, BitConverter.ToInt32(evt, 28));
+                    Assert.Equal(0x654c664c, BitConverter.ToInt32(evt, 48 + 4));
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void CsvWritesWhatItReadsBack()
+        {
+            var text = new StringWriter();
+            new CSVWriter(text, false).WriteRow(new object[] { "plain", "a, b", "say \"hi\"", null, 5 });
+            Assert.Equal(new List<string> { "plain", "a, b", "say \"hi\"", "", "5" }, CSVReader.ParseRow(text.ToString().TrimEnd('\r', '\n'), '"'));
+        }
+
+        [Fact]
+        public void XmlIsIndentedAndAnOpenTagAtTheEndIsKept()
+        {
+            string formatted = XmlFormatter.FormatXml("<?xml version=\"1.0\"?>\n<a><b>x</b><c><d/></c></a>");
+            Assert.Contains("\n    <b>x</b>", formatted);
+            Assert.Contains("\n        <d/>", formatted);
+            Assert.EndsWith("<", XmlFormatter.FormatXml("<?xml version=\"1.0\"?>\n<a><b>x</b><"));
+        }
+
+        [Fact]
+        public void EncryptedDataDecryptsOnlyWithAValidKey()
+        {
+            byte[] cipher, key, iv;
+            using (var aes = Aes.Create())
+            {
+                key = aes.Key;
+                iv = aes.IV;
+                using (var encryptor = aes.CreateEncryptor())
+                {
+                    byte[] plain = Encoding.UTF8.GetBytes("secret cell");
+                    cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
+                }
+            }
+            var valid = new UserSdbKey { Key = new SdSecureString(Convert.ToBase64String(key)), IV = new SdSecureString(Convert.ToBase64String(iv)) };
+            Assert.Equal("secret cell", UserSdbEncryption.Decrypt(Convert.ToBase64String(cipher), valid));
+            Assert.Equal("not encrypted", UserSdbEncryption.Decrypt("not encrypted", valid));
+            Assert.Throws<InvalidOperationException>(() => UserSdbEncryption.DecryptAsBytes(cipher, new UserSdbKey()));
+        }
+    }
+}
