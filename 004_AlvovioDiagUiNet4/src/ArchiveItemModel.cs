@@ -212,7 +212,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 				var viewer = new TextEditorView(null, ItemName, viewpath);
 				viewer.LoadData(false);
 				viewer.CreateUI();
-				var tempfname = ExportToDir(_file.filename, App.Current.PrivateTempDir, true, false);
+				var tempfname = ExportToDir(_file.filename, App.Current.PrivateTempDir, true, false, null);
 				var loadresult = viewer.PreloadFileFromFileSystem(tempfname, true);
 				if (loadresult != TextEditor.LoadFileResult.Ok)
 				{

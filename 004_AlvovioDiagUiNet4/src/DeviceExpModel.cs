@@ -75,8 +75,8 @@ namespace Alvovio.Diag.Ui.Net4
                         ExpTreeItem classTreeItem = null;
                         // Class GUIDs may be stored with or without braces, so both forms are
                         // matched.
-                        SqlWhere condition = new SqlWhere().And<string>(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.like, "{" + classId.ClassGUID + "}");
-                        condition.Or<string>(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.like, classId.ClassGUID);
+                        SqlWhere condition = new SqlWhere().And(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.Like, "{" + classId.ClassGUID + "}");
+                        condition.Or(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.Like, classId.ClassGUID);
                         List<Win_Hardware> devices = new List<Win_Hardware>(Win_Hardware.LookupList(db, condition));
                         devices.Sort(delegate(Win_Hardware a, Win_Hardware b)
                             {

@@ -318,7 +318,7 @@ namespace Alvovio.Diag.Ui.Net4
                 foreach (string token in tokens)
                 {
                     if (token != "")
-                        sb.AppendDelimited(db.Text(token + "_LT"), ", ");
+                        sb.AppendDelimited(db.Text(token + "_LT", App.Current.Iso), ", ");
                 }
             }
             return sb.ToString();

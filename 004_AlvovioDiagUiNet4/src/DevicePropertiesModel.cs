@@ -319,6 +319,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 			}
 			DeviceDescription           = ntitem.ItemName;
 			DeviceID                    = ntitem.DeviceId;
+			DeviceAddress               = ntitem.DeviceAddress;
 			DeviceBusNumber             = ntitem.BusNumber;
 			DeviceBusType               = ntitem.BusTypeGUID;
 			DeviceCapabilities          = ntitem.Capabilities;
@@ -359,6 +360,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 		public void Clear() {
 			DeviceDescription           = "";
 			DeviceID                    = "";
+			DeviceAddress               = "";
 			DeviceBusNumber             = "";
 			DeviceBusType               = "";
 			DeviceCapabilities          = "";
@@ -412,6 +414,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 		public void Initialize(string ViewPath, DevicePropertiesModel model) {
 			this._viewpath = ViewPath;
 			this.Model = model;
+			OnPropertyChanged("Model");
 			ViewLoaded += OnLoaded;
 			ViewUnloaded += OnUnloaded;
 			ViewClosed += OnClosed;

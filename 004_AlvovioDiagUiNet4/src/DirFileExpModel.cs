@@ -9,6 +9,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;
+using Globals = Alvovio.Help.Globals;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Diag.Ui.ViewModel;
+using Alvovio.Diag.Ui.Net3;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -34,8 +34,8 @@ namespace Alvovio.Diag.Ui.Net4
         {
             get 
             { 
-                // This view adds no view-specific menu items.
-                return null;
+                // The plugin's menu entries, hooked while the tab is loaded.
+                return (DataContext as ToolsViewUiVM).ViewSpecificMenuItems;
             }
         }
 
@@ -49,9 +49,11 @@ namespace Alvovio.Diag.Ui.Net4
             // failure to load or create it propagates to the caller.
             ObjectHandle handle = Activator.CreateInstanceFrom(info.ResourceFile,info.ControlType);
             (DataContext as ToolsViewUiVM).Plugin = handle.Unwrap() as Alvovio.Diag.Plugins.ToolsPlugin;
-            // GetCustomControl is cast to UIElement, so a plugin that is not a ToolsPlugin, or
-            // returns a non-UI object, fails here with an exception.
-            RootDockPanel.Children .Add( (UIElement)(DataContext as ToolsViewUiVM).Plugin.GetCustomControl() );
+            // A plugin that is not a ToolsPlugin fails here with an exception; one with no control
+            // of its own (null) leaves the dock panel empty.
+            UIElement control = (DataContext as ToolsViewUiVM).Plugin.GetCustomControl();
+            if (control != null)
+                RootDockPanel.Children .Add( control );
             (DataContext as ToolsViewUiVM).Initialize(info);
             return this;
         }
@@ -85,6 +87,7 @@ namespace Alvovio.Diag.Ui.Net4
     class ToolsViewUiVM : SdvTabViewModel<ToolsViewUi>
     {
         new public Alvovio.Diag.Plugins.ToolsPlugin Plugin;
+        internal readonly ViewSpecificMenuItems ViewSpecificMenuItems = new ViewSpecificMenuItems();
         public ToolsViewUiVM(ToolsViewUi view) : base(view) { }
         internal void Initialize(Alvovio.Diag.Plugins.ToolInfo info)
         {
@@ -126,6 +129,8 @@ namespace Alvovio.Diag.Ui.Net4
                 }
                 foreach (var menuInfo in menueInfoList)
                 {
+                    var handler = menuInfo.MenuHandler;
+                    ViewSpecificMenuItems.ViewMenuItems.Add(new SdMenuItem(menuInfo.Name, () => handler?.Invoke(View, new RoutedEventArgs())) { IsEnabled = menuInfo.IsEnabled && handler != null });
                 }
 
             }
@@ -139,9 +144,7 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     return; //found no toolstrip to add to
                 }
-                foreach (var menuInfo in menueInfoList)
-                {
-                }
+                ViewSpecificMenuItems.ViewMenuItems.Clear();
 
             }
         }

@@ -13,6 +13,7 @@ using Transform = Alvovio.Diag.Tables.TextFileTransform.Transform;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Help;
 using Alvovio.Help.DC;
+using Globals = Alvovio.Help.Globals;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -49,7 +50,8 @@ namespace Alvovio.Diag.Ui.Net4
             [GridColumn(GridColumnType.Hidden)]                             Comments,
             CompanyName,             
             [GridColumn(GridColumnType.Hidden)]                             ProductName,
-            [GridColumn(GridColumnType.Hidden)]                             ProductVersion
+            [GridColumn(GridColumnType.Hidden)]                             ProductVersion,
+            [GridColumn(GridColumnType.Hidden)]                             XRefs
         }
         private IFsObject _item;
         private IFileVersion _versioninfo;
@@ -355,6 +357,8 @@ namespace Alvovio.Diag.Ui.Net4
                     return (_versioninfo != null) ? _versioninfo.ProductVersion ?? "" : "";
                 case Columns.ReparseTag:
                     return (int)_item.ReparseTag;
+                case Columns.XRefs:
+                    return XRefs;
                 case Columns.ShortFilename:
                     // The short 8.3 name falls back to the long name, then to an empty string.
                     return _item.ShortName ?? _item.Name ?? "";
@@ -492,7 +496,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         protected void AskToOpenFileInExternalApp()
         {
-            if (Net3.SdMessageBox.Show("The selected item is too large to view here.\nWould you like to open it in an external application?", "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            if (Alvovio.Diag.Ui.SdMessageBox.Show("The selected item is too large to view here.\nWould you like to open it in an external application?", "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
                 this.OpenExternal();
             }
@@ -515,7 +519,7 @@ namespace Alvovio.Diag.Ui.Net4
                 // message as on any other failure.
                 if (FileInfoCollector.GetExecutableFileType(placepath, false) != ExecutableFileType.NotExecutable)
                 {
-                    Framework.SdMessageBox.Show("Failed to open file.");
+                    Alvovio.Diag.Ui.SdMessageBox.Show("Failed to open file.");
                     return false;
                 }
 
@@ -523,7 +527,7 @@ namespace Alvovio.Diag.Ui.Net4
             }
             catch
             {
-                Framework.SdMessageBox.Show("Failed to open file.");
+                Alvovio.Diag.Ui.SdMessageBox.Show("Failed to open file.");
                 return false;
             }
         }
@@ -579,10 +583,10 @@ namespace Alvovio.Diag.Ui.Net4
 
             try
             {
-                IArchive archive = SdFactory.Return<IArchive>("archive");
+                IArchive archive = App.Current.OpenFiles7z();
                 if (!archive.ExtractFile(path_in_archive, destination_path, null))
                 {
-                    Framework.SdMessageBox.Show("Unable to create file \"" + destination_path + "\"");
+                    Alvovio.Diag.Ui.SdMessageBox.Show("Unable to create file \"" + destination_path + "\"");
                     return false;
                 }
                 if (!isEncrypted)

@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             if (f.Format == FormatType.Binary)
             {
-                if (f.ExeFileType != ExecutableFileType.NotExe)
+                if (f.ExeFileType != ExecutableFileType.NotExecutable)
                     return FileModelBase.FileType.ExeFile;
                 else
                     return FileModelBase.FileType.BinaryFile;
@@ -72,18 +72,18 @@ namespace Alvovio.Diag.Ui.Net4
 
         /// <summary>
         /// The archive flag takes precedence over ContentsPart, so a file collected into the
-        /// archive reports Archive whatever part is recorded.
+        /// archive reports Entirely whatever part is recorded.
         /// </summary>
         public static ContentPart GetContentPart(IFileInfo info)
         {
             if (info.AreContentsCollectedInArchive)
-                return ContentPart.Archive;
-            if (info.ContentsPart == ContentPart.Archive)
-                return ContentPart.Archive;
-            if (info.ContentsPart == ContentPart.Database)
-                return ContentPart.Database;
-            if (info.ContentsPart == ContentPart.File)
-                return ContentPart.File;
+                return ContentPart.Entirely;
+            if (info.ContentsPart == ContentPart.Entirely)
+                return ContentPart.Entirely;
+            if (info.ContentsPart == ContentPart.Beginning)
+                return ContentPart.Beginning;
+            if (info.ContentsPart == ContentPart.Tail)
+                return ContentPart.Tail;
             return ContentPart.None;
         }
     }

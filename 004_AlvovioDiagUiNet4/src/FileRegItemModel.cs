@@ -92,6 +92,12 @@ namespace Alvovio.Diag.Ui.Net4
 
         private string _xrefs = "";
 
+        /// <summary>What refers to the item, as AddXRef wrote it.</summary>
+        public string XRefs
+        {
+            get { return _xrefs; }
+        }
+
         public abstract string FullPath
         {
             get;

@@ -138,7 +138,7 @@ namespace Alvovio.Diag.Ui.Net4
             List<TriggerBase> Formats = new List<TriggerBase>();
             // Each format is null when its column is absent from the grid; this relies on
             // ApplyRowFormats accepting null entries.
-            Formats.Add(CreateHighlightFormat(Color.FromRgb(255, 192, 128), Colors.Black, false, "FileRegList_ContentsPart_LTH", "Head", true, ""));
+            Formats.Add(CreateHighlightFormat(Color.FromRgb(255, 192, 128), Colors.Black, false, "FileRegList_ContentsPart_LTH", "Beginning", true, ""));
             Formats.Add(CreateHighlightFormat(Color.FromRgb(255, 192, 128), Colors.Black, false, "FileRegList_ContentsPart_LTH", "Tail", true, ""));
             Formats.Add(CreateHighlightFormat(Color.FromRgb(255, 192, 192), Colors.Black, false, "FileRegList_Error_LTH", "", false));
             // The ".Id" suffix binds to a member of the cell value, not to the value itself.

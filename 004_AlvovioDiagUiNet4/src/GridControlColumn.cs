@@ -143,9 +143,9 @@ namespace Alvovio.Diag.Ui.Net4
         /// </summary>
         public override string ToString()
         {
-            // Gives the same text as ColumnDisplayName, via LtString.GetText, so a column can be
-            // passed wherever its text is expected.
-            return LtString.GetText(_ColumnName ?? _LocalColumnName);
+            // Gives the same text as ColumnDisplayName, so a column can be passed wherever its
+            // text is expected.
+            return ColumnDisplayName;
         }
 
         #endregion

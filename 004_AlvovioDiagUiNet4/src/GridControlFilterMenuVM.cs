@@ -571,7 +571,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             // The select-all entry is in the set too, but with every value checked no pick filter
             // is needed, so the existing one is simply removed.
-            if (PickValues.TrueForAll(pick => pick.IsChecked)) //Quick optimization: if everybody's checked, there's basically no filter.
+            if (PickValues.All(pick => pick.IsChecked)) //Quick optimization: if everybody's checked, there's basically no filter.
             {
                 RemovePickFilter();
                 return;

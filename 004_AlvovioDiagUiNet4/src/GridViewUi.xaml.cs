@@ -16,6 +16,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Globals = Alvovio.Help.Globals;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Ui.Model;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -156,7 +155,7 @@ namespace Alvovio.Diag.Ui.Net4
                 case Columns.AllValuesCollected:
                     return _key.AllValuesCollected;
                 case Columns.Error:
-                    return _key.Error.TranslateForDisplay();
+                    return ((WinError)_key.Error).TranslateForDisplay();
                 case Columns.Exists:
                     return _key.Exists;
                 case Columns.ExpandedValue:
@@ -200,7 +199,7 @@ namespace Alvovio.Diag.Ui.Net4
             switch ((Columns) index)
             {
                 case Columns.Error:
-                    return _value.Error.TranslateForDisplay();
+                    return ((WinError)_value.Error).TranslateForDisplay();
 
                 case Columns.Exists:
                     // For values, Exists comes from IsPresent rather than from an Exists flag.

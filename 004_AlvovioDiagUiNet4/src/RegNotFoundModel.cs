@@ -49,15 +49,15 @@ namespace Alvovio.Diag.Ui.Net4
             {
 
                 SqlWhere sql = new SqlWhere();
-                sql.Or(RegistryKeyTbl.Exists_LTHD, SqlWhere.Operator.IsEqual, false);
-                sql.Or(RegistryKeyTbl.Error_LTHD, SqlWhere.Operator.IsNotEqual, 0);
+                sql.Or(RegistryKeyTbl.Exists_LTHD, SqlWhere.Operator.Equals, false);
+                sql.Or(RegistryKeyTbl.Error_LTHD, SqlWhere.Operator.NotEquals, 0);
                 foreach (StRegKey item in StRegKey.LookupWithConditions(db, sql))
                 {
                     _keys[item.UID] = new RegKeyValueModel(item);
                 }
                 sql = new SqlWhere();
-                sql.Or(RegistryValueTbl.Exists_LTHD, SqlWhere.Operator.IsEqual, false);
-                sql.Or(RegistryValueTbl.Error_LTHD, SqlWhere.Operator.IsNotEqual, 0);
+                sql.Or(RegistryValueTbl.Exists_LTHD, SqlWhere.Operator.Equals, false);
+                sql.Or(RegistryValueTbl.Error_LTHD, SqlWhere.Operator.NotEquals, 0);
                 System.Collections.Generic.Dictionary<long, StRegKey> list;
                 // The lookup also returns the parent keys by UID. Indexing that map throws if a
                 // parent is absent.

@@ -5,7 +5,6 @@ using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Ui.Model;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -68,7 +67,7 @@ namespace Alvovio.Diag.Ui.Net4
             switch ((Columns)index)
             {
                 case Columns.Error:
-                    return _item.Error.TranslateForDisplay();
+                    return ((WinError)_item.Error).TranslateForDisplay();
 
                 case Columns.Exists:
                     return _item.IsPresent();

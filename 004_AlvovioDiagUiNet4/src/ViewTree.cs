@@ -167,16 +167,15 @@ namespace Alvovio.Diag.Ui.Net4
                             if (pluginnode.HasChildNodes &&
                                 pluginnode.Attributes.Count > 0)
                             {
-                                // A missing Name or Type attribute throws a
-                                // NullReferenceException. The catch below swallows it, which
-                                // leaves the tools read so far in place.
-                                string toolname = pluginnode.Attributes["Name"].Value;
+                                // An entry with no Name, a missing or non-Tool Type, or an
+                                // incomplete or missing assembly is skipped; the scan goes on.
+                                string toolname = pluginnode.Attributes["Name"]?.Value;
 
-                                string plugintype = pluginnode.Attributes["Type"].Value;
-                                // A non-Tool entry, or an incomplete or missing assembly, ends the
-                                // whole scan at that point. Later Plugin elements are not read.
+                                string plugintype = pluginnode.Attributes["Type"]?.Value;
                                 if (String.IsNullOrEmpty(plugintype) || (plugintype.CompareTo("Tool") != 0))
-                                    return;
+                                    continue;
+                                if (String.IsNullOrEmpty(toolname))
+                                    continue;
 
                                 string assembly = null;
                                 string classname = null;
@@ -194,9 +193,9 @@ namespace Alvovio.Diag.Ui.Net4
                                 }
 
                                 if (String.IsNullOrEmpty(assembly) || String.IsNullOrEmpty(classname))
-                                    return;
+                                    continue;
                                 if (System.IO.File.Exists(assembly) == false)
-                                    return;
+                                    continue;
 
                                 ToolInfo toolinfo = new ToolInfo();
                                 toolinfo.Name = toolname;

@@ -1,4 +1,3 @@
-using Alvovio.CSE.SQLiteAdapter;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using System;
@@ -11,16 +10,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using static Alvovio.Diag.Tables.Sep.SqliteTestBestTbl;
-using static Alvovio.Diag.Tables.Sep.Client_ServerCommsTbl;
 using System.Collections.ObjectModel;
 using Alvovio.Diag.Ui.Net4;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Effects;
-using Alvovio.Diag.Framework.WmiQuery.GenClasses;
 using Alvovio.Help;
+using Alvovio.Help.Globals;
 using System.Security.Cryptography;
-using Alvovio.CSE.Utilities.SafeRegistry;
 using Microsoft.Win32;
 
 namespace Alvovio.Diag.Ui.Net4.ExplorerV2
@@ -72,7 +68,7 @@ namespace Alvovio.Diag.Ui.Net4.ExplorerV2
             using (Db db = UserSdb.Current.OpenDb())
             {
                 // A null path maps to parent id 0, the same id used for root-level rows.
-                SqlWhere where = new SqlWhere().And(Tables.Sep.CcValueTbl.CcPathId, SqlWhere.Operator.Equal, (_ccPath?.RowId ?? 0));
+                SqlWhere where = new SqlWhere().And(Tables.Sep.CcValueTbl.CcPathId, SqlWhere.Operator.Equals, (_ccPath?.RowId ?? 0));
                 ICollection<Tables.Sep.CcValue> list = Tables.Sep.CcValue.LookupList(db, where);
                 foreach (Tables.Sep.CcValue v in list)
                 {
@@ -127,7 +123,7 @@ namespace Alvovio.Diag.Ui.Net4.ExplorerV2
             var children = new List<CcPathViewModel>();
             using (Db db = UserSdb.Current.OpenDb())
             {
-                SqlWhere where = new SqlWhere().And(Tables.Sep.CcPathTbl.ParentId, SqlWhere.Operator.Equal, (parent?.RowId ?? 0));
+                SqlWhere where = new SqlWhere().And(Tables.Sep.CcPathTbl.ParentId, SqlWhere.Operator.Equals, (parent?.RowId ?? 0));
                 IEnumerable<Tables.Sep.CcPath> cpList = Tables.Sep.CcPath.LookupList(db, where).OrderBy(p=>p.Name);
                 foreach (Tables.Sep.CcPath cp in cpList)
                 {
@@ -143,9 +139,9 @@ namespace Alvovio.Diag.Ui.Net4.ExplorerV2
         {
             using (Sql<Tables.Sep.CcPathTbl> sql = new Sql<Tables.Sep.CcPathTbl>(db))
             {
-                sql.Where.And(Tables.Sep.CcPathTbl.ParentId, SqlWhere.Operator.Equal, parentId);
+                sql.Where.And(Tables.Sep.CcPathTbl.ParentId, SqlWhere.Operator.Equals, parentId);
                 // True when at least one path names parentId as its parent.
-                return sql.IsRowsReturned();
+                return sql.IsRowsReturned;
             }
         }
     }

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Tables;
 using System.Windows;
 using System.Windows.Controls;

@@ -46,6 +46,18 @@ namespace Alvovio.Diag.Framework
 
         public bool IsArchivePresent { get { return Sdb != null && Sdb.IsArchivePresent; } }
 
+        /// <summary>The language database for the texts of context; every part's texts are in the one database.</summary>
+        public DbLang OpenDbLang(TranslationContext context)
+        {
+            return DbLang.Open();
+        }
+
+        /// <summary>The archive of the open report's files collected whole (Files.7z); it holds nothing when the report has none.</summary>
+        public IArchive OpenFiles7z()
+        {
+            return new Help.DC.ZipArchive(Sdb.Files7z);
+        }
+
         public VarList VarList { get; } = new VarList();
 
         public DisplayUiElementHandler DisplayUiElement { get; private set; }

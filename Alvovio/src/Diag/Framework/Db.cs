@@ -180,7 +180,7 @@ namespace Alvovio.Diag.Framework
     /// Base of the table classes: the static ToString() gives the table's name, and F makes its
     /// columns.
     /// </summary>
-    public abstract class Table<T>
+    public abstract class Table<T> : TableRow
     {
         public new static string ToString()
         {

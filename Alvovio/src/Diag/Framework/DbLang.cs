@@ -30,6 +30,9 @@ namespace Alvovio.Diag.Framework
     {
         public const string DefaultIso = "en";
 
+        /// <summary>Which ids without a text LtString.SetTranslation passes over silently.</summary>
+        public enum Ignore { DoNotIgnore, Unknown }
+
         private static readonly Dictionary<string, string> _Cache = new Dictionary<string, string>();
         private static string _LoadedPath;
         private static IList<KeyValuePair<string, string>> _Languages = new List<KeyValuePair<string, string>>();

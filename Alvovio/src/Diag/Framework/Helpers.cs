@@ -101,6 +101,12 @@ namespace Alvovio.Diag.Framework
             return options == StringSplitOptions.RemoveEmptyEntries ? Array.FindAll(parts, p => p.Length > 0) : parts;
         }
 
+        /// <summary>The text of the id s in the user interface language (App.Current.Iso).</summary>
+        public static string Translate(this string s)
+        {
+            return DbLang.Translate(s, App.Current.Iso);
+        }
+
         public static string Format(this string s, params object[] args)
         {
             return string.Format(s, args);

@@ -7,7 +7,7 @@ namespace Alvovio.Diag.Framework
     /// A text of the user interface named by its id (Name_LT), shown in App.Current.Iso: from Texts,
     /// else from the language database; an id with no text shows as itself.
     /// </summary>
-    public class LtString
+    public class LtString : IComparable<LtString>
     {
         /// <summary>Texts the program sets itself; they come before the language database.</summary>
         public static readonly Dictionary<string, string> Texts = new Dictionary<string, string>();
@@ -17,16 +17,43 @@ namespace Alvovio.Diag.Framework
             Id = id;
         }
 
+        /// <summary>The text in iso from dblang (see SetTranslation).</summary>
+        public LtString(string id, string iso, DbLang dblang) : this(id)
+        {
+            SetTranslation(iso, dblang);
+        }
+
         public string Id { get; private set; }
 
+        /// <summary>The text SetTranslation found, else the text of the id.</summary>
         public string Text
         {
-            get { return GetText(Id); }
+            get { return _Translation ?? GetText(Id); }
+        }
+
+        private string _Translation;
+
+        /// <summary>
+        /// Fixes the text to the one dblang has for the id in iso, else in the default language. An id
+        /// dblang lacks keeps its text; it is logged unless ignore is Unknown (data that need not be ids).
+        /// </summary>
+        public void SetTranslation(string iso, DbLang dblang, DbLang.Ignore ignore = DbLang.Ignore.DoNotIgnore)
+        {
+            if (string.IsNullOrEmpty(Id)) return;
+            _Translation = dblang.Text(Id, iso) ?? (iso == DbLang.DefaultIso ? null : dblang.Text(Id, DbLang.DefaultIso));
+            if (_Translation == null && ignore == DbLang.Ignore.DoNotIgnore)
+                Alvovio.Help.DebugLog.Current.Write("No text for " + Id + " in " + iso);
         }
 
         public override string ToString()
         {
             return Text;
+        }
+
+        /// <summary>Orders by the shown texts (a grid sorts its LtString cells so).</summary>
+        public int CompareTo(LtString that)
+        {
+            return that == null ? 1 : string.Compare(Text, that.Text, StringComparison.CurrentCulture);
         }
 
         public static implicit operator LtString(string id)

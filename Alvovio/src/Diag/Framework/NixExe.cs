@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Framework
             };
             try
             {
-                using (var process = Process.Start(info))
+                using (var process = System.Diagnostics.Process.Start(info))
                 {
                     process.StandardInput.Close();
                     var error = process.StandardError.ReadToEndAsync();

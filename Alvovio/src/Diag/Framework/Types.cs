@@ -24,8 +24,11 @@ namespace Alvovio.Diag.Framework
         }
     }
 
-    /// <summary>Whose call creates an object through SdFactory.</summary>
-    public enum TranslationContext { Cmd }
+    /// <summary>
+    /// Whose call it is: a command creating an object through SdFactory, or a part of the user
+    /// interface reading its texts (App.OpenDbLang).
+    /// </summary>
+    public enum TranslationContext { Cmd, Ui, local, slave, PermName, FrameworkTranslation }
 
     /// <summary>Creates the registered class of an interface.</summary>
     public static class SdFactory

@@ -122,5 +122,23 @@ namespace Alvovio.Diag.Framework
             using (var reader = new System.IO.StringReader(xml))
                 return (T)new System.Xml.Serialization.XmlSerializer(typeof(T)).Deserialize(reader);
         }
+
+        /// <summary>The object last stored under the class name source, read as the loaded class of that name; default when there is none.</summary>
+        public static T Lookup(Db db, string executionDir, string source)
+        {
+            string xml = DbVar.Get<string>(db, source);
+            if (string.IsNullOrEmpty(xml)) return default(T);
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type type in types)
+                    if (type != null && type.Name == source)
+                        using (var reader = new System.IO.StringReader(xml))
+                            return (T)new System.Xml.Serialization.XmlSerializer(type).Deserialize(reader);
+            }
+            return default(T);
+        }
     }
 }
