@@ -87,5 +87,66 @@ namespace Alvovio.Tests
             Assert.Equal("not encrypted", UserSdbEncryption.Decrypt("not encrypted", valid));
             Assert.Throws<InvalidOperationException>(() => UserSdbEncryption.DecryptAsBytes(cipher, new UserSdbKey()));
         }
+
+        [Fact]
+        public void GridFilters()
+        {
+            Assert.True(new GridControlTextFilter.Contains { Value = "ABC" }.Accept("xabcx"));
+            Assert.False(new GridControlTextFilter.Contains { Value = "ABC", CaseSensitive = true }.Accept("xabcx"));
+            Assert.True(new GridControlTextFilter.Equals { Value = "" }.Accept(null));
+            Assert.True(new GridControlTextFilter.EndsWith { Value = "z" }.Accept("xyz"));
+
+            Assert.True(new GridControlNumberFilter.IsAtLeast<long> { Value = 5 }.Accept(7L));
+            Assert.False(new GridControlNumberFilter.IsAtLeast<long> { Value = 5 }.Accept(3L));
+            Assert.False(new GridControlNumberFilter.IsAtMost<long> { Value = 5 }.Accept(7L));
+            Assert.False(new GridControlNumberFilter.Equals<long> { Value = 5 }.Accept("5"));
+
+            var day = new DateTime(2020, 5, 6, 7, 8, 9);
+            Assert.True(new GridControlDateFilter.IsOnDate { Value = day.Date }.Accept(day));
+            Assert.True(new GridControlDateFilter.IsEarlierThan { Value = day }.Accept(day.AddSeconds(-1)));
+            Assert.False(new GridControlDateFilter.IsLaterThan { Value = day }.Accept(day));
+
+            var pick = new GridControlPickFilter();
+            pick.IncludedValues.Add(DBNull.Value);
+            pick.IncludedValues.Add("a");
+            Assert.True(pick.Accept(null));
+            Assert.False(pick.Accept("b"));
+            Assert.True(new GridControlDateTimePickFilter { IncludedValues = { DBNull.Value } }.Accept(null));
+        }
+
+        [Fact]
+        public void TheKeyServiceAnswerIsParsed()
+        {
+            int port = new Random().Next(20000, 60000);
+            using (var listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                string asked = null;
+                var serve = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var context = listener.GetContext();
+                    asked = context.Request.Url.AbsolutePath;
+                    byte[] body = Encoding.UTF8.GetBytes("{\"Key\":\"a2V5\",\"IV\":\"aXY=\"}");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                });
+                Environment.SetEnvironmentVariable("ALVOVIO_KEY_DECRYPT_SERVER", "http://127.0.0.1:" + port);
+                try
+                {
+                    var type = typeof(XmlFormatter).Assembly.GetType("Alvovio.Diag.Ui.Net4.InternalDecryptSource");
+                    object source = Activator.CreateInstance(type, true);
+                    object decryption = type.GetMethod("GetDecryption", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(source, new object[] { "report-1" });
+                    serve.Wait();
+                    Assert.Equal("/api/decrypt/report-1", asked);
+                    Assert.Equal("a2V5", decryption.GetType().GetProperty("Key").GetValue(decryption));
+                    Assert.Equal("aXY=", decryption.GetType().GetProperty("IV").GetValue(decryption));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("ALVOVIO_KEY_DECRYPT_SERVER", null);
+                }
+            }
+        }
     }
 }
