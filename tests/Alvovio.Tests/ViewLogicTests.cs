@@ -148,5 +148,33 @@ namespace Alvovio.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ThePluginListSkipsBadEntries()
+        {
+            string list = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SymDiagViewerPlugins.xml");
+            File.WriteAllText(list, @"<Plugins>
+  <Plugin Name='NoType'><AssemblyName>Alvovio.Tests.dll</AssemblyName><DataType>A.B</DataType></Plugin>
+  <Plugin Name='Report' Type='Report'><AssemblyName>Alvovio.Tests.dll</AssemblyName><DataType>A.B</DataType></Plugin>
+  <Plugin Name='Missing' Type='Tool'><AssemblyName>NoSuch.dll</AssemblyName><DataType>A.B</DataType></Plugin>
+  <Plugin Name='Good' Type='Tool'><AssemblyName>Alvovio.Tests.dll</AssemblyName><DataType>A.B</DataType></Plugin>
+</Plugins>");
+            App.Current = new TestApp();
+            try
+            {
+                var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+                typeof(ViewTree).GetMethod("LoadToolPlugins", flags).Invoke(null, new object[] { new ViewTreeItem() });
+                Func<string, Diag.Plugins.ToolInfo> tool = name => (Diag.Plugins.ToolInfo)typeof(ViewTree).GetMethod("GetToolInfo", flags).Invoke(null, new object[] { name });
+                Assert.Null(tool("NoType"));
+                Assert.Null(tool("Report"));
+                Assert.Null(tool("Missing"));
+                Assert.Equal("A.B", tool("Good").ControlType);
+            }
+            finally
+            {
+                App.Current = null;
+                File.Delete(list);
+            }
+        }
     }
 }
