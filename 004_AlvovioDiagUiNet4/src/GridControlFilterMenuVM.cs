@@ -499,7 +499,7 @@ namespace Alvovio.Diag.Ui.Net4
                     value = (value as GridControlDateTimeCell).FilterValue; //Ignore time of day so that all day on 12/17/2014 aggregates as it should.
 
                 // With no pick filter yet, every value starts checked.
-                bool is_checked = (pickfilter == null || pickfilter.IncludedValues.Contains(value));
+                bool is_checked = (pickfilter == null || pickfilter.IncludedValues.Contains(value ?? (object)System.DBNull.Value));
                 PickValues.Add(new PickValue { Value = value, IsChecked = is_checked, SelectAllBox = _SelectAllValue });
             }
         }

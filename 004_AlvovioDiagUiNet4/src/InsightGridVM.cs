@@ -144,7 +144,7 @@ namespace Alvovio.Diag.Ui.Net4
 
             public override string Title
             {
-                get { return "Insight_LT"; }
+                get { return "Insight_LT".Translate(); }
             }
         }
 

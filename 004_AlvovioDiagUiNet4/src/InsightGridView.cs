@@ -51,10 +51,10 @@ namespace Alvovio.Diag.Ui.Net4
         {
             _Table = new GridControlTable();
             _Table.DefaultSortColumnIndex = 1;
-            // We do not want FileName (the first column) to sort in a SQLite way ... so set it to null
+            // The first column is the SmrLpFile row id that InsightClicked looks up, so set its type to null
             _Table.Load(GetDataTable(useStreaming), null, null, -1, -1);
-            // A null DataType makes the FileName column compare as plain strings.
-            _Table.Columns[0].DataType = null;  // Set FileName to sort as a string
+            // A null DataType keeps the row id column out of the grid, copies and exports.
+            _Table.Columns[0].DataType = null;  // Hide the row id column
         }
 
     }

@@ -96,7 +96,7 @@ namespace Alvovio.Diag.Ui.Net4.Xlsx
         {
             var data = new S.SheetData();
             data.Append(Row(Table.Columns.Cast<DataColumn>().Select(c => (object)c.ColumnName)));
-            foreach (DataRow row in Table.Rows) data.Append(Row(row.ItemArray));
+            foreach (DataRow row in (Table as Alvovio.Diag.Framework.DataTableStreamingBase)?.Rows ?? Table.Rows.Cast<DataRow>()) data.Append(Row(row.ItemArray));
             return data;
         }
 

@@ -80,5 +80,45 @@ namespace Alvovio.Tests
             Assert.Equal(SdVersion.Result.Same, version.CompareTo("3.0.5.1"));
             Assert.Equal(SdVersion.Result.Same, new SdVersion(SdVersion.Type.MajorMinor, "3.0.5.1").CompareTo("3.0.9.9"));
         }
+
+        /// <summary>A web request answered from memory: the version file the update check reads.</summary>
+        private class VersionFileRequest : System.Net.WebRequest, System.Net.IWebRequestCreate
+        {
+            public static string Body;
+            private System.Net.WebHeaderCollection _Headers = new System.Net.WebHeaderCollection();
+
+            public System.Net.WebRequest Create(Uri uri) { return new VersionFileRequest(); }
+            public override System.Net.WebHeaderCollection Headers { get { return _Headers; } set { _Headers = value; } }
+            public override System.Net.WebResponse GetResponse()
+            {
+                if (Body == null) throw new System.Net.WebException("unreachable");
+                return new Response();
+            }
+
+            private class Response : System.Net.WebResponse
+            {
+                public override Stream GetResponseStream() { return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Body)); }
+            }
+        }
+
+        [Fact]
+        public void TheUpdateCheckReadsTheVersionFile()
+        {
+            System.Net.WebRequest.RegisterPrefix("https:", new VersionFileRequest());
+            var web = new Diag.Ui.Net4.WebVersion { DLFileDir = "/tmp" };
+            VersionFileRequest.Body = "3.0.5.1,Setup_New.msi,MD5:0123abcd";
+            web.CheckWebVersion("2.1.0.0");
+            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Newer, web.Status);
+            Assert.Equal("3.0.5.1", web.Version.ToString());
+            Assert.Equal("/tmp/Setup_New.msi", web.DLFileFullName);
+            web.CheckWebVersion("3.0.5.1");
+            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Older, web.Status);
+            VersionFileRequest.Body = "3.0.5.1,../evil.msi,MD5:0123abcd";
+            web.CheckWebVersion("2.1.0.0");
+            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Unknown, web.Status);
+            VersionFileRequest.Body = null;
+            web.CheckWebVersion("2.1.0.0");
+            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Unknown, web.Status);
+        }
     }
 }

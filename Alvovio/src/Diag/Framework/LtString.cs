@@ -7,7 +7,7 @@ namespace Alvovio.Diag.Framework
     /// A text of the user interface named by its id (Name_LT), shown in App.Current.Iso: from Texts,
     /// else from the language database; an id with no text shows as itself.
     /// </summary>
-    public class LtString : IComparable<LtString>
+    public class LtString : IComparable<LtString>, IComparable
     {
         /// <summary>Texts the program sets itself; they come before the language database.</summary>
         public static readonly Dictionary<string, string> Texts = new Dictionary<string, string>();
@@ -55,6 +55,8 @@ namespace Alvovio.Diag.Framework
         {
             return that == null ? 1 : string.Compare(Text, that.Text, StringComparison.CurrentCulture);
         }
+
+        public int CompareTo(object that) { return CompareTo(that as LtString); }
 
         public static implicit operator LtString(string id)
         {

@@ -34,6 +34,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             m_NativePath = row[12].ToString();
             IsComplete = SdConvert.ChangeType(row[13], false);
             FileAccessPermission = SdConvert.ChangeType(row[14], UnixFileAccessPermissions.None);
+            m_HasPermission = !(row[14] is System.DBNull);
             OwnerUserId = SdConvert.ChangeType(row[15], 0L);
             OwnerGroupId = SdConvert.ChangeType(row[16], 0L);
         }
