@@ -431,7 +431,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             get
             {
-                uint tag = _item.ReparseTag;
+                uint tag = _item == null ? 0 : _item.ReparseTag;
                 // These two reparse tags mark a symbolic link and a mount point; any other tag,
                 // including zero, is not treated as a link.
                 if (tag == 0xA000000Cu ||
@@ -676,7 +676,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             get
             {
-                return _item.HasPermissions;
+                return _item != null && _item.HasPermissions;
             }
         }
 

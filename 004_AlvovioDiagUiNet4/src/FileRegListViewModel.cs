@@ -230,10 +230,12 @@ namespace Alvovio.Diag.Ui.Net4
         }
         internal void OnSelectionChanged()
         {
+            View.Permissions.ViewModel.SetForObject(SelectedItem);
         }
 
         public void SetPermissions(string Path, ObservableCollection<string> Permissions)
         {
+            View.Permissions.ViewModel.SetPermissionsData(Path, Permissions);
 
         }
 

@@ -42,6 +42,8 @@ namespace Alvovio.Diag.Ui.Net4
                 // is passed on.
                 GridControlColumn column = header.Column.Header as GridControlColumn;
                 ViewModel.ContextMenuColumn = column;
+                // A header's DataContext is its column, so the header menu is pointed at this view model.
+                header.ContextMenu.DataContext = ViewModel;
             }
         }
 

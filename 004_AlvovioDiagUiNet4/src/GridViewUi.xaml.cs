@@ -509,7 +509,7 @@ namespace Alvovio.Diag.Ui.Net4
 
                             // Streaming is tried only when no column needs converting; if it
                             // fails, the code falls back to loading everything.
-                            if (useStreaming && field_converters.Count == 0 && displayTypes.Count == 0)
+                            if (useStreaming && field_converters.Count == 0 && (displayTypes?.Count ?? 0) == 0)
                             {
                                 try
                                 {

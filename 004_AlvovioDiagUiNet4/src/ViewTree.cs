@@ -208,6 +208,7 @@ namespace Alvovio.Diag.Ui.Net4
                                 ViewTreeItem item = new ViewTreeItem(0, toolinfo.Name, "SdvData.Tool");
                                 // A tool node has ViewRowId 0 and DisplayedBy "SdvData.Tool".
                                 // GetToolInfo finds the tool's details by this same name.
+                                item.Parent = parentitem;
                                 parentitem.Children.Add(item);
 
                             }

@@ -188,6 +188,18 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void TheFileExplorerAndTheCollectedFilesListReadTheCollectedFiles()
+        {
+            var roots = Diag.Os.DirectoryInfo.LookupWithConditions(_Report.Db, new SqlWhere().And(Diag.Tables.FsDirectories.ParentDirectory_LTH, SqlWhere.Operator.Equals, 0));
+            Assert.Equal("/", Assert.Single(roots).NativePath);
+            var collected = Diag.Os.FileInfo.LookupAllWithCollectedContents(_Report.Db);
+            var lsblk = Assert.Single(collected, f => f.Name == "lsblk");
+            Assert.False(string.IsNullOrEmpty(lsblk.GetPathInArchive()));
+            var item = new Diag.Ui.Net4.FileDirItemModel(lsblk);
+            Assert.Equal((long)lsblk.Size, item.GetValue((int)Diag.Ui.Net4.FileDirItemModel.Columns.FileSizeInBytes, _Report.Db));
+        }
+
+        [Fact]
         public void TheViewerOpensTheReportAndExtractsItsFiles()
         {
             App.Current = new TestApp { CmdLine = new CmdLine(new[] { _Report.Sdr, "-extract" }) };

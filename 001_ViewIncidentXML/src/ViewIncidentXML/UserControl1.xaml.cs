@@ -183,7 +183,11 @@ namespace ViewIncidentXML
 
         public void LT_To_File_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            SdMessageBox.Show("Tools plugin menu works");
+            // File Export: the loaded file, as shown in the Text tab, saved where the user picks.
+            string shown = System.IO.Path.Combine(TempLocation ?? string.Empty, "xml_test_sfc.xml");
+            var dlg = new System.Windows.Forms.SaveFileDialog { Title = "File Export", Filter = "XML (*.xml)|*.xml", FileName = System.IO.Path.GetFileName(IncidentXMLFileName.Text) };
+            if (!File.Exists(shown)) SdMessageBox.Show("Load an incident XML file first.");
+            else if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK) File.Copy(shown, dlg.FileName, true);
         }
 
         private void buttonSearch_Click(object sender, System.Windows.RoutedEventArgs e)

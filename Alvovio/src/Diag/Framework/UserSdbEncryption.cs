@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         public static string Decrypt(string text, UserSdbKey key)
         {
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(text) || key == null || !key.IsValid)
                 return text;
             byte[] data;
             try
