@@ -8,7 +8,7 @@ using Alvovio.Help;
 using CmdLine = Alvovio.Diag.Framework.CmdLine;
 using Xunit;
 
-// The collector's start uses the process' report and temp folder: its runs must not overlap.
+// The tests share the process' report, temp folder and App.Current: they must not overlap.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Alvovio.Tests
@@ -24,9 +24,24 @@ namespace Alvovio.Tests
         public CollectorReport()
         {
             Directory.CreateDirectory(Dir);
-            ExitCode = Help.DC.Nix.Program.Main(new[] { Sdr });
+            ExitCode = RunCollector(Sdr);
             ZipFile.ExtractToDirectory(Sdr, Path.Combine(Dir, "x"));
             Db = new Db(Path.Combine(Dir, "x", "Report.sdb"));
+        }
+
+        /// <summary>
+        /// Runs the collector's start as its own process, as it is run on a machine (Mono's XAML
+        /// reader fails in a process that has loaded WindowsBase, as the viewer's tests do).
+        /// </summary>
+        public static int RunCollector(params string[] args)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LinuxCollector.exe");
+            var info = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" \"" + string.Join("\" \"", args) + "\"") { UseShellExecute = false };
+            using (var process = System.Diagnostics.Process.Start(info))
+            {
+                process.WaitForExit();
+                return process.ExitCode;
+            }
         }
 
         public DataRowCollection Rows(string statement)

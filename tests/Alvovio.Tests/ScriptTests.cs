@@ -36,7 +36,7 @@ namespace Alvovio.Tests
   </ScNixCmds>
 </Script>");
             string sdr = Path.Combine(Dir, "report.sdr");
-            Assert.Equal(0, Help.DC.Nix.Program.Main(new[] { sdr, script }));
+            Assert.Equal(0, CollectorReport.RunCollector(sdr, script));
             ZipFile.ExtractToDirectory(sdr, Path.Combine(Dir, "x"));
             Db = new Db(Path.Combine(Dir, "x", "Report.sdb"));
         }

@@ -176,5 +176,37 @@ namespace Alvovio.Tests
                 File.Delete(list);
             }
         }
+
+        [Fact]
+        public void WorkbookSheetsHaveUniqueNamesAndTheirRows()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Name");
+            table.Columns.Add("Size", typeof(long));
+            table.Rows.Add("a", 5L);
+            try
+            {
+                using (var workbook = new Diag.Ui.Net4.Xlsx.Workbook(path))
+                {
+                    workbook.Sheets.Add(new Diag.Ui.Net4.Xlsx.Worksheet(workbook, "Os:Files", table));
+                    workbook.Sheets.Add(new Diag.Ui.Net4.Xlsx.Worksheet(workbook, "os:files", table.Copy()));
+                    workbook.FinishSave();
+                }
+                using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(path, false))
+                {
+                    var book = document.WorkbookPart;
+                    var sheets = new List<string>();
+                    foreach (DocumentFormat.OpenXml.Spreadsheet.Sheet sheet in book.Workbook.Sheets) sheets.Add(sheet.Name);
+                    Assert.Equal(new[] { "Os-Files", "os-files (2)" }, sheets);
+                    var part = (DocumentFormat.OpenXml.Packaging.WorksheetPart)book.GetPartById(((DocumentFormat.OpenXml.Spreadsheet.Sheet)book.Workbook.Sheets.FirstChild).Id);
+                    Assert.Equal("NameSizea5", part.Worksheet.InnerText);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
