@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Alvovio.Diag.DC.Nix;
@@ -207,6 +208,51 @@ namespace Alvovio.Tests
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void CompareCommandsPassTheBinderAndOtherTypesDoNot()
+        {
+            var pipe = ComparisonPipe.Current;
+            var formatter = (System.Runtime.Serialization.Formatters.Binary.BinaryFormatter)typeof(ComparisonPipe)
+                .GetField("_Formatter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(pipe);
+            var stream = new MemoryStream();
+            formatter.Serialize(stream, new CompareCmd(CompareCmdAction.Selectview, new SortColumnCmdData { ColumnName = "Name_LTH", bIsAscending = true }));
+            stream.Position = 0;
+            var cmd = (CompareCmd)formatter.Deserialize(stream);
+            Assert.Equal(CompareCmdAction.Selectview, cmd.action);
+            Assert.Equal("Name_LTH", ((SortColumnCmdData)cmd.data).ColumnName);
+
+            stream = new MemoryStream();
+            formatter.Serialize(stream, new CompareCmd(CompareCmdAction.Selectview, new System.Collections.ArrayList { "x" }));
+            stream.Position = 0;
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => formatter.Deserialize(stream));
+        }
+
+        [Fact]
+        public void TheViewTreeSplitsPathsAndLiftsTheChildrenOfNamelessNodes()
+        {
+            var tree = (ViewTree)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ViewTree));
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            Func<string, object[]> split = path =>
+            {
+                var args = new object[] { path, null };
+                return new[] { typeof(ViewTree).GetMethod("SplitPath", flags).Invoke(tree, args), args[1] };
+            };
+            Assert.Equal(new object[] { @"Os_LT\Network_LT", "KernelRoute_LT" }, split(@"Os_LT\Network_LT\KernelRoute_LT"));
+            Assert.Equal(new object[] { null, "Os_LT" }, split("Os_LT"));
+
+            var nameless = new ViewTreeItem { Name = "" };
+            nameless.Children.Add(new ViewTreeItem { Name = "B" });
+            var level = new System.Collections.ObjectModel.ObservableCollection<ViewTreeItem> { new ViewTreeItem { Name = "A" }, nameless };
+            typeof(ViewTree).GetMethod("CollapseEmptyNodes", flags).Invoke(tree, new object[] { level });
+            Assert.Equal(new[] { "A", "B" }, level.Select(i => i.Name.Id));
+            Assert.Equal(1, level[1].Priority);
+            typeof(ViewTree).GetMethod("AddSeparators", flags).Invoke(tree, new object[] { level });
+            Assert.IsType<ViewTreeSeparator>(level[2]);
+            var sorted = level.ToList();
+            sorted.Sort((a, b) => (int)typeof(ViewTreeItem).GetMethod("SortFn", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { a, b }));
+            Assert.Equal("B", sorted[0].Name.Id);
         }
     }
 }
