@@ -176,6 +176,7 @@ namespace Alvovio.Tests
             One("SELECT MountPoint_LTH FROM NixFilesystemTbl");
             Assert.Equal("SdvData.FileExp", _Report.ViewOf(@"Files_LT\FileExplorer_LT"));
             Assert.Equal("SdvData.CollectedFiles", _Report.ViewOf(@"Files_LT\CollectedFiles_LT"));
+            Assert.Equal("SdvData.NoDisplay", _Report.ViewOf("CustomTools_LT"));
         }
 
         private object ViewObject(string path)
