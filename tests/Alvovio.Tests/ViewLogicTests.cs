@@ -254,5 +254,24 @@ namespace Alvovio.Tests
             sorted.Sort((a, b) => (int)typeof(ViewTreeItem).GetMethod("SortFn", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { a, b }));
             Assert.Equal("B", sorted[0].Name.Id);
         }
+
+        private static IComparable Cell(string type, object value)
+        {
+            var cell = Activator.CreateInstance(typeof(XmlFormatter).Assembly.GetType("Alvovio.Diag.Ui.Net4." + type), true);
+            cell.GetType().GetProperty("Value").SetValue(cell, value);
+            return (IComparable)cell;
+        }
+
+        [Fact]
+        public void CellsSortEmptyFirstThenByValue()
+        {
+            Assert.True(Cell("GridControlIntCell", 5L).CompareTo(Cell("GridControlIntCell", 7L)) < 0);
+            Assert.True(Cell("GridControlIntCell", null).CompareTo(Cell("GridControlIntCell", 7L)) < 0);
+            Assert.Equal(0, Cell("GridControlIntCell", null).CompareTo(Cell("GridControlIntCell", null)));
+            Assert.True(Cell("GridControlStringCell", "b").CompareTo(Cell("GridControlStringCell", "a")) > 0);
+            Assert.True(Cell("GridControlStringCell", "a").CompareTo(null) > 0);
+            var time = Cell("GridControlDateTimeCell", new DateTime(2020, 1, 2, 3, 4, 5, 678));
+            Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), time.GetType().GetProperty("FilterValue").GetValue(time));
+        }
     }
 }
