@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 using (var sql = new Sql(db, SdGroupsTbl.ToString()))
                 {
-                    sql.AddFields(SdGroupsTbl.ItemUID_LTH);
+                    sql.AddFieldKeyword(SdGroupsTbl.ItemUID_LTH, SqlInst.Keyword.DISTINCT);
                     sql.Where.And(SdGroupsTbl.TypeI_LTHD, SqlWhere.Operator.Equals, SdGroupsTbl.ItemType.File);
                     // Only group rows of type 1 whose group is in the list are read.
                     sql.Where.And(SdGroupsTbl.Group_LTH, SqlWhere.Operator.In, list.Groups);

@@ -174,7 +174,7 @@ namespace Alvovio.Diag.Ui.Net4
                 StringBuilder computerName = new StringBuilder();
                 if (this.IsNamePrepended)
                 {
-                    computerName.Append(DbVarClass<SystemInformation>.Lookup(db, App.Current.ExecutionDir).ComputerName);
+                    computerName.Append(DbVarClass<SystemInformation>.Lookup(db, App.Current.ExecutionDir)?.ComputerName);
                     // Characters not allowed in file names are stripped from the computer name, so
                     // it can be used as a file prefix.
                     foreach (char c in System.IO.Path.GetInvalidFileNameChars())

@@ -280,7 +280,7 @@ namespace Alvovio.Diag.Ui.Net4
                             }
 
                             new_row = dt.NewRow();
-                            StTaskFlags taskFlags = (StTaskFlags)(Int32)(row[6]);
+                            StTaskFlags taskFlags = (StTaskFlags)Convert.ToInt32(row[6]);
                             new_row[0] = !taskFlags.HasFlag(StTaskFlags.Disabled);
                             new_row[1] = row[0];
                             new_row[2] = row[1];
@@ -293,14 +293,14 @@ namespace Alvovio.Diag.Ui.Net4
                             }
                             else
                             {
-                                new_row[3] = ((TaskSchedulerApi.TaskTriggerType)(Int32)(row[7])).ToString();
+                                new_row[3] = ((TaskSchedulerApi.TaskTriggerType)Convert.ToInt32(row[7])).ToString();
                             }
-                            new_row[4] = (StTaskStatus)(Int32)(row[2]);
+                            new_row[4] = (StTaskStatus)Convert.ToInt32(row[2]);
                             // DateTime.MinValue means the task never ran, so it shows as an empty
                             // cell instead of a date.
-                            new_row[5] = ((DateTime)row[3]).Equals(DateTime.MinValue) ? DBNull.Value : row[3];
+                            new_row[5] = SdConvert.ChangeType<DateTime>(row[3]).Equals(DateTime.MinValue) ? DBNull.Value : (object)SdConvert.ChangeType<DateTime>(row[3]);
                             new_row[6] = row[4];
-                            new_row[7] = ((DateTime)row[5]).Equals(DateTime.MinValue) ? DBNull.Value : row[5];
+                            new_row[7] = SdConvert.ChangeType<DateTime>(row[5]).Equals(DateTime.MinValue) ? DBNull.Value : (object)SdConvert.ChangeType<DateTime>(row[5]);
                             new_row[8] = taskFlags.ToString();
 
                             prev_row = row;
@@ -557,7 +557,7 @@ namespace Alvovio.Diag.Ui.Net4
             foreach (DataRow dataRow in dt.Rows)
             {
                 for (int i = 0; i < dt.Columns.Count; i++)
-                    dataRow[i] = UserSdbEncryption.Decrypt(dataRow[i].ToString(), decryptKey);
+                    if (dataRow[i] is string) dataRow[i] = UserSdbEncryption.Decrypt(dataRow[i].ToString(), decryptKey);
             }
             return dt;
         }
@@ -579,7 +579,7 @@ namespace Alvovio.Diag.Ui.Net4
             foreach (DataRow dataRow in dt.Rows)
             {
                 foreach (var columnIndex in columnsToDecrypt)
-                    dataRow[columnIndex] = UserSdbEncryption.Decrypt(dataRow[columnIndex].ToString(), decryptKey);
+                    if (dataRow[columnIndex] is string) dataRow[columnIndex] = UserSdbEncryption.Decrypt(dataRow[columnIndex].ToString(), decryptKey);
             }
             return dt;
         }

@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 foreach (GridControlRow selected in GridBaseVM.GetSelectedRowsInDisplayOrder())
                 {
-                    SmrLpFile infected_file = SmrLpFile.Lookup(db, (long)selected.Values[0]);
+                    SmrLpFile infected_file = SmrLpFile.Lookup(db, Convert.ToInt64(selected.Values[0]));
                     infected_file_list.Add(new LpSmrItem(infected_file, true));
                 }
             }

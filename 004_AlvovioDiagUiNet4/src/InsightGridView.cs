@@ -54,7 +54,7 @@ namespace Alvovio.Diag.Ui.Net4
             // The first column is the SmrLpFile row id that InsightClicked looks up, so set its type to null
             _Table.Load(GetDataTable(useStreaming), null, null, -1, -1);
             // A null DataType keeps the row id column out of the grid, copies and exports.
-            _Table.Columns[0].DataType = null;  // Hide the row id column
+            if (_Table.Columns.Count > 0) _Table.Columns[0].DataType = null;  // Hide the row id column
         }
 
     }

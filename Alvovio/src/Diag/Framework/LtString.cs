@@ -23,7 +23,10 @@ namespace Alvovio.Diag.Framework
             SetTranslation(iso, dblang);
         }
 
-        public string Id { get; private set; }
+        /// <summary>For XmlSerializer (a view's column header keeps its id).</summary>
+        public LtString() { }
+
+        public string Id { get; set; }
 
         /// <summary>The text SetTranslation found, else the text of the id.</summary>
         public string Text

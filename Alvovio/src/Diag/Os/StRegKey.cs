@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 
@@ -90,7 +91,7 @@ namespace Alvovio.Diag.Os
             var sql = new Sql<RegistryKeyTbl>(db);
             sql.Join(SqlInst.JoinType.Inner, SdGroupsTbl.ItemUID_LTH, RegistryKeyTbl.UID);
             sql.Where.And(SdGroupsTbl.TypeI_LTHD, SqlWhere.Operator.Equals, SdGroupsTbl.ItemType.RegKey).And(SdGroupsTbl.Group_LTH, SqlWhere.Operator.In, groups);
-            return ReadRows(sql, r => new StRegKey(r), Columns);
+            return ReadRows(sql, r => new StRegKey(r), Columns).GroupBy(k => k.UID).Select(g => g.First()).ToList();
         }
     }
 }

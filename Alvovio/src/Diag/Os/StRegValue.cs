@@ -67,7 +67,7 @@ namespace Alvovio.Diag.Os
             var sql = new Sql<RegistryValueTbl>(db);
             sql.Join(SqlInst.JoinType.Inner, SdGroupsTbl.ItemUID_LTH, RegistryValueTbl.UID);
             sql.Where.And(SdGroupsTbl.TypeI_LTHD, SqlWhere.Operator.Equals, SdGroupsTbl.ItemType.RegValue).And(SdGroupsTbl.Group_LTH, SqlWhere.Operator.In, groups);
-            return ReadRows(sql, r => new StRegValue(r), Columns);
+            return ReadRows(sql, r => new StRegValue(r), Columns).GroupBy(v => v.UID).Select(g => g.First()).ToList();
         }
     }
 }
