@@ -98,5 +98,25 @@ namespace Alvovio.Tests
             using (var other = new Db(_Path))
                 Assert.Equal(1, new Sql(other, "DbVarTbl").ExecuteRows().Rows.Count);
         }
+
+        [Fact]
+        public void InListsAndAKeyInTwoGroupsIsListedOnce()
+        {
+            var key = new Sql<RegistryKeyTbl>(_Db);
+            key.AddField(RegistryKeyTbl.UID, 42L);
+            key.AddField(RegistryKeyTbl.Name_LTH, "Run");
+            key.Insert();
+            foreach (string group in new[] { "Startup", "Autoruns", "Other" })
+            {
+                var member = new Sql<SdGroupsTbl>(_Db);
+                member.AddField(SdGroupsTbl.Group_LTH, group);
+                member.AddField(SdGroupsTbl.TypeI_LTHD, (int)SdGroupsTbl.ItemType.RegKey);
+                member.AddField(SdGroupsTbl.ItemUID_LTH, 42L);
+                member.Insert();
+            }
+            var keys = Diag.Os.StRegKey.LookupItemsInGroup(_Db, new[] { "Startup", "Autoruns" });
+            Assert.Equal(42L, Assert.Single(keys).UID);
+            Assert.Empty(Diag.Os.StRegKey.LookupItemsInGroup(_Db, new[] { "None" }));
+        }
     }
 }
