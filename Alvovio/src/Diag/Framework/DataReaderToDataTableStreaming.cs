@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Mono.Data.Sqlite;
 
 namespace Alvovio.Diag.Framework
 {
@@ -9,9 +8,8 @@ namespace Alvovio.Diag.Framework
     {
         public static DataTable SetDataTable(Db db, string statement)
         {
-            try
+            return db.Run(statement, null, cmd =>
             {
-                using (var cmd = db.Command(statement, null))
                 using (var reader = cmd.ExecuteReader())
                 {
                     var table = new DataTable();
@@ -21,8 +19,7 @@ namespace Alvovio.Diag.Framework
                     table.EndLoadData();
                     return table;
                 }
-            }
-            catch (SqliteException ex) { throw new DbException(ex.Message + " [" + statement + "]", ex); }
+            });
         }
 
         /// <summary>A column for each field of the reader, of its type (object when the database gives none).</summary>

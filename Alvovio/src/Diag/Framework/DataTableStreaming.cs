@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using Mono.Data.Sqlite;
 
 namespace Alvovio.Diag.Framework
 {
@@ -18,13 +17,12 @@ namespace Alvovio.Diag.Framework
         {
             _Db = db;
             _Statement = statement;
-            try
+            db.Run(statement, null, cmd =>
             {
-                using (var cmd = db.Command(statement, null))
                 using (var reader = cmd.ExecuteReader())
                     DataReaderToDataTableStreaming.AddColumns(this, reader);
-            }
-            catch (SqliteException ex) { throw new DbException(ex.Message + " [" + statement + "]", ex); }
+                return this;
+            });
         }
 
         public override IEnumerable<DataRow> Rows

@@ -64,11 +64,20 @@ namespace Alvovio.Diag.Framework
             return cmd;
         }
 
-        public DataTable Rows(string statement, IList<object> values)
+        /// <summary>Runs a statement through run; a failing statement throws a DbException naming it.</summary>
+        public T Run<T>(string statement, IList<object> values, Func<SqliteCommand, T> run)
         {
             try
             {
-                using (var cmd = Command(statement, values))
+                using (var cmd = Command(statement, values)) return run(cmd);
+            }
+            catch (SqliteException ex) { throw new DbException(ex.Message + " [" + statement + "]", ex); }
+        }
+
+        public DataTable Rows(string statement, IList<object> values)
+        {
+            return Run(statement, values, cmd =>
+            {
                 using (var reader = cmd.ExecuteReader())
                 {
                     var table = new DataTable();
@@ -82,8 +91,7 @@ namespace Alvovio.Diag.Framework
                     }
                     return table;
                 }
-            }
-            catch (SqliteException ex) { throw new DbException(ex.Message + " [" + statement + "]", ex); }
+            });
         }
 
         static object ToDbValue(object value)

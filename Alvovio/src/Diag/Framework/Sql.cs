@@ -199,21 +199,13 @@ namespace Alvovio.Diag.Framework
         private object Scalar(string statement, IList<object> values)
         {
             Prepare();
-            try
-            {
-                using (var cmd = Db.Command(statement, values)) return cmd.ExecuteScalar();
-            }
-            catch (Mono.Data.Sqlite.SqliteException ex) { throw new DbException(ex.Message + " [" + statement + "]", ex); }
+            return Db.Run(statement, values, cmd => cmd.ExecuteScalar());
         }
 
         private int Run(string statement, IList<object> values)
         {
             Prepare();
-            try
-            {
-                using (var cmd = Db.Command(statement, values)) return cmd.ExecuteNonQuery();
-            }
-            catch (Mono.Data.Sqlite.SqliteException ex) { throw new DbException(ex.Message + " [" + statement + "]", ex); }
+            return Db.Run(statement, values, cmd => cmd.ExecuteNonQuery());
         }
 
         /// <summary>Creates every table this statement names.</summary>
