@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
@@ -13,10 +12,9 @@ namespace Alvovio.Diag.Ui.Net4
     {
         private const string KeyDecryptServer = "https://keys.vendor.example";
 
-        /// <summary>The key service; the setting ALVOVIO_KEY_DECRYPT_SERVER (environment) points it at another server, such as a test's.</summary>
         internal override string Url
         {
-            get { return Environment.GetEnvironmentVariable("ALVOVIO_KEY_DECRYPT_SERVER") ?? KeyDecryptServer; }
+            get { return KeyDecryptServer; }
         }
 
         internal override SourceType UrlType

@@ -92,6 +92,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             this.LinkCount = (uint)SdConvert.ChangeType(row[offset + 32], 0);
             this.OwnerGroupId = SdConvert.ChangeType(row[offset + 33], 0);
             this.OwnerUserId = SdConvert.ChangeType(row[offset + 34], 0);
+            this.IsEncrypted = SdConvert.ChangeType(row[offset + 35], false);
         }
 
         /// <summary>

@@ -62,6 +62,10 @@ namespace Alvovio.Tests
             Assert.Equal(Hex(SHA1.Create(), path), info.SHA1, StringComparer.OrdinalIgnoreCase);
             Assert.Equal(Hex(SHA256.Create(), path), info.SHA256, StringComparer.OrdinalIgnoreCase);
             Assert.Equal(1L, Sql.ExecuteScalar<long>(_Db, "SELECT COUNT(*) FROM FsFiles"));
+            Assert.False(info.IsEncrypted);
+            info.IsEncrypted = true;
+            info.UpdateIsEncrypted(_Db);
+            Assert.True(Alvovio.Diag.Os.FileInfo.Lookup(_Db, uid).IsEncrypted);
         }
 
         [Fact]

@@ -115,13 +115,21 @@ namespace Alvovio.Tests
             Assert.True(new GridControlDateTimePickFilter { IncludedValues = { DBNull.Value } }.Accept(null));
         }
 
+        /// <summary>Sends the key service's requests to the test's listener.</summary>
+        private class KeyServiceRequest : System.Net.IWebRequestCreate
+        {
+            public static int Port;
+            public System.Net.WebRequest Create(Uri uri) { return System.Net.WebRequest.CreateHttp("http://127.0.0.1:" + Port + uri.PathAndQuery); }
+        }
+
         [Fact]
         public void TheKeyServiceAnswerIsParsed()
         {
-            int port = new Random().Next(20000, 60000);
+            KeyServiceRequest.Port = new Random().Next(20000, 60000);
+            System.Net.WebRequest.RegisterPrefix("https://keys.vendor.example/", new KeyServiceRequest());
             using (var listener = new System.Net.HttpListener())
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Prefixes.Add("http://127.0.0.1:" + KeyServiceRequest.Port + "/");
                 listener.Start();
                 string asked = null;
                 var serve = System.Threading.Tasks.Task.Run(() =>
@@ -132,21 +140,13 @@ namespace Alvovio.Tests
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 });
-                Environment.SetEnvironmentVariable("ALVOVIO_KEY_DECRYPT_SERVER", "http://127.0.0.1:" + port);
-                try
-                {
-                    var type = typeof(XmlFormatter).Assembly.GetType("Alvovio.Diag.Ui.Net4.InternalDecryptSource");
-                    object source = Activator.CreateInstance(type, true);
-                    object decryption = type.GetMethod("GetDecryption", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(source, new object[] { "report-1" });
-                    serve.Wait();
-                    Assert.Equal("/api/decrypt/report-1", asked);
-                    Assert.Equal("a2V5", decryption.GetType().GetProperty("Key").GetValue(decryption));
-                    Assert.Equal("aXY=", decryption.GetType().GetProperty("IV").GetValue(decryption));
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("ALVOVIO_KEY_DECRYPT_SERVER", null);
-                }
+                var type = typeof(XmlFormatter).Assembly.GetType("Alvovio.Diag.Ui.Net4.InternalDecryptSource");
+                object source = Activator.CreateInstance(type, true);
+                object decryption = type.GetMethod("GetDecryption", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(source, new object[] { "report-1" });
+                serve.Wait();
+                Assert.Equal("/api/decrypt/report-1", asked);
+                Assert.Equal("a2V5", decryption.GetType().GetProperty("Key").GetValue(decryption));
+                Assert.Equal("aXY=", decryption.GetType().GetProperty("IV").GetValue(decryption));
             }
         }
 

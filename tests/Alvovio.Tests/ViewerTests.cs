@@ -41,7 +41,7 @@ namespace Alvovio.Tests
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".SdDb");
             using (var db = new Db(path))
             {
-                foreach (var text in new[] { new[] { "en", "Yes_LT", "Yes" }, new[] { "de", "Yes_LT", "Ja" }, new[] { "en", "No_LT", "No" } })
+                foreach (var text in new[] { new[] { "en", "Yes_LT", "Yes" }, new[] { "de", "Yes_LT", "Ja" }, new[] { "en", "No_LT", "No" }, new[] { "de", "PermissionsFor_LT", "Rechte für {1}" } })
                 {
                     var sql = new Sql<LtTextTbl>(db);
                     sql.AddField(LtTextTbl.Iso, text[0]);
@@ -61,6 +61,8 @@ namespace Alvovio.Tests
                 Assert.Equal("Ja", new LtString("Yes_LT").Text);
                 Assert.Equal("No", new LtString("No_LT").Text);
                 Assert.Equal("Maybe_LT", new LtString("Maybe_LT").Text);
+                Assert.Equal("Rechte für /etc", "PermissionsFor_LT".Format("/etc").Translate());
+                Assert.Equal("Ja", "Yes_LT".Translate());
                 Assert.Equal("de", Assert.Single(DbLang.Languages).Key);
             }
             finally

@@ -101,15 +101,23 @@ namespace Alvovio.Diag.Framework
             return options == StringSplitOptions.RemoveEmptyEntries ? Array.FindAll(parts, p => p.Length > 0) : parts;
         }
 
-        /// <summary>The text of the id s in the user interface language (App.Current.Iso).</summary>
+        private const char FormatArgSeparator = '\u001f';
+
+        /// <summary>The text of the id s (LtString.GetText); an id that Format gave its arguments gets them in {1}, {2}, ...</summary>
         public static string Translate(this string s)
         {
-            return DbLang.Translate(s, App.Current.Iso);
+            string[] parts = s.Split(FormatArgSeparator);
+            if (parts.Length == 1) return LtString.GetText(s);
+            var args = new object[parts.Length - 1];
+            Array.Copy(parts, 1, args, 0, args.Length);
+            return LtString.Format(parts[0], args);
         }
 
+        /// <summary>An id (Name_LT) keeps its arguments for Translate; any other text is filled by string.Format.</summary>
         public static string Format(this string s, params object[] args)
         {
-            return string.Format(s, args);
+            if (args.Length == 0 || !s.EndsWith("_LT")) return string.Format(s, args);
+            return s + FormatArgSeparator + string.Join(FormatArgSeparator.ToString(), args);
         }
 
         public static string Append(this string s, params string[] parts)

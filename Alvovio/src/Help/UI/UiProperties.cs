@@ -8,6 +8,7 @@ namespace Alvovio.Help.UI
     public class UiProperties
     {
         private readonly SynchronizationContext _UiContext;
+        private readonly Thread _UiThread;
 
         /// <summary>Made on the user interface thread, whose context runs InvokeUiThread's actions.</summary>
         public UiProperties(string title, Alvovio.Diag.Framework.CmdLine cmdLine, UiDotNet uiDotNet)
@@ -16,6 +17,7 @@ namespace Alvovio.Help.UI
             CmdLine = cmdLine;
             UiDotNet = uiDotNet;
             _UiContext = SynchronizationContext.Current;
+            _UiThread = Thread.CurrentThread;
         }
 
         public static UiProperties Current { get; set; }
@@ -27,7 +29,7 @@ namespace Alvovio.Help.UI
         /// <summary>Runs action on the user interface thread: queued when async, else waited for.</summary>
         public void InvokeUiThread(Action action, bool async = false)
         {
-            if (_UiContext == null || SynchronizationContext.Current == _UiContext) action();
+            if (_UiContext == null || Thread.CurrentThread == _UiThread) action();
             else if (async) _UiContext.Post(s => action(), null);
             else _UiContext.Send(s => action(), null);
         }

@@ -92,7 +92,7 @@ namespace Alvovio.Help.DataCollector.FileSys
             FsFiles.SHA256_LTH, FsFiles.SigStatusI, FsFiles.SigStatus_LTH, FsFiles.BlockAllocated_LTH,
             FsFiles.BlockSize_LTH, FsFiles.DeviceId_LTH, FsFiles.DeviceType_LTH, FsFiles.FileAccessPermission_LTH,
             FsFiles.FileSpecialAttributes_LTH, FsFiles.FileType_LTH, FsFiles.Inode_LTH, FsFiles.LinkCount_LTH,
-            FsFiles.OwnerGroupId_LTH, FsFiles.OwnerUserId_LTH
+            FsFiles.OwnerGroupId_LTH, FsFiles.OwnerUserId_LTH, FsFiles.IsEncrypted_LTH
         };
 
         /// <summary>The file of that UID, or null when the report has none.</summary>
