@@ -53,11 +53,14 @@ namespace Alvovio.Tests
         {
             Assert.IsType<LinuxFileInfoCollector>(_Files);
             string path = _Dir + "/tree/a.txt";
+            var modified = new DateTime(2024, 5, 6, 7, 8, 9, 457, DateTimeKind.Local);
+            File.SetLastWriteTime(path, modified);
             long uid = _Files.CollectFileInfo(path, SystemView.Physical);
             Assert.Equal(uid, _Files.CollectFileInfo(path, SystemView.Physical));
             foreach (HashType hash in Enum.GetValues(typeof(HashType))) _Files.CollectFileHash(path, hash, SystemView.Physical);
             var info = FileUtils.Lookup(_Db, uid);
             Assert.Equal(8UL, info.Size);
+            Assert.Equal(modified, info.TimeModified);
             Assert.Equal(Hex(MD5.Create(), path), info.MD5, StringComparer.OrdinalIgnoreCase);
             Assert.Equal(Hex(SHA1.Create(), path), info.SHA1, StringComparer.OrdinalIgnoreCase);
             Assert.Equal(Hex(SHA256.Create(), path), info.SHA256, StringComparer.OrdinalIgnoreCase);

@@ -29,9 +29,10 @@ namespace Alvovio.Help.DataCollector.FileSys
             m_NativePath = fso.FullName;
             m_Error = 0;
             m_HasPermission = fso.CanAccess(AccessModes.R_OK);
-            m_TimeCreated = fso.LastStatusChangeTime;
-            m_TimeAccessed = fso.LastAccessTime;
-            m_TimeModified = fso.LastWriteTime;
+            Stat stat = fso.ToStat();
+            m_TimeCreated = ToDateTime(stat.st_ctime, stat.st_ctime_nsec);
+            m_TimeAccessed = ToDateTime(stat.st_atime, stat.st_atime_nsec);
+            m_TimeModified = ToDateTime(stat.st_mtime, stat.st_mtime_nsec);
             m_Attrib = fso.IsDirectory ? FileAttributes.Directory : FileAttributes.Normal;
             if (m_Name.StartsWith(".")) m_Attrib |= FileAttributes.Hidden;
             BlocksAllocate = fso.BlocksAllocated;
@@ -45,6 +46,12 @@ namespace Alvovio.Help.DataCollector.FileSys
             LinkCount = (uint)fso.LinkCount;
             OwnerGroupId = fso.OwnerGroupId;
             OwnerUserId = fso.OwnerUserId;
+        }
+
+        /// <summary>A stat time (seconds and nanoseconds) at tick precision, in local time.</summary>
+        private static DateTime ToDateTime(long seconds, long nanoseconds)
+        {
+            return NativeConvert.ToDateTime(seconds).AddTicks(nanoseconds / 100);
         }
 
         protected UnixFs(Db db, DataRow row, IDirectoryInfo parent) : base(db)
