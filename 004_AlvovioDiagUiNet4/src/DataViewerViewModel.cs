@@ -542,7 +542,7 @@ namespace Alvovio.Diag.Ui.Net4
 
             public void SetName()
             {
-                // Disconnected, Failed and Listening all count as "not comparing", so the item
+                // Stopped, Failed and Listening all count as "not comparing", so the item
                 // offers to turn comparison on. Any other state offers to turn it off.
                 if (ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Stopped ||
                     ComparisonPipe.Current.State == ComparisonPipe.ConnectionState.Failed ||

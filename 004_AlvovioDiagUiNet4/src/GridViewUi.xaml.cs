@@ -92,7 +92,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Whole-table and selected-row export are always offered; SpecificLogExport is added only
+        /// Whole-table and selected-row export are always offered; ExportWinLogEvt is added only
         /// for "SdvData.WinEvtLog".
         /// </summary>
         private ExportableViewOptions ExportType
@@ -548,8 +548,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Every cell is turned into text before decrypting, so typed columns must accept the
-        /// string it gives back.
+        /// Only text cells are decrypted; typed cells stay as they are.
         /// </summary>
         private static DataTable DecryptDt(DataTable dt)
         {

@@ -93,7 +93,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// The first column of each row holds the file's row id, which must unbox as a long for the
+        /// The first column of each row holds the file's row id, which is converted to a long for the
         /// lookup.
         /// </summary>
         void InsightClicked()

@@ -566,7 +566,7 @@ namespace Alvovio.Diag.Ui.Net4
                 using (Db db = App.Current.Sdb.OpenDb())
                 {
                     SdView viewInfo = SdView.Lookup(db, ViewRowId);
-                    // Only views that name an XML assembly produce an object. Errors are shown to
+                    // Only views that name an object type produce an object. Errors are shown to
                     // the user and give null.
                     if (!String.IsNullOrEmpty(viewInfo.ObjectType))
                         return viewInfo.GetObject(App.Current.ExecutionDir);

@@ -1219,7 +1219,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 				string s = System.Text.Encoding.Default.GetString(blob.data);
 				Blob.EncodingType new_encoding;
 				Encoding new_encoder;
-				// ASCII blobs are re-encoded into whichever of UTF-8 or UTF-16LE takes fewer
+				// ANSI blobs are re-encoded into whichever of UTF-8 or UTF-16LE takes fewer
 				// bytes, and that copy is stored as the ReplaceNuls transform.
 				if(Encoding.UTF8.GetByteCount(s) < Encoding.Unicode.GetByteCount(s))
 				{
@@ -1237,7 +1237,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 			}
 			else
 			{
-				// For non-ASCII contents, any older transform is removed and its blob emptied so a
+				// For contents in any other encoding, any older transform is removed and its blob emptied so a
 				// stale copy is not shown.
 				TextFileTransform tft = TextFileTransform.Lookup(_db, blob_id,
 					TextFileTransform.Transform.ReplaceNuls);

@@ -68,8 +68,6 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             this.ContentsHtmlID = SdConvert.ChangeType(row[offset + 19], 0L);
             this.Format = (FormatType)SdConvert.ChangeType(row[offset + 20], 0);
             this.SHA256 = row[offset + 21].ToString();
-            // This is a direct unboxing cast, so a DBNull or a stored type other than the enum's
-            // underlying type throws here, unlike the converted columns around it.
             this.SigStatus = (SigStatusType)SdConvert.ChangeType(row[offset + 22], 0);
 
             // Unix specific piece 

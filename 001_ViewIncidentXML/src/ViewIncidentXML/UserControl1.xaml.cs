@@ -97,7 +97,7 @@ namespace ViewIncidentXML
                 tNode = (System.Windows.Forms.TreeNode)treeIncidentXML.Nodes[0];
             
 
-                // Begin/EndInit wrap the recursive build so the tree is filled in one batch.
+                // BeginUpdate/EndUpdate wrap the recursive build so the tree is filled in one batch.
                 treeIncidentXML.BeginUpdate();
                 AddNode(xmlDoc.DocumentElement, tNode);
                 treeIncidentXML.EndUpdate();

@@ -104,7 +104,7 @@ namespace Alvovio.Diag.Os.Linux
     }
 
     /// <summary>
-    /// Every text starts with a space so it matches only after the service name.
+    /// Every text but the "[ + ]" and "[ - ]" markers starts with a space so it matches only after the service name.
     /// </summary>
     static readonly List<LinuxServiceText> _linuxServiceTexts = new List<LinuxServiceText>()
     {
