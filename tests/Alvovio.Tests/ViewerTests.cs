@@ -117,10 +117,10 @@ namespace Alvovio.Tests
             Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Older, web.Status);
             VersionFileRequest.Body = "3.0.5.1,../evil.msi,MD5:0123abcd";
             web.CheckWebVersion("2.1.0.0");
-            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Unknown, web.Status);
+            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Error, web.Status);
             VersionFileRequest.Body = null;
             web.CheckWebVersion("2.1.0.0");
-            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Unknown, web.Status);
+            Assert.Equal(Diag.Ui.Net4.WebVersion.WebVersionStatus.Error, web.Status);
         }
     }
 }

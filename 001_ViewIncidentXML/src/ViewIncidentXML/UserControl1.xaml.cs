@@ -135,11 +135,16 @@ namespace ViewIncidentXML
                     );
 
                 // Load the file into the TextRange. ;
-                documentTextRange.Load(fileStream, System.Windows.DataFormats.Text);
+                try
+                {
+                    documentTextRange.Load(fileStream, System.Windows.DataFormats.Text);
+                }
+                finally
+                {
+                    // Close the file stream, also when the load fails.
 
-                // Close the file stream.
-
-                fileStream.Close();
+                    fileStream.Close();
+                }
             }
             catch(XmlException xmlError)
             {

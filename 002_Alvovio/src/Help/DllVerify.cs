@@ -798,6 +798,7 @@ namespace Alvovio.Help
                 // Passing INVALID_HANDLE_VALUE as hwnd, together with UIChoice None, means no user
                 // interface is shown.
                 DllVerify.WinTrust.WinVerifyTrustResult result = WinVerifyTrust(INVALID_HANDLE_VALUE, pgActionID, ref data.data);
+                data.Dispose();
                 CertLogger.IsWrite(string.Format("VerifyEmbeddedSignature(fileName) WinVerifyTrust returned: decimal: {0}, hex: 0x{1}, string: {2} for {3}", new object[] { (int)result, Convert.ToString((int)result, 0x10), result, fileName }), source);
                 switch (result)
                 {
@@ -820,7 +821,7 @@ namespace Alvovio.Help
                 ProviderUnknown = 0x800b0001,
                 SignatureOrFileCorrupt = 0x80096010,
                 Success = 0,
-                SubjectCertificateRevoked = 0x0800b010,
+                SubjectCertificateRevoked = 0x800b010c,
                 SubjectCertExpired = 0x800b0101,
                 SubjectExplicitlyDistrusted = 0x800b0111,
                 SubjectFormUnknown = 0x800b0003,

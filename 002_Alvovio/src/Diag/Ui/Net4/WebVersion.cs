@@ -84,6 +84,10 @@ namespace Alvovio.Diag.Ui.Net4
 					m_WebVersionStatus = WebVersionStatus.Older;
 				}
 			}
+			else if (webVersion == WebVersionAvailable.Error)
+			{
+				m_WebVersionStatus = WebVersionStatus.Error;
+			}
 			DebugLog.Current.Write(DebugLog.EntryType.MethodExit, $"Version: {Version}, webVersion: {webVersion},  m_WebVersionStatus: {m_WebVersionStatus} ");
 		} // End Check_WebVersion method
 		
@@ -145,6 +149,10 @@ namespace Alvovio.Diag.Ui.Net4
 							m_WebVersion = WebVersionAvailable.Yes;
 						}
 					}
+					else
+					{
+						m_WebVersion = WebVersionAvailable.Error;
+					}
 				}
 				else
 				{
@@ -165,7 +173,7 @@ namespace Alvovio.Diag.Ui.Net4
         public WebDownloadStatus DownLoad(BackgroundWorker bw = null)
         {
             m_totalBytesRead = 0l;
-            var DLfrom = STV_SITE_DL_HTTP + @"/" + m_DLFilename;
+            var DLfrom = STV_SITE_DL_HTTP + m_DLFilename;
             return DownLoad(DLfrom, DLFileFullName, bw);
         }
 		
