@@ -953,7 +953,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 				foreach (string subdir in Directory.GetDirectories(basepath))
 				{
 					if (!IsExcluded(subdir, exclude_directories))
-						CollectFilesInfoRecursive(subdir, parts, start_at, view, exclude_directories, uids, UnixPath.Combine(relativepath, subdir), outRelativePathMap, instancename, file_extensions);
+						CollectFilesInfoRecursive(subdir, parts, start_at, view, exclude_directories, uids, UnixPath.Combine(relativepath, UnixPath.GetFileName(subdir)), outRelativePathMap, instancename, file_extensions);
 				}
 			}
 			else
@@ -962,7 +962,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 				foreach (string subdir in Directory.GetDirectories(basepath, parts[start_at]))
 				{
 					if (!IsExcluded(subdir, exclude_directories))
-						CollectFilesInfoRecursive(subdir, parts, start_at + 1, view, exclude_directories, uids, UnixPath.Combine(relativepath, subdir), outRelativePathMap, instancename, file_extensions);
+						CollectFilesInfoRecursive(subdir, parts, start_at + 1, view, exclude_directories, uids, UnixPath.Combine(relativepath, UnixPath.GetFileName(subdir)), outRelativePathMap, instancename, file_extensions);
 				}
 			}
 		}
@@ -1455,12 +1455,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 							contents_id = Blob.InsertBlob(_db, contents, out blob_encoding);
 							AddMBCSUnicode(contents_id, blob_encoding);
 						}
-						catch (System.ComponentModel.Win32Exception exReadFile)
+						catch (Exception exReadFile)
 						{
 							// Remove contents if exception occurred
 							contents_id = 0;
 							contents_part = ContentPart.None;
-							error_code = exReadFile.ErrorCode;
+							error_code = exReadFile.HResult;
 						}
 					}
 					
@@ -1559,7 +1559,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             List<string> subdirs = AddDirStats(orig_path, disable_wow64, stats);
             stats.Write(_db);
             stats.Recursive = true;
-            AddRecursiveDirStats(subdirs, disable_wow64, stats);
+            AddRecursiveDirStats(subdirs, disable_wow64, exclude, stats);
             stats.Write(_db);
         }
 
@@ -1622,11 +1622,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             return subdirs;
         }
 
-        void AddRecursiveDirStats(List<string> dirs, bool disable_wow64, FsDirectoryStats stats, int level = 0)
+        void AddRecursiveDirStats(List<string> dirs, bool disable_wow64, List<string> exclude, FsDirectoryStats stats, int level = 0)
         {
             foreach (string subdir in dirs)
             {
-                AddRecursiveDirStats(AddDirStats(subdir, disable_wow64, stats), disable_wow64, stats, level + 1);
+                if (!IsExcluded(subdir, exclude))
+                    AddRecursiveDirStats(AddDirStats(subdir, disable_wow64, stats), disable_wow64, exclude, stats, level + 1);
             }
         }
 
@@ -1675,9 +1676,9 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             part = ContentPart.None;
             UnixFileInfo fi = new UnixFileInfo(UnixPath.GetCanonicalPath(native_path));
 
-            // Any path containing "proc" anywhere, not only under /proc, is read whole without a
-            // size limit, because the reported length of such files cannot be trusted.
-            if (!native_path.Contains("proc"))
+            // Paths under /proc are read whole without a size limit, because the reported length
+            // of such files cannot be trusted.
+            if (!native_path.StartsWith("/proc/"))
             {
 
                 long file_length = fi.Length;

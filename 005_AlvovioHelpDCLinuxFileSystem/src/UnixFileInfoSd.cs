@@ -146,8 +146,8 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             byte[] blob = ReadStream(htmlStream);
             // The HTML is stored as a transform of the contents blob, so ContentsID must already
             // be set; a second call replaces the same transformed blob instead of adding a new
-            // one. The isEncrypted argument is not passed on; false is always used.
-            this.ContentsHtmlID = AddTextFileTransform(db, this.ContentsID, Alvovio.Diag.Tables.TextFileTransform.Transform.XmlToHtml, blob, streamEncoding, false);
+            // one.
+            this.ContentsHtmlID = AddTextFileTransform(db, this.ContentsID, Alvovio.Diag.Tables.TextFileTransform.Transform.XmlToHtml, blob, streamEncoding, isEncrypted);
             // The HTML flag is added to the format and any other format flags are kept.
             this.Format |= FormatType.Html;
             // Format and ContentsHtmlID must be set before this runs, because the update writes

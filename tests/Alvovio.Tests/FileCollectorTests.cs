@@ -89,6 +89,17 @@ namespace Alvovio.Tests
             Assert.Equal(new FileInfo(path).Length, Blob.GetBlobSize(_Db, info.ContentsID));
             // No blob is left that no file row points to.
             Assert.Equal(0L, Sql.ExecuteScalar<long>(_Db, "SELECT COUNT(*) FROM BlobTbl WHERE RowId NOT IN (SELECT Contents_LTH FROM FsFiles)"));
+
+            // Only files under /proc are read past the limit, not a file whose name holds "proc".
+            File.WriteAllText(_Dir + "/tree/processing.log", new string('x', 1000));
+            info = FileUtils.Lookup(_Db, _Files.CollectFileContents(_Dir + "/tree/processing.log", SystemView.Physical, FormatType.Text, 100, SizeExceededAction.Truncate));
+            Assert.Equal(ContentPart.Beginning, info.ContentsPart);
+            Assert.Equal(100L, Blob.GetBlobSize(_Db, info.ContentsID));
+
+            // A file that cannot be read is stored without contents.
+            info = FileUtils.Lookup(_Db, _Files.CollectFileContents("/proc/self/mem", SystemView.Physical, FormatType.Text, 100, SizeExceededAction.Truncate));
+            Assert.Equal(ContentPart.None, info.ContentsPart);
+            Assert.Equal(0L, info.ContentsID);
         }
 
         [Fact]
@@ -130,6 +141,9 @@ namespace Alvovio.Tests
             Assert.Equal(2, _Files.CollectFilesInfo(_Dir + "/tree/*.txt", SystemView.Physical).Count);
             Assert.Equal(4, _Files.CollectFilesInfo(_Dir + "/tree/**/*.txt", SystemView.Physical, new List<string>(), null, "i", null).Count);
             Assert.Equal(1, _Files.CollectFilesInfo(_Dir + "/tree/s*/*.txt", SystemView.Physical, new List<string>(), null, "i", null).Count);
+            var map = new Dictionary<long, PathMap>();
+            _Files.CollectFilesInfo(_Dir + "/tree/**/d.txt", SystemView.Physical, new List<string>(), map, "i", null);
+            Assert.Equal("sub/deep", map.Values.Single().RelativePath);
             Assert.Equal(1, _Files.CollectDirectoriesInfo(_Dir + "/tree/*", SystemView.Physical, new List<string>(), CollectType.Dir, false, new List<long>()).Count);
             Assert.Equal(3, _Files.CollectDirectoriesInfo(_Dir + "/tree", SystemView.Physical, new List<string>(), CollectType.Tree, false, new List<long>()).Count);
         }
@@ -143,6 +157,12 @@ namespace Alvovio.Tests
             Assert.Equal(new object[] { 0L, 1L, 3L }, rows[0].ItemArray.Take(3));
             Assert.Equal(new object[] { 1L, 2L, 5L }, rows[1].ItemArray.Take(3));
             Assert.Equal(new FileInfo(_Dir + "/tree/big.txt").Length + 27L, rows[1][3]);
+
+            // A wildcard in the path, and an excluded folder that the recursive count leaves out.
+            _Db.Execute("DELETE FROM FsDirectoryStats");
+            _Files.CollectDirectoryStats(_Dir + "/t*", SystemView.Physical, CollectType.Dir, new List<string> { "deep" });
+            rows = _Db.Rows("SELECT Recursive_LTH, SubdirCount_LTH, FileCount_LTH, TotalFileSize_LTH FROM FsDirectoryStats ORDER BY Recursive_LTH", null).Rows;
+            Assert.Equal(new object[] { 1L, 2L, 4L }, rows[1].ItemArray.Take(3));
         }
 
         [Fact]
