@@ -243,14 +243,15 @@ namespace Alvovio.Diag.Ui.Net4
             Os.FileInfo info = _item as Os.FileInfo;
             if (info != null)
             {
-                // The Format switch below runs after this check and replaces ExeFile whenever the
-                // format is Binary, Html, Text or Xml.
+                // The Format switch below runs after this check; it keeps ExeFile for a Binary
+                // format and replaces it when the format is Html, Text or Xml.
                 if (info.ExeFileType != ExecutableFileType.NotExecutable)
                     fmt = FileDirListModel.FileType.ExeFile;
                 switch (info.Format)
                 {
                     case FormatType.Binary:
-                        fmt = FileDirListModel.FileType.BinaryFile;
+                        if (fmt != FileDirListModel.FileType.ExeFile)
+                            fmt = FileDirListModel.FileType.BinaryFile;
                         break;
                     case FormatType.Html:
                         fmt = FileDirListModel.FileType.HtmlFile;

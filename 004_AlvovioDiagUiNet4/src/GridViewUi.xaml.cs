@@ -668,6 +668,8 @@ namespace Alvovio.Diag.Ui.Net4
                 converted_dt.Rows.Add(new_row);
             }
 
+            converted_dt.EndLoadData();
+
             return converted_dt;
         }
 

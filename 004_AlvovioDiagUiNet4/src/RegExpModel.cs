@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         public void FillKeysWithChildren()
         {
-            // Database errors are swallowed, which leaves keys without expanders.
+            // Database errors are shown to the user; keys are then left without expanders.
             try
             {
                 using (Db db = App.Current.Sdb.OpenDb())
@@ -51,8 +51,9 @@ namespace Alvovio.Diag.Ui.Net4
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                ex.ReportToUser();
             }
         }
 

@@ -367,11 +367,8 @@ namespace Alvovio.Diag.Ui.Net4
                             if(may_be_encrypted.HasValue)
                             {
                                 string msg = "This file could not be converted to HTML";
-                                // The message is copied as UTF-16 code units, two bytes per char,
-                                // so these bytes are UTF-16LE without a BOM.
-                                byte[] iso2 = new byte[msg.Length * sizeof(char)];
-                                System.Buffer.BlockCopy(msg.ToCharArray(), 0, iso2, 0, iso2.Length);
-                                _preloaded_html = iso2;
+                                // The message is encoded as UTF-8, the encoding the HTML view uses.
+                                _preloaded_html = Encoding.UTF8.GetBytes(msg);
                             }
                         }
                         else
