@@ -81,11 +81,12 @@ namespace Alvovio.Diag.Ui.Net4
                         devices.Sort(delegate(Win_Hardware a, Win_Hardware b)
                             {
                                 // Case-insensitive sort by description, then by device ID to keep
-                                // equal descriptions in a stable order.
-                                int val = a.Description.ToLowerInvariant().CompareTo(b.Description.ToLowerInvariant());
+                                // equal descriptions in a stable order. A missing value sorts as
+                                // empty.
+                                int val = (a.Description ?? "").ToLowerInvariant().CompareTo((b.Description ?? "").ToLowerInvariant());
                                 if (val == 0)
                                 {
-                                    return a.DeviceID.ToLowerInvariant().CompareTo(b.DeviceID.ToLowerInvariant());
+                                    return (a.DeviceID ?? "").ToLowerInvariant().CompareTo((b.DeviceID ?? "").ToLowerInvariant());
                                 }
                                 else
                                 {
@@ -104,8 +105,9 @@ namespace Alvovio.Diag.Ui.Net4
                             classTreeItem.Items.Add(new ExpTreeItem(new DeviceItemModel(device), classTreeItem, false, false));
                         }
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
+                        ex.ReportToUser();
                     }
                 }
             }

@@ -306,7 +306,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             if (this._item == null)
             {
-                out_permissions = null;
+                out_permissions.Clear();
             }
             else
             {

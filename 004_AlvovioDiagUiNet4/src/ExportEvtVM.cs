@@ -122,8 +122,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// </summary>
         internal void ExportClicked()
         {
-            // Set before the folder check, so it stays true even when the folder cannot be
-            // created.
+            // Set before the folder check and cleared again when the folder cannot be created.
             this.IsExporting = true;
             this.OnPropertyChanged("IsExporting");
 
@@ -137,6 +136,8 @@ namespace Alvovio.Diag.Ui.Net4
             else
             {
                 SdMessageBox.Show("Unable to create the directory.");
+                this.IsExporting = false;
+                this.OnPropertyChanged("IsExporting");
             }
         }
 

@@ -223,7 +223,7 @@ namespace Alvovio.Diag.Ui.Net4
             }
             catch (Exception ex)
             {
-                SdMessageBox.Show(ex.StackTrace);
+                ex.ReportToUser(showCallStack: true);
             }
         }
 

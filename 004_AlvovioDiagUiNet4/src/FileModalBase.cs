@@ -33,8 +33,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Writes the blob to DestPath under the file's own name. Any error is swallowed, so the
-        /// export can fail silently.
+        /// Writes the blob to DestPath under the file's own name. Any error is shown to the user.
         /// </summary>
         public void ExportFile(IFileInfo info, string DestPath)
         {
@@ -48,13 +47,15 @@ namespace Alvovio.Diag.Ui.Net4
                         blob = Blob.GetBlob(db, info.ContentsID);
                         // OpenWrite does not truncate, so a longer existing file keeps its
                         // trailing bytes.
-                        FileStream file = System.IO.File.OpenWrite(Path.Combine(DestPath, info.Name));
-                        file.Write(blob.data, 0, blob.data.Length);
-                        file.Flush();
-                        file.Close();
+                        using (FileStream file = System.IO.File.OpenWrite(Path.Combine(DestPath, info.Name)))
+                        {
+                            file.Write(blob.data, 0, blob.data.Length);
+                            file.Flush();
+                        }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        ex.ReportToUser();
                     }
                 }
             }

@@ -145,8 +145,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         /// <summary>
         /// Archive contents are used only when an archive is loaded; otherwise the file falls back
-        /// to database contents. Any failure is swallowed, so nothing is exported and the user gets
-        /// no message.
+        /// to database contents. Any failure is shown to the user.
         /// </summary>
         public void ExportFile(long uid, string DestPath)
         {
@@ -161,8 +160,10 @@ namespace Alvovio.Diag.Ui.Net4
                         ExportFile(info, DestPath, db);
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                ex.ReportToUser();
+            }
         }
 
         /// <summary>
@@ -182,8 +183,10 @@ namespace Alvovio.Diag.Ui.Net4
                         FileDirItemModel.ExportToFile(info, DestPath);
                     }
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    ex.ReportToUser();
+                }
             }
 
         }

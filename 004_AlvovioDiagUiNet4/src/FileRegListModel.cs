@@ -76,12 +76,13 @@ namespace Alvovio.Diag.Ui.Net4
 
         /// <summary>
         /// Must run before AvailableColumns, HiddenColumns, IconColumn and PermissionsColumn are
-        /// read. Each call appends to the hidden and available lists again, so a second call on the
-        /// same model duplicates entries.
+        /// read. Each call refills the hidden and available lists from empty.
         /// </summary>
         protected DataTable CreateDataTable()
         {
             DataTable dt = new DataTable();
+            HiddenColumns.Clear();
+            _AvailableColumns.Clear();
 
             // Populate Each Column
             foreach (int key in AvailableColumnsEnum.GetEnumValues())

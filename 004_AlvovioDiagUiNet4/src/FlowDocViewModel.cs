@@ -98,14 +98,15 @@ namespace Alvovio.Diag.Ui.Net4
                         String line;
                         while ((line = sr.ReadLine()) != null)
                         {
-                            messageText.Append(line);
+                            messageText.AppendLine(line);
                         }
                     }
                     return messageText.ToString();
                 }
                 catch (Exception)
                 {
-                    // Unable to read the file
+                    // Unable to read the file: the caller reports the cause to the user.
+                    throw;
                 }
             }
 

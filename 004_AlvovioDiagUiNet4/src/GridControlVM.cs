@@ -66,6 +66,8 @@ namespace Alvovio.Diag.Ui.Net4
 					}
 					catch
 					{
+						// An empty image keeps the later icons at their indexes.
+						image_list.Add(new Image());
 					}
 				}
 			}
@@ -76,7 +78,7 @@ namespace Alvovio.Diag.Ui.Net4
 		{
 			_IconImages = LoadImages(icon_images);
 			// Only columns with an icon data index share the icon list. A URL that fails to load
-			// is skipped, so indexes into Icons shift after it.
+			// gives an empty image in its place, so indexes into Icons do not shift.
 			foreach (GridControlColumn col in t.Columns)
 				if (col.IconDataIndex != null)
 					col.Icons = _IconImages;

@@ -36,6 +36,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         public override void Initialize()
         {
+            _items.Clear();
             using (Db db = App.Current.Sdb.OpenDb())
             {
                 foreach (StRegKey reg in StRegKey.LookupAllWithPermissions(db))

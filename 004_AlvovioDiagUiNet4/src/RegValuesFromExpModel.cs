@@ -33,8 +33,9 @@ namespace Alvovio.Diag.Ui.Net4
                     }
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                ex.ReportToUser();
             }
         }
 

@@ -200,11 +200,12 @@ namespace Alvovio.Diag.Ui.Net4
                             LtString.Format("ExportViewsExportingView_LT", item.Name));
 
                         // Reopen the view
+                        SdvExportableTabView v = null;
                         try
                         {
                             // A null result means the item has no exportable view. It is skipped
                             // silently and still counts toward progress.
-                            SdvExportableTabView v = CreateViewForItem(item);
+                            v = CreateViewForItem(item);
                             if (v != null)
                             {
                                 // Export the view and store it
@@ -237,11 +238,13 @@ namespace Alvovio.Diag.Ui.Net4
                         }
                         catch (Exception e)
                         {
-                            // One failing view is reported and the loop moves on to the next. The
-                            // second argument to InvokeUiThread is passed as true.
+                            // One failing view is reported and closed, and the loop moves on to
+                            // the next. The second argument to InvokeUiThread is passed as true.
                             UiProperties.Current.InvokeUiThread(delegate {
                                 LtMessageBox.Show(LtString.Format("ExportViewsError_LT", item.Name, e.Message), null);
                             }, true);
+                            if (v != null)
+                                UiProperties.Current.InvokeUiThread(delegate { v.Close(this); });
                         }
 
                         ++i;     
