@@ -78,6 +78,39 @@ namespace Alvovio.Tests
             return rows[0][0];
         }
 
+        /// <summary>
+        /// Runs one OS collector in this process into a report made here, each named command
+        /// replaced by a shell script first on the PATH, and gives what the statement reads.
+        /// </summary>
+        private static DataRowCollection CollectWith(string collector, string statement, params string[] commandsAndScripts)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "os-test-" + Guid.NewGuid().ToString("N"));
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Directory.CreateDirectory(dir + "/bin");
+            try
+            {
+                for (int i = 0; i < commandsAndScripts.Length; i += 2)
+                {
+                    File.WriteAllText(dir + "/bin/" + commandsAndScripts[i], "#!/bin/sh\n" + commandsAndScripts[i + 1] + "\n");
+                    Assert.True(new NixExe("chmod", "+x " + dir + "/bin/" + commandsAndScripts[i]).Execute());
+                }
+                Environment.SetEnvironmentVariable("PATH", dir + "/bin:" + path);
+                Help.Globals.UserSdb.Current = new Help.Globals.UserSdb(dir + "/report.sdb");
+                BrileRoProperties.Current.PrivateTempDir = new BrileRoProperties.PrivateDir(dir + "/private");
+                new Help.DC.RegisterLinuxTypes().Register();
+                using (Db db = Help.Globals.UserSdb.Current.OpenDb())
+                {
+                    new Diag.Os.Linux.MinimalOsCollectors().MultiThreadCollectors.Single(c => c.GetType().Name == collector).Collect(db);
+                    return db.Rows(statement, null).Rows;
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void WritesAReportWithAPathForEveryView()
         {
@@ -94,6 +127,14 @@ namespace Alvovio.Tests
             var row = _Report.Rows("SELECT TotalPhys_LTH, MemoryLoad_LTH, MemoryLoadStr_LTH FROM Memory")[0];
             Assert.True((long)row[0] > 0);
             Assert.Equal(row[1] + " %", row[2]);
+        }
+
+        [Fact]
+        public void MemoryWhenFreeFails()
+        {
+            var row = CollectWith("ScMemory", "SELECT m.MemoryLoadStr_LTH, e.Status_LTH FROM Memory m, NixExeTbl e WHERE e.Exe_LTH = 'free'", "free", "exit 1")[0];
+            Assert.Equal("0 %", row[0]);
+            Assert.Equal("Failed", row[1]);
         }
 
         [Fact]
@@ -118,6 +159,16 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void CpuFromLscpuWithHeaderLines()
+        {
+            // Newer lscpu prints headers with nothing after the colon, their values indented below.
+            var row = CollectWith("ScCpu", "SELECT Architecture_LTH, Virtulization_LTH FROM NixCpuInfo", "lscpu",
+                "echo 'Architecture:          x86_64'; echo 'Virtualization features:'; echo '  Virtualization type: full'")[0];
+            Assert.Equal("x86_64", row[0]);
+            Assert.Equal("full", row[1]);
+        }
+
+        [Fact]
         public void KernelRoutes()
         {
             One("SELECT Status_LTH FROM NixExeTbl WHERE Exe_LTH = 'route'");
@@ -131,6 +182,14 @@ namespace Alvovio.Tests
             Assert.Equal("SdvData.Grid", _Report.ViewOf(@"Os_LT\Network_LT\Ips_LT"));
             Assert.Equal("SdvData.TextFile", _Report.ViewOf(@"Os_LT\Network_LT\IpAddress_LT"));
             Assert.Equal("SdvData.TextFile", _Report.ViewOf(@"Os_LT\Network_LT\NameServer1_LT"));
+        }
+
+        [Fact]
+        public void NetworkAddressesFromCurrentIfconfig()
+        {
+            var rows = CollectWith("ScNetworkInfo", "SELECT Address_LTH, AddressFamily_LTH FROM NicIpTbl", "ifconfig",
+                "echo 'lo: flags=73<UP,LOOPBACK,RUNNING>  mtu 65536'; echo '        inet 127.0.0.1  netmask 255.0.0.0'; echo '        inet6 ::1  prefixlen 128  scopeid 0x10<host>'");
+            Assert.Equal(new[] { "127.0.0.1 InterNetwork", "::1 InterNetworkV6" }, rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]));
         }
 
         [Fact]
@@ -213,6 +272,26 @@ namespace Alvovio.Tests
             Assert.False(string.IsNullOrEmpty(lsblk.GetPathInArchive()));
             var item = new Diag.Ui.Net4.FileDirItemModel(lsblk);
             Assert.Equal((long)lsblk.Size, item.GetValue((int)Diag.Ui.Net4.FileDirItemModel.Columns.FileSizeInBytes, _Report.Db));
+        }
+
+        [Fact]
+        public void LinkTargets()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "links-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(dir + "/target.txt", "t");
+                Assert.True(new NixExe("ln", "-s target.txt " + dir + "/relative").Execute());
+                Assert.True(new NixExe("ln", "-s " + dir + "/target.txt " + dir + "/absolute").Execute());
+                Assert.Equal("target.txt", Help.DC.Nix.FileSystem.LinuxFileSystemUtils.Link(dir + "/relative"));
+                Assert.Equal(dir + "/target.txt", Help.DC.Nix.FileSystem.LinuxFileSystemUtils.Link(dir + "/absolute"));
+                Assert.Null(Help.DC.Nix.FileSystem.LinuxFileSystemUtils.Link(dir + "/missing"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]

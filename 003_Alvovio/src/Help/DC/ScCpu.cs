@@ -40,9 +40,9 @@ namespace Alvovio.Help.DC
       }
       foreach (var line in stuff)
       {
-        // Each lscpu line is expected to hold one "name: value" pair, and a line without a value
-        // would fail at index 1.
-        string[] columns = line.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+        // Each lscpu line holds one "name: value" pair split at its first colon; a header line
+        // such as "Caches (sum of all):" gives an empty value.
+        string[] columns = line.Split(new char[] { ':' }, 2);
         columns[0] = columns[0].Trim();
         columns[1] = columns[1].Trim();
         // Names are compared ignoring case, and only the names in _Lscpu are stored.

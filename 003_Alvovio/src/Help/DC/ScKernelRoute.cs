@@ -66,7 +66,8 @@ namespace Alvovio.Help.DC
         private void WriteKernelRouteViews()
         {
             Sql sql = new Sql(Db, NixKernelRoute.ToString());
-            sql.AddFields(NixKernelRoute.Interface_LTH,
+            sql.AddFields(NixKernelRoute.Destination_LTH,
+                          NixKernelRoute.Interface_LTH,
                           NixKernelRoute.Flags_LTH,
                           NixKernelRoute.Gateway_LTH,
                           NixKernelRoute.Genmask_LTH,

@@ -19,9 +19,9 @@ namespace Alvovio.Help.DC
             string[] lines = Diag.Os.Linux.NixCmd.StringsOut(free, StringSplitOptions.RemoveEmptyEntries);
             free.Write(Db);
 
-            // Only the "Mem:" and "Swap:" lines are used; other lines are ignored. A null lines
-            // array throws here.
-            foreach (var line in lines)
+            // Only the "Mem:" and "Swap:" lines are used; other lines are ignored. When free failed
+            // there are no lines and every figure stays 0.
+            foreach (var line in lines ?? new string[0])
             {
                 if (line.StartsWith("Mem:")) SetMemory(line);
                 else if (line.StartsWith("Swap:")) SetSwap(line);

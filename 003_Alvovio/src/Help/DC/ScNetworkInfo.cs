@@ -72,6 +72,13 @@ namespace Alvovio.Help.DC
                         sql.AddField(NicIpTbl.Address_LTH, item.SplitOnWhitespace()[2].Split('/')[0]);
                         sql.AddField(NicIpTbl.AddressFamily_LTH, AddressFamily.InterNetworkV6.ToString());
                     }
+                    else if (item.Contains("inet6 "))
+                    {
+                        sql = new Sql<NicIpTbl>();
+                        // Current format, e.g. "inet6 fe80::1  prefixlen 64  scopeid 0x20<link>".
+                        sql.AddField(NicIpTbl.Address_LTH, item.SplitOnWhitespace()[1]);
+                        sql.AddField(NicIpTbl.AddressFamily_LTH, AddressFamily.InterNetworkV6.ToString());
+                    }
                     else if (item.Contains("inet "))
                     {
                         sql = new Sql<NicIpTbl>();

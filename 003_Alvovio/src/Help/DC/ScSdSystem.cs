@@ -45,9 +45,9 @@ namespace Alvovio.Help.DC
             // transaction open.
             Sql.TransactionBegin(Db);
             Write();
-            // Local minus UTC, e.g. UTC+2 gives 7200 and UTC-5 gives -18000; the two clock reads
-            // can make it one second off.
-            long lSec = (long)(DateTime.Now - DateTime.UtcNow).TotalSeconds;
+            // Local minus UTC, e.g. UTC+2 gives 7200 and UTC-5 gives -18000; rounded to the
+            // second, as the two clock reads lie a moment apart.
+            long lSec = (long)Math.Round((DateTime.Now - DateTime.UtcNow).TotalSeconds);
             DbVar.Set<long>(Db, "LocalTimeSecondsOffsetFromUtc", lSec, new ObjectName());
             Sql.TransactionEnd(Db);
 

@@ -279,7 +279,7 @@ namespace Alvovio.Diag.Os.Linux
 
       foreach (string line in outputLines)
       {
-        if (line.StartsWith(" Main PID:"))
+        if (line.TrimStart().StartsWith("Main PID:"))
         {
           var splits = line.SplitOnWhitespace(StringSplitOptions.RemoveEmptyEntries);
           int pid;
@@ -383,7 +383,7 @@ namespace Alvovio.Diag.Os.Linux
     public override SdCmdTbl.Status Run()
     {
       SdConsole.WriteLine("Collecting service information...");
-      // When _services is null, the transaction is begun but never ended.
+      // The transaction is ended on both ways out.
       Sql.TransactionBegin(Db);
       if (_services != null)
       {
@@ -400,6 +400,7 @@ namespace Alvovio.Diag.Os.Linux
       new ExceptionView(uncontinued, new ObjectName(this), @"Os_LT\Processes_LT\Services_LT").Write(Db);
       new ExceptionView(uncontinued, new ObjectName(this), @"Os_LT\Services_LT").Write(Db);
       uncontinued.ReportTo(Db);
+      Sql.TransactionEnd(Db);
       return Tables.SdCmdTbl.Status.Fail;
 
     }

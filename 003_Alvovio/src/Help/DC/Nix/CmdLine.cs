@@ -27,12 +27,12 @@ namespace Alvovio.Help.DC.Nix
         /// <returns></returns>
         public override string QuoteForCommandLine(params string[] args)
         {
-            // Each argument gets a leading space and no quoting, so an argument containing spaces
-            // splits into several; one argument "a" gives " a".
+            // Each argument gets a leading space and single quotes, a quote inside it written as
+            // '\'', so it stays one argument; one argument "a" gives " 'a'".
             StringBuilder arglist = new StringBuilder();
             foreach (var arg in args)
             {   
-                    arglist.AppendFormat(" {0}", arg);
+                    arglist.AppendFormat(" '{0}'", arg.Replace("'", @"'\''"));
             }
 
             return arglist.ToString();

@@ -23,9 +23,9 @@ namespace Alvovio.Help.DC.Startup
             var lCmd = new NixExe(lExeName, lArgs);
             string lExeReturn = NixCmd.StringOut(lCmd);
             lExeReturn = lExeReturn.Trim();
-            // A machine name ending in 64 (x86_64, aarch64, ppc64, ...) counts as 64-bit; every
+            // A machine name holding 64 (x86_64, aarch64, ppc64le, ...) counts as 64-bit; every
             // other answer is recorded as x86.
-            if (lExeReturn.EndsWith("64"))
+            if (lExeReturn.Contains("64"))
             {
                 BrileRoProperties.Current.Architecture = SdOs.OsArchitecture.x64;
             }

@@ -18,16 +18,15 @@ namespace Alvovio.Help.DC.Nix.FileSystem
 		{
 			try
 			{
-                string lsOutput = NixCmd.StringOut(new NixExe("ls", string.Format("-l {0}", link)));
+                string lsOutput = NixCmd.StringOut(new NixExe("ls", "-l" + new CmdLine(new string[0]).QuoteForCommandLine(link)));
 
-                if (lsOutput.StartsWith("ls: cannot access") && lsOutput.EndsWith("No such file or directory"))
+                if (lsOutput.Contains("ls: cannot access") && lsOutput.EndsWith("No such file or directory"))
 				{
 					return null;  //link is broken
 				}
 
-                // Only targets that are absolute paths are matched; relative targets fall through
-                // to the slash search below.
-                if (lsOutput.Contains(" -> /"))
+                // A link's line ends in " -> " and its target, absolute or relative.
+                if (lsOutput.Contains(" -> "))
 				{
 					//It's a link, predominantly it should look like /, with the mount point before it.
                     return lsOutput.Split(new string[] { "->" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
