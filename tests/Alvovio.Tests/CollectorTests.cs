@@ -219,6 +219,15 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void ServicesFromSystemctlWithAFailedUnit()
+        {
+            // systemctl marks a failed unit with a dot before its name.
+            var rows = CollectWith("ScServices", "SELECT ServiceName_LTH, Status_LTHD FROM NixServiceTbl ORDER BY ServiceName_LTH", "systemctl",
+                "echo '  UNIT           LOAD   ACTIVE SUB    DESCRIPTION'; echo '\u25cf bad.service  loaded failed failed Bad'; echo '  ok.service   loaded active exited Ok'; echo 'LOAD   = Reflects whether the unit definition was properly loaded.'");
+            Assert.Equal(new[] { "bad Failed", "ok Stopped" }, rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]));
+        }
+
+        [Fact]
         public void OsSummary()
         {
             Assert.Contains("FlowDocument", (string)One("SELECT Doc_LTH FROM FlowDoc WHERE Name_LTH = 'OsSummary'"));

@@ -213,8 +213,9 @@ namespace Alvovio.Diag.Os.Linux
       int count = 0;
       bool wasLastCharWhitepsace = true;
       StringBuilder sb = service;
-      // A leading "???" marker is stripped so that it does not become part of the unit name.
-      output = output.StartsWith("???") ? output.Replace("???", "").Trim() : output;
+      // A leading failed-unit marker ("\u25cf", "*" outside UTF-8, or "???" when read in ASCII) is
+      // stripped so that it does not become part of the unit name.
+      output = output.TrimStart('\u25cf', '*', '?', ' ');
       foreach (char c in output)
       {
         if (count == 4)
