@@ -213,8 +213,9 @@ namespace Alvovio.Diag.Os.Linux
       int count = 0;
       bool wasLastCharWhitepsace = true;
       StringBuilder sb = service;
-      // A leading "???" marker is stripped so that it does not become part of the unit name.
-      output = output.StartsWith("???") ? output.Replace("???", "").Trim() : output;
+      // A leading failed-unit marker ("\u25cf", "*" outside UTF-8, or "???" when read in ASCII) is
+      // stripped so that it does not become part of the unit name.
+      output = output.TrimStart('\u25cf', '*', '?', ' ');
       foreach (char c in output)
       {
         if (count == 4)
@@ -279,7 +280,7 @@ namespace Alvovio.Diag.Os.Linux
 
       foreach (string line in outputLines)
       {
-        if (line.StartsWith(" Main PID:"))
+        if (line.TrimStart().StartsWith("Main PID:"))
         {
           var splits = line.SplitOnWhitespace(StringSplitOptions.RemoveEmptyEntries);
           int pid;
@@ -383,7 +384,7 @@ namespace Alvovio.Diag.Os.Linux
     public override SdCmdTbl.Status Run()
     {
       SdConsole.WriteLine("Collecting service information...");
-      // When _services is null, the transaction is begun but never ended.
+      // The transaction is ended on both ways out.
       Sql.TransactionBegin(Db);
       if (_services != null)
       {
@@ -400,6 +401,7 @@ namespace Alvovio.Diag.Os.Linux
       new ExceptionView(uncontinued, new ObjectName(this), @"Os_LT\Processes_LT\Services_LT").Write(Db);
       new ExceptionView(uncontinued, new ObjectName(this), @"Os_LT\Services_LT").Write(Db);
       uncontinued.ReportTo(Db);
+      Sql.TransactionEnd(Db);
       return Tables.SdCmdTbl.Status.Fail;
 
     }
