@@ -159,15 +159,16 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 _Server = new NamedPipeServerStream(
                    _PipeName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 2064, 2064);
-                _Server.BeginWaitForConnection(new AsyncCallback(WaitForConnectionAsyncCallback), null);
+                _Server.BeginWaitForConnection(new AsyncCallback(WaitForConnectionAsyncCallback), _Server);
                 State = ConnectionState.Listening;
                 
             }
             catch (Exception ex)
             {
+                // A server that cannot be made is not retried here; the next start tries again.
                 DebugLog.Current.Write(DebugLog.EntryType.Error, ex.Message);
                 StopListening();
-                StartListening();
+                State = ConnectionState.Failed;
             }
         }
 
@@ -191,6 +192,9 @@ namespace Alvovio.Diag.Ui.Net4
 
         void WaitForConnectionAsyncCallback(IAsyncResult result)
         {
+            // A wait begun on a server that was closed and replaced since then is left alone.
+            if (result.AsyncState != _Server)
+                return;
             try
             {
                 _Server.EndWaitForConnection(result);
@@ -242,6 +246,8 @@ namespace Alvovio.Diag.Ui.Net4
             }
             catch (Exception)
             {
+                _Client.Dispose();
+                _Client = null;
                 LtMessageBox.Show(new LtString("ConnectingErrorSymDiagViewer_LT"), "CompareDatabase_LT", System.Windows.Forms.MessageBoxButtons.OK);
                 return; 
             }
@@ -383,7 +389,7 @@ namespace Alvovio.Diag.Ui.Net4
                 if (bExit)
                     break;
             }
-            if (!this._bShutdown && State == ConnectionState.Connected)
+            if (!this._bShutdown && (State == ConnectionState.Connected || State == ConnectionState.Connecting))
             {
                 StopListening();
                 StartListening();

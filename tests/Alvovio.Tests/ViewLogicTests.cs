@@ -229,6 +229,54 @@ namespace Alvovio.Tests
             Assert.Throws<System.Runtime.Serialization.SerializationException>(() => formatter.Deserialize(stream));
         }
 
+        private static void ListenAs(string name)
+        {
+            typeof(ComparisonPipe).GetProperty("_PipeName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(ComparisonPipe.Current, name);
+        }
+
+        [Fact]
+        public void APipeServerThatCannotBeMadeFailsAndTheNextStartListens()
+        {
+            var pipe = ComparisonPipe.Current;
+            string name = "SDV_0_" + Guid.NewGuid().ToString("N");
+            ListenAs(name);
+            try
+            {
+                using (new System.IO.Pipes.NamedPipeServerStream(name, System.IO.Pipes.PipeDirection.In, 1))
+                {
+                    pipe.StartListening();
+                    Assert.Equal(ComparisonPipe.ConnectionState.Failed, pipe.State);
+                }
+                pipe.StartListening();
+                Assert.Equal(ComparisonPipe.ConnectionState.Listening, pipe.State);
+            }
+            finally
+            {
+                pipe.StopListening();
+            }
+        }
+
+        [Fact]
+        public void ARestartedPipeServerKeepsListening()
+        {
+            var pipe = ComparisonPipe.Current;
+            var server = typeof(ComparisonPipe).GetField("_Server", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            ListenAs("SDV_0_" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                pipe.StartListening();
+                pipe.ReleaseConnection();
+                object listening = server.GetValue(pipe);
+                System.Threading.Thread.Sleep(500);
+                Assert.Equal(ComparisonPipe.ConnectionState.Listening, pipe.State);
+                Assert.Same(listening, server.GetValue(pipe));
+            }
+            finally
+            {
+                pipe.StopListening();
+            }
+        }
+
         [Fact]
         public void TheViewTreeSplitsPathsAndLiftsTheChildrenOfNamelessNodes()
         {
