@@ -73,9 +73,8 @@ namespace Alvovio.Diag.Ui.Net4
                         {
                             var uid = long.Parse(row[0].ToString());
                             var item = FileInfo.Lookup(db, uid);
-                            // Add throws on a UID already present, so a second fill fails (the
-                            // query is DISTINCT).
-                            _files.Add(uid, new FileDirItemModel(item));
+                            // A UID already present, as on a second fill, is replaced.
+                            _files[uid] = new FileDirItemModel(item);
                         }
                     }
                 }

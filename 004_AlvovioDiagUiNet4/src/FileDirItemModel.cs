@@ -642,8 +642,8 @@ namespace Alvovio.Diag.Ui.Net4
                     if (!Directory.Exists(destdir))
                         Directory.CreateDirectory(destdir);
 
-                    // write to file
-                    using (FileStream fs = File.OpenWrite(destination_path))
+                    // write to file; Create truncates a file of the same name
+                    using (FileStream fs = File.Create(destination_path))
                     {
                         fs.Write(blob.data, 0, blob.data.Length);
                     }

@@ -46,9 +46,8 @@ namespace Alvovio.Diag.Ui.Net4
                     {
                         Blob blob = null;
                         blob = Blob.GetBlob(db, info.ContentsID);
-                        // OpenWrite does not truncate, so a longer existing file keeps its
-                        // trailing bytes.
-                        FileStream file = System.IO.File.OpenWrite(Path.Combine(DestPath, info.Name));
+                        // Create truncates a file of the same name, so none of its old bytes stay.
+                        FileStream file = System.IO.File.Create(Path.Combine(DestPath, info.Name));
                         file.Write(blob.data, 0, blob.data.Length);
                         file.Flush();
                         file.Close();

@@ -49,9 +49,9 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 foreach (CollectedTextFileInfo info in CollectedTextFileInfo.LookupAll(db))
                 {
-                    // Unlike the group path, this does not skip entries whose FileEntry is null,
-                    // so such an entry throws here.
-                    _files[info.FileEntry.UID] = new FileDirItemModel(info.FileEntry);
+                    // As in the group path, entries without a file entry are skipped.
+                    if (info.FileEntry != null)
+                        _files[info.FileEntry.UID] = new FileDirItemModel(info.FileEntry);
                 }
             }
         }

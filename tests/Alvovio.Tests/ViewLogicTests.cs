@@ -9,6 +9,10 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui.Net4;
+using Alvovio.Help.DataCollector.FileSys;
+using Alvovio.Help.DC;
+using Alvovio.Help.DC.LinuxFileSystem;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -58,6 +62,80 @@ namespace Alvovio.Tests
             var text = new StringWriter();
             new CSVWriter(text, false).WriteRow(new object[] { "plain", "a, b", "say \"hi\"", null, 5 });
             Assert.Equal(new List<string> { "plain", "a, b", "say \"hi\"", "", "5" }, CSVReader.ParseRow(text.ToString().TrimEnd('\r', '\n'), '"'));
+        }
+
+        /// <summary>Opens as the viewer's report one that holds the contents of dir/a.txt; gives the file's uid.</summary>
+        private static long OpenReportOfAFile(string dir, string contents)
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "/a.txt", contents);
+            UserSdb.Current = new UserSdb(dir + "/" + SdbFile.ReportDbName);
+            BrileRoProperties.Current.PrivateTempDir = new BrileRoProperties.PrivateDir(dir + "/private");
+            new RegisterLinuxTypes().Register();
+            long uid;
+            using (Db db = UserSdb.Current.OpenDb())
+                uid = SdFactory.CreateArgs<IFileInfoCollector>(TranslationContext.Cmd, db).CollectFileContents(dir + "/a.txt", SystemView.Physical, FormatType.Text);
+            using (var zip = System.IO.Compression.ZipFile.Open(dir + "/r.sdr", System.IO.Compression.ZipArchiveMode.Create))
+                System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(zip, dir + "/" + SdbFile.ReportDbName, SdbFile.ReportDbName);
+            var sdb = new SdbFile(false);
+            sdb.Open(dir + "/r.sdr");
+            App.Current = new TestApp { Sdb = sdb };
+            return uid;
+        }
+
+        [Fact]
+        public void AnExportedFileReplacesALongerOneOfTheSameName()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "export-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                long uid = OpenReportOfAFile(dir, "new\n");
+                IFileInfo info;
+                using (Db db = App.Current.Sdb.OpenDb()) info = FileUtils.Lookup(db, uid);
+                Directory.CreateDirectory(dir + "/out");
+                File.WriteAllText(dir + "/out/a.txt", "an older, longer file\n");
+                new FileModalBase().ExportFile(info, dir + "/out");
+                Assert.Equal("new\n", File.ReadAllText(dir + "/out/a.txt"));
+
+                File.WriteAllText(dir + "/out/a.txt", "an older, longer file\n");
+                var export = typeof(FileDirItemModel).GetMethod("ExportToFile", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic, null,
+                    new[] { typeof(IFileInfo), typeof(string), typeof(Diag.Tables.TextFileTransform.Transform[]) }, null);
+                Assert.True((bool)export.Invoke(null, new object[] { info, dir + "/out/a.txt", new Diag.Tables.TextFileTransform.Transform[0] }));
+                Assert.Equal("new\n", File.ReadAllText(dir + "/out/a.txt"));
+            }
+            finally
+            {
+                App.Current = null;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ABinaryFileListLoadedAgainListsItsFilesOnce()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "binary-list-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                long uid = OpenReportOfAFile(dir, "data");
+                using (Db db = App.Current.Sdb.OpenDb())
+                {
+                    var member = new Sql<SdGroupsTbl>(db);
+                    member.AddField(SdGroupsTbl.Group_LTH, "bin");
+                    member.AddField(SdGroupsTbl.TypeI_LTHD, (int)SdGroupsTbl.ItemType.File);
+                    member.AddField(SdGroupsTbl.ItemUID_LTH, uid);
+                    member.Insert();
+                }
+                var list = new ViewBinaryFileList { Groups = { "bin" } };
+                var model = new BinaryFileModel();
+                model.ParseObjectFromXml(list);
+                model.ParseObjectFromXml(list);
+                Assert.Equal(uid, Assert.Single(model.Items).UID);
+            }
+            finally
+            {
+                App.Current = null;
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
