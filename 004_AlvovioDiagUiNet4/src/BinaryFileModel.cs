@@ -49,7 +49,9 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     foreach (var item in CollectedTextFileInfo.LookupAll(db))
                     {
-                        _files[item.FileEntry.UID] = new FileDirItemModel(item.FileEntry);
+                        // Entries without a file entry are skipped.
+                        if (item.FileEntry != null)
+                            _files[item.FileEntry.UID] = new FileDirItemModel(item.FileEntry);
                     }
                 }
             }

@@ -79,7 +79,8 @@ namespace Alvovio.Diag.Ui.Net4
         /// Finds whether the items lie in more than one directory and narrows common_parent to the
         /// deepest folder they all share. An empty list returns false with an empty common parent.
         /// The first item seeds the parent from its own directory; each later path shortens the
-        /// parent one level at a time until the path starts with it, compared ignoring case.
+        /// parent one level at a time until the path lies below it: it starts with the parent,
+        /// compared ignoring case, followed by a separator.
         /// </summary>
         public static bool DoFilesSpanMultipleDirs(List<FileRegItemModel> items, out string common_parent)
         {
@@ -103,7 +104,8 @@ namespace Alvovio.Diag.Ui.Net4
                 // root end with one of those as the common parent. Any shortening at all marks the
                 // set as spanning several directories.
                 while (common_parent.Length > 0 && common_parent != "\\" &&
-                       !f.StartsWith(common_parent, StringComparison.InvariantCultureIgnoreCase))
+                       !(f.StartsWith(common_parent, StringComparison.InvariantCultureIgnoreCase) &&
+                         (common_parent == "/" || f.IndexOfAny(new[] { '\\', '/' }, common_parent.Length) == common_parent.Length)))
                 {
                     single_dir = false;
                     common_parent = LongPath.GetDirectory(common_parent);

@@ -56,8 +56,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         public RegValueModel(StRegKey parent_key, StRegValue info)
         {
-            // The parent key may be null, and the ParentKey column handles that, but FullPath
-            // dereferences it without a check.
+            // The parent key may be null; the ParentKey column and FullPath then leave it out.
             _item = info;
             _parent = parent_key;
         }
@@ -146,7 +145,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             get
             {
-                return LongPath.Combine(_parent.Path.FullPath, _item.Name ?? "");
+                return LongPath.Combine(_parent != null ? _parent.Path.FullPath : "", _item.Name ?? "");
             }
         }
 

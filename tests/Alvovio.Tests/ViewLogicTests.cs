@@ -139,6 +139,29 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void FilesInFoldersWhoseNamesShareABeginningLieInTwoFolders()
+        {
+            Func<string[], List<FileRegItemModel>> files = paths => paths.Select(p => (FileRegItemModel)new ArchiveItemModel(new ZipFileInfo { filename = p }, 1)).ToList();
+            string parent;
+            Assert.True(FileDirItemModel.DoFilesSpanMultipleDirs(files(new[] { @"C:\a\logs\x.txt", @"C:\a\logs2\y.txt" }), out parent));
+            Assert.Equal(@"C:\a", parent);
+            Assert.False(FileDirItemModel.DoFilesSpanMultipleDirs(files(new[] { "/var/log/x", "/var/log/y" }), out parent));
+            Assert.Equal("/var/log", parent);
+            Assert.True(FileDirItemModel.DoFilesSpanMultipleDirs(files(new[] { "/a/x", "/b/y" }), out parent));
+            Assert.Equal("/", parent);
+        }
+
+        [Fact]
+        public void ARegistryValueWithoutItsKeyHasItsNameForPath()
+        {
+            var value = (StRegValue)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(StRegValue));
+            typeof(StRegValue).GetProperty("Name").SetValue(value, "Path");
+            var model = new RegValueModel(null, value);
+            Assert.Equal("", model.GetValue((int)RegValueModel.Columns.ParentKey));
+            Assert.Equal("Path", model.FullPath);
+        }
+
+        [Fact]
         public void XmlIsIndentedAndAnOpenTagAtTheEndIsKept()
         {
             string formatted = XmlFormatter.FormatXml("<?xml version=\"1.0\"?>\n<a><b>x</b><c><d/></c></a>");
