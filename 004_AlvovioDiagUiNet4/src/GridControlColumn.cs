@@ -697,9 +697,9 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Filters are folded left to right starting from true, so an Or filter always leaves the
-        /// result true; order matters. When ignore_pick_filter is set, only custom filters are
-        /// counted. A null list accepts every row.
+        /// Filters are folded left to right: the first counted filter gives the result and each
+        /// later one joins it by its own operator; order matters. When ignore_pick_filter is set,
+        /// only custom filters are counted. A null list accepts every row.
         /// </summary>
         public bool FilterAccepts(GridControlRow row, bool ignore_pick_filter = false)
         {
@@ -709,6 +709,7 @@ namespace Alvovio.Diag.Ui.Net4
             }
             var val = GetCellValue(row);
             var result = true;
+            var first = true;
 
             foreach (var filter in Filters)
             {
@@ -718,7 +719,12 @@ namespace Alvovio.Diag.Ui.Net4
                 }
                 var b = filter.Accept(val);
                 
-                if (filter.CombineOp == GridControlFilter.Combine.Or)
+                if (first)
+                {
+                    result = b;
+                    first = false;
+                }
+                else if (filter.CombineOp == GridControlFilter.Combine.Or)
                 {
                     result |= b;
                 }
