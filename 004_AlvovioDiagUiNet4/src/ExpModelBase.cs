@@ -127,6 +127,7 @@ namespace Alvovio.Diag.Ui.Net4
                 // Only the backslash separator is understood here, and empty segments are not
                 // removed. A leading backslash gives an empty first segment.
                 string[] items = path.Split(new char[] { '\\' });
+                bool first = true;
                 foreach (string item in items)
                 {
                     if (firstNode.IsLoadOnDemand)
@@ -135,7 +136,10 @@ namespace Alvovio.Diag.Ui.Net4
                         // otherwise FindChild would see no children.
                         FillNode(firstNode);
                     }
-                    ExpTreeItem node = firstNode.FindChild(item);
+                    // A drive segment such as "d:" is matched as "d:\\", as in ExpandAllNodesInPath.
+                    string TempItem = first && item.EndsWith(":") ? item + @"\" : item;
+                    first = false;
+                    ExpTreeItem node = firstNode.FindChild(TempItem);
                     if (node == null)
                         return firstNode;
                     else

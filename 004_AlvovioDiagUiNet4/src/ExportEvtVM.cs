@@ -215,13 +215,16 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Runs on the UI thread after the worker finishes; the success message is shown and the
-        /// dialog closed every time.
+        /// Runs on the UI thread after the worker finishes; the worker's error, if any, is shown
+        /// in place of the success message, and the dialog is closed.
         /// </summary>
         private void _BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.Exporting = string.Empty;
-            SdMessageBox.Show(LtString.GetText("LogsExported_LT"), "Alvovio Diagnostic Tool Viewer", MessageBoxButton.OK);
+            if (e.Error != null)
+                e.Error.ReportToUser();
+            else
+                SdMessageBox.Show(LtString.GetText("LogsExported_LT"), "Alvovio Diagnostic Tool Viewer", MessageBoxButton.OK);
             base.View.Close();
         }
 

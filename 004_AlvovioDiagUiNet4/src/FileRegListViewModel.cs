@@ -564,7 +564,8 @@ namespace Alvovio.Diag.Ui.Net4
             };
             t.Load(_model.GetDataTable(), _model.HiddenColumns, _model.AvailableColumns, _model.IconColumn, _model.PermissionsColumn);
 
-            if (_gridvm.Columns != null)
+            // A grid without columns yet is loaded whole; one already loaded reloads its rows.
+            if (_gridvm.Columns.Count == 0)
                 _gridvm.LoadTable(t, _model.IconList);
             else
                 _gridvm.ReloadDataTable(t);

@@ -45,9 +45,10 @@ namespace Alvovio.Diag.Ui.Net4
 
         private void CallExportToZip(List<ViewTreeItem> treeViewItems)
         {   
-            // If the user cancels the folder browser, Directory stays null and the export still
-            // runs.
+            // If the user cancels the folder browser, nothing is exported.
             BrowseClicked();
+            if (string.IsNullOrEmpty(this.Directory))
+                return;
             var dir = System.IO.Path.Combine(App.Current.PrivateTempDir, "ExtractedFiles");
             if (!System.IO.Directory.Exists(dir))
             {
@@ -69,6 +70,8 @@ namespace Alvovio.Diag.Ui.Net4
         private void CallExportToFolder(List<ViewTreeItem> treeViewItems)
         {    
             BrowseClicked();
+            if (string.IsNullOrEmpty(this.Directory))
+                return;
             _BackgroundWorker.DoWork += new DoWorkEventHandler(_BackgroundWorker_DoWork);
             _BackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(_BackgroundWorker_RunWorkerCompleted);
             _BackgroundWorker.RunWorkerAsync(treeViewItems);

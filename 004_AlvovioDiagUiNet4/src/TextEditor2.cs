@@ -94,6 +94,9 @@ namespace Alvovio.Diag.Ui.Net4
             View.EditControl.Text = _textEditor2Data.Text;
             SelectedText = "";
 
+            FontSelectionEnabled = true;
+            FontSizeColorEnabled = true;
+
             // FontFamilies can be an internal app font or a font from a DisplayFont object
             if (_displayFont == null)
             {
@@ -101,8 +104,6 @@ namespace Alvovio.Diag.Ui.Net4
             }
             else
             {
-                FontSelectionEnabled = true;
-                FontSizeColorEnabled = true;
                 View.EditControl.FontFamily = new FontFamily(_displayFont.GetFamily());
                 View.EditControl.FontSize = _displayFont.GetSize(10f);
             }

@@ -87,10 +87,18 @@ namespace Alvovio.Diag.Ui.Net4
         private void btnExport_Click(object sender, EventArgs e)
         {
             var fn = Path.Combine(txtDir.Text, txtFilename.Text);
-            WriteFile(fn);
+            try
+            {
+                WriteFile(fn);
+            }
+            catch (Exception ex)
+            {
+                ex.ReportToUser();
+                return;
+            }
 
-            // The editor starts only after WriteFile returns. If WriteFile throws, no application
-            // is launched and Close is not reached.
+            // The editor starts only after WriteFile returns. If WriteFile fails, its error is
+            // shown, no application is launched and the form stays open.
             if (_ExportType == ExportDestinationTypes.Application)
             {
                 OpenFileInApp(fn);
@@ -179,27 +187,15 @@ namespace Alvovio.Diag.Ui.Net4
 
         void WriteFileFromEditText(string file)
         {
-            try
+            Stream outstream;
+            using (outstream = System.IO.File.Create(file))  
             {
-                Stream outstream;
-                using (outstream = System.IO.File.Create(file))  
-                {
-                    // Encoding.GetBytes emits no byte-order mark. File.Create truncates any
-                    // existing file of that name.
-                    byte [] data = System.Text.Encoding.UTF8.GetBytes(_EditControl1.Text);
-                    outstream.Write(data, 0, data.Length);
-                    outstream.Flush();
-                    outstream.Close();
-                }
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
-            catch (IOException)
-            {
-            }
-            catch (Exception)
-            {
+                // Encoding.GetBytes emits no byte-order mark. File.Create truncates any
+                // existing file of that name.
+                byte [] data = System.Text.Encoding.UTF8.GetBytes(_EditControl1.Text);
+                outstream.Write(data, 0, data.Length);
+                outstream.Flush();
+                outstream.Close();
             }
         }
     }

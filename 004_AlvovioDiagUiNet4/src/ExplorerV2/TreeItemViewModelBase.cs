@@ -140,10 +140,13 @@ namespace Alvovio.Diag.Ui.Net4.ExplorerV2
 
                 _isSelected = value;
                 // StatusBar is null unless it was set on this node or inherited from the parent at
-                // construction, and this line then throws.
-                StatusBar.Path = GetPath();
+                // construction, and this line then throws. Only the node being selected writes its
+                // path and loads its data; the one losing the selection does neither.
+                if (value)
+                    StatusBar.Path = GetPath();
                 OnPropertyChanged("IsSelected");
-                OnIsSelected();
+                if (value)
+                    OnIsSelected();
             }
         }
 
