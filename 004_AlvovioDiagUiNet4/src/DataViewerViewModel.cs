@@ -111,7 +111,9 @@ namespace Alvovio.Diag.Ui.Net4
                 // Display the current comparison state on the menu item
                 _ComparisonMenuItem.SetName();
 
-                // Subscribe to compare cmds coming from PipeComparisonHelper
+                // Subscribe to compare cmds coming from PipeComparisonHelper, once even when
+                // creation runs again
+                ComparisonPipe.Current.ProcessCompareCmd -= ProcessCompareCmdSdvData;
                 ComparisonPipe.Current.ProcessCompareCmd += ProcessCompareCmdSdvData;
 
                 // This viewer is done processing the cmd from the cmp client

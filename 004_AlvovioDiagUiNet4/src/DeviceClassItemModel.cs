@@ -50,9 +50,8 @@ namespace Alvovio.Diag.Ui.Net4 {
 			switch ((Columns)index) {
 				case Columns.Name: return _item.ClassName;
 				case Columns.Icon: return this.GetItemType();
-				// This column returns the raw positive row id, not the negated UID property, so
-				// the two differ in sign.
-				case Columns.UID: return _item.RowId;
+				// This column gives the negated UID property.
+				case Columns.UID: return this.UID;
 				default: return null;
 			}
 		}

@@ -185,6 +185,9 @@ namespace Alvovio.Diag.Ui.Net4
         /// </summary>
         private void treeViewItem_Expanded(object sender, RoutedEventArgs e)
         {
+            // The event bubbles through every ancestor item; only the item expanded acts on it.
+            if (e.OriginalSource != sender)
+                return;
             try
             {
                 ExpTreeItem item = sender as ExpTreeItem;

@@ -117,7 +117,7 @@ namespace Alvovio.Diag.Ui.Net4
 			ApplyFilter();
 			SortDefault(); // use the database default sort column
 			if (Rows != null)
-				TotalCount = DisplayedCount = Rows.Count; // update counts in the status bar
+				TotalCount = Rows.Count; // update the total in the status bar; ApplyFilter set the displayed count
 			SelectedCount = 0;
 		}
 

@@ -124,7 +124,7 @@ namespace Alvovio.Diag.Ui.Net4.ExplorerV2
             using (Db db = UserSdb.Current.OpenDb())
             {
                 SqlWhere where = new SqlWhere().And(Tables.Sep.CcPathTbl.ParentId, SqlWhere.Operator.Equals, (parent?.RowId ?? 0));
-                IEnumerable<Tables.Sep.CcPath> cpList = Tables.Sep.CcPath.LookupList(db, where).OrderBy(p=>p.Name);
+                IEnumerable<Tables.Sep.CcPath> cpList = Tables.Sep.CcPath.LookupList(db, where);
                 foreach (Tables.Sep.CcPath cp in cpList)
                 {
                     // Each child runs one extra query to find whether it has children, so it can
@@ -132,7 +132,8 @@ namespace Alvovio.Diag.Ui.Net4.ExplorerV2
                     children.Add(new CcPathViewModel(parent, cp, HasChildren(db, cp.RowId), isDecryptable));
                 }
             }
-            return children;
+            // Sorted by the names shown, which are the decrypted ones.
+            return children.OrderBy(c => c.Name).ToList();
         }
 
         private static bool HasChildren(Db db, long parentId)
