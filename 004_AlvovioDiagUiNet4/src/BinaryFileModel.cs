@@ -49,7 +49,9 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     foreach (var item in CollectedTextFileInfo.LookupAll(db))
                     {
-                        _files[item.FileEntry.UID] = new FileDirItemModel(item.FileEntry);
+                        // Entries without a file entry are skipped.
+                        if (item.FileEntry != null)
+                            _files[item.FileEntry.UID] = new FileDirItemModel(item.FileEntry);
                     }
                 }
             }
@@ -73,9 +75,8 @@ namespace Alvovio.Diag.Ui.Net4
                         {
                             var uid = long.Parse(row[0].ToString());
                             var item = FileInfo.Lookup(db, uid);
-                            // Add throws on a UID already present, so a second fill fails (the
-                            // query is DISTINCT).
-                            _files.Add(uid, new FileDirItemModel(item));
+                            // A UID already present, as on a second fill, is replaced.
+                            _files[uid] = new FileDirItemModel(item);
                         }
                     }
                 }

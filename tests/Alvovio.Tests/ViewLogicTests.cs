@@ -9,6 +9,10 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui.Net4;
+using Alvovio.Help.DataCollector.FileSys;
+using Alvovio.Help.DC;
+using Alvovio.Help.DC.LinuxFileSystem;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -58,6 +62,103 @@ namespace Alvovio.Tests
             var text = new StringWriter();
             new CSVWriter(text, false).WriteRow(new object[] { "plain", "a, b", "say \"hi\"", null, 5 });
             Assert.Equal(new List<string> { "plain", "a, b", "say \"hi\"", "", "5" }, CSVReader.ParseRow(text.ToString().TrimEnd('\r', '\n'), '"'));
+        }
+
+        /// <summary>Opens as the viewer's report one that holds the contents of dir/a.txt; gives the file's uid.</summary>
+        private static long OpenReportOfAFile(string dir, string contents)
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "/a.txt", contents);
+            UserSdb.Current = new UserSdb(dir + "/" + SdbFile.ReportDbName);
+            BrileRoProperties.Current.PrivateTempDir = new BrileRoProperties.PrivateDir(dir + "/private");
+            new RegisterLinuxTypes().Register();
+            long uid;
+            using (Db db = UserSdb.Current.OpenDb())
+                uid = SdFactory.CreateArgs<IFileInfoCollector>(TranslationContext.Cmd, db).CollectFileContents(dir + "/a.txt", SystemView.Physical, FormatType.Text);
+            using (var zip = System.IO.Compression.ZipFile.Open(dir + "/r.sdr", System.IO.Compression.ZipArchiveMode.Create))
+                System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(zip, dir + "/" + SdbFile.ReportDbName, SdbFile.ReportDbName);
+            var sdb = new SdbFile(false);
+            sdb.Open(dir + "/r.sdr");
+            App.Current = new TestApp { Sdb = sdb };
+            return uid;
+        }
+
+        [Fact]
+        public void AnExportedFileReplacesALongerOneOfTheSameName()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "export-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                long uid = OpenReportOfAFile(dir, "new\n");
+                IFileInfo info;
+                using (Db db = App.Current.Sdb.OpenDb()) info = FileUtils.Lookup(db, uid);
+                Directory.CreateDirectory(dir + "/out");
+                File.WriteAllText(dir + "/out/a.txt", "an older, longer file\n");
+                new FileModalBase().ExportFile(info, dir + "/out");
+                Assert.Equal("new\n", File.ReadAllText(dir + "/out/a.txt"));
+
+                File.WriteAllText(dir + "/out/a.txt", "an older, longer file\n");
+                var export = typeof(FileDirItemModel).GetMethod("ExportToFile", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic, null,
+                    new[] { typeof(IFileInfo), typeof(string), typeof(Diag.Tables.TextFileTransform.Transform[]) }, null);
+                Assert.True((bool)export.Invoke(null, new object[] { info, dir + "/out/a.txt", new Diag.Tables.TextFileTransform.Transform[0] }));
+                Assert.Equal("new\n", File.ReadAllText(dir + "/out/a.txt"));
+            }
+            finally
+            {
+                App.Current = null;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ABinaryFileListLoadedAgainListsItsFilesOnce()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "binary-list-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                long uid = OpenReportOfAFile(dir, "data");
+                using (Db db = App.Current.Sdb.OpenDb())
+                {
+                    var member = new Sql<SdGroupsTbl>(db);
+                    member.AddField(SdGroupsTbl.Group_LTH, "bin");
+                    member.AddField(SdGroupsTbl.TypeI_LTHD, (int)SdGroupsTbl.ItemType.File);
+                    member.AddField(SdGroupsTbl.ItemUID_LTH, uid);
+                    member.Insert();
+                }
+                var list = new ViewBinaryFileList { Groups = { "bin" } };
+                var model = new BinaryFileModel();
+                model.ParseObjectFromXml(list);
+                model.ParseObjectFromXml(list);
+                Assert.Equal(uid, Assert.Single(model.Items).UID);
+            }
+            finally
+            {
+                App.Current = null;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void FilesInFoldersWhoseNamesShareABeginningLieInTwoFolders()
+        {
+            Func<string[], List<FileRegItemModel>> files = paths => paths.Select(p => (FileRegItemModel)new ArchiveItemModel(new ZipFileInfo { filename = p }, 1)).ToList();
+            string parent;
+            Assert.True(FileDirItemModel.DoFilesSpanMultipleDirs(files(new[] { @"C:\a\logs\x.txt", @"C:\a\logs2\y.txt" }), out parent));
+            Assert.Equal(@"C:\a", parent);
+            Assert.False(FileDirItemModel.DoFilesSpanMultipleDirs(files(new[] { "/var/log/x", "/var/log/y" }), out parent));
+            Assert.Equal("/var/log", parent);
+            Assert.True(FileDirItemModel.DoFilesSpanMultipleDirs(files(new[] { "/a/x", "/b/y" }), out parent));
+            Assert.Equal("/", parent);
+        }
+
+        [Fact]
+        public void ARegistryValueWithoutItsKeyHasItsNameForPath()
+        {
+            var value = (StRegValue)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(StRegValue));
+            typeof(StRegValue).GetProperty("Name").SetValue(value, "Path");
+            var model = new RegValueModel(null, value);
+            Assert.Equal("", model.GetValue((int)RegValueModel.Columns.ParentKey));
+            Assert.Equal("Path", model.FullPath);
         }
 
         [Fact]
@@ -227,6 +328,54 @@ namespace Alvovio.Tests
             formatter.Serialize(stream, new CompareCmd(CompareCmdAction.Selectview, new System.Collections.ArrayList { "x" }));
             stream.Position = 0;
             Assert.Throws<System.Runtime.Serialization.SerializationException>(() => formatter.Deserialize(stream));
+        }
+
+        private static void ListenAs(string name)
+        {
+            typeof(ComparisonPipe).GetProperty("_PipeName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(ComparisonPipe.Current, name);
+        }
+
+        [Fact]
+        public void APipeServerThatCannotBeMadeFailsAndTheNextStartListens()
+        {
+            var pipe = ComparisonPipe.Current;
+            string name = "SDV_0_" + Guid.NewGuid().ToString("N");
+            ListenAs(name);
+            try
+            {
+                using (new System.IO.Pipes.NamedPipeServerStream(name, System.IO.Pipes.PipeDirection.In, 1))
+                {
+                    pipe.StartListening();
+                    Assert.Equal(ComparisonPipe.ConnectionState.Failed, pipe.State);
+                }
+                pipe.StartListening();
+                Assert.Equal(ComparisonPipe.ConnectionState.Listening, pipe.State);
+            }
+            finally
+            {
+                pipe.StopListening();
+            }
+        }
+
+        [Fact]
+        public void ARestartedPipeServerKeepsListening()
+        {
+            var pipe = ComparisonPipe.Current;
+            var server = typeof(ComparisonPipe).GetField("_Server", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            ListenAs("SDV_0_" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                pipe.StartListening();
+                pipe.ReleaseConnection();
+                object listening = server.GetValue(pipe);
+                System.Threading.Thread.Sleep(500);
+                Assert.Equal(ComparisonPipe.ConnectionState.Listening, pipe.State);
+                Assert.Same(listening, server.GetValue(pipe));
+            }
+            finally
+            {
+                pipe.StopListening();
+            }
         }
 
         [Fact]
