@@ -358,17 +358,20 @@ namespace Alvovio.Tests
         }
 
         [Fact]
-        public void ARestartedPipeServerKeepsListening()
+        public void AWaitLeftByAStoppedServerLeavesTheListeningOneAlone()
         {
             var pipe = ComparisonPipe.Current;
-            var server = typeof(ComparisonPipe).GetField("_Server", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var server = typeof(ComparisonPipe).GetField("_Server", flags);
             ListenAs("SDV_0_" + Guid.NewGuid().ToString("N"));
             try
             {
                 pipe.StartListening();
-                pipe.ReleaseConnection();
                 object listening = server.GetValue(pipe);
-                System.Threading.Thread.Sleep(500);
+                // The wait of a server that was stopped before this one started ends now.
+                var stale = new System.Threading.Tasks.TaskCompletionSource<int>(new object());
+                stale.SetException(new ObjectDisposedException("server"));
+                typeof(ComparisonPipe).GetMethod("WaitForConnectionAsyncCallback", flags).Invoke(pipe, new object[] { stale.Task });
                 Assert.Equal(ComparisonPipe.ConnectionState.Listening, pipe.State);
                 Assert.Same(listening, server.GetValue(pipe));
             }
