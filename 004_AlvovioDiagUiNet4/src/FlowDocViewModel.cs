@@ -91,23 +91,16 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 StringBuilder messageText = new StringBuilder();
                 string path = ((UserSettings)AppUi.Current.Settings).UserDataReportsFolder;
-                try
+                // A file that cannot be read throws; the caller reports the cause to the user.
+                using (StreamReader sr = new StreamReader(Path.Combine(path, (s as FlowDocFileSerialize).FileName)))
                 {
-                    using (StreamReader sr = new StreamReader(Path.Combine(path, (s as FlowDocFileSerialize).FileName)))
+                    String line;
+                    while ((line = sr.ReadLine()) != null)
                     {
-                        String line;
-                        while ((line = sr.ReadLine()) != null)
-                        {
-                            messageText.AppendLine(line);
-                        }
+                        messageText.AppendLine(line);
                     }
-                    return messageText.ToString();
                 }
-                catch (Exception)
-                {
-                    // Unable to read the file: the caller reports the cause to the user.
-                    throw;
-                }
+                return messageText.ToString();
             }
 
             return string.Empty;
