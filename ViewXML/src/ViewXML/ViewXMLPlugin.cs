@@ -22,7 +22,7 @@ namespace ViewXML
 
         public override System.Windows.Controls.UserControl GetCustomControl()
         {
-            UserControl1 IncidentViewer = new UserControl1();
+            IncidentXMLViewer IncidentViewer = new IncidentXMLViewer();
            // One entry is added on every call, each bound to the click handler of the viewer
            // created in that call.
            ViewXMLMenuList.Add(new ToolsMenuInfo(MenuIDs.ID_EXPORT_FILE, "File Export", new RoutedEventHandler(IncidentViewer.LT_To_File_Click), true, true));

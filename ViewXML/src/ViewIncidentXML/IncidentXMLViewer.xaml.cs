@@ -18,13 +18,13 @@ namespace ViewIncidentXML
     /// <summary>
     /// Displays an incident XML file as a tree and as text.
     /// </summary>
-    public partial class UserControl1 : System.Windows.Controls.UserControl
+    public partial class IncidentXMLViewer : System.Windows.Controls.UserControl
     {
         /// <summary>
         /// Specifies the path to store the temporary files.
         /// </summary>
         private string TempLocation;
-        public UserControl1()
+        public IncidentXMLViewer()
         {
             InitializeComponent();
         }
@@ -33,11 +33,10 @@ namespace ViewIncidentXML
         {
             // The TEMP variable plus a trailing backslash gives the folder that holds the copy
             // shown in the Text tab.
-            string strTempPath = System.Environment.GetEnvironmentVariable("TEMP") + "\\ViewIncident\\";
-            TempLocation = strTempPath;
+            TempLocation = System.Environment.GetEnvironmentVariable("TEMP") + "\\ViewIncident\\";
             // CreateDirectory does nothing if the folder already exists, so reloading the control
             // is harmless.
-            System.IO.Directory.CreateDirectory(strTempPath);
+            System.IO.Directory.CreateDirectory(TempLocation);
         }
 
         private void SelectIncidentXML_Click(object sender, EventArgs e)
@@ -92,9 +91,7 @@ namespace ViewIncidentXML
                 // beneath it.
                 treeIncidentXML.Nodes.Add(new System.Windows.Forms.TreeNode(xmlDoc.DocumentElement.Name));
 
-                System.Windows.Forms.TreeNode tNode = new System.Windows.Forms.TreeNode();
-
-                tNode = (System.Windows.Forms.TreeNode)treeIncidentXML.Nodes[0];
+                System.Windows.Forms.TreeNode tNode = treeIncidentXML.Nodes[0];
             
 
                 // BeginUpdate/EndUpdate wrap the recursive build so the tree is filled in one batch.
@@ -219,7 +216,7 @@ namespace ViewIncidentXML
             }
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void buttonClear_Click(object sender, RoutedEventArgs e)
         {
             ClearBackColor();
         }
