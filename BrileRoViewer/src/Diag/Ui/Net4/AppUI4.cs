@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         internal BrileRoVUi3()
         {
-            AppUi3.Current = (AppUi3)this;
+            AppUi3.Current = this;
             Settings = new UserSettings();
             this.Closing += new EventHandler(BrileRoVUi3_Closing);
         }

@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Ui.Net4
 				break;
 
 			case RunMode.DisplaySdr:
-				(((AppUi)BrileRoVUi3.Current).Settings as UserSettings).LoadSettings();
+				(BrileRoVUi3.Current.Settings as UserSettings).LoadSettings();
 
                 startup.BeginOpenSdb();
 
@@ -113,7 +113,7 @@ namespace Alvovio.Diag.Ui.Net4
 				break;
 
 			default:
-				(((AppUi)BrileRoVUi3.Current).Settings as UserSettings).LoadSettings();
+				(BrileRoVUi3.Current.Settings as UserSettings).LoadSettings();
 				CreateMainUi();
 				break;
 			}
@@ -334,9 +334,9 @@ namespace Alvovio.Diag.Ui.Net4
 		
 		public void OnExit(ExitEventArgs e)
 		{
-			if ( (((AppUi)BrileRoVUi3.Current).Settings as UserSettings).HasChanged )
+			if ( (BrileRoVUi3.Current.Settings as UserSettings).HasChanged )
 			{
-				((AppUi)BrileRoVUi3.Current).Settings.Save();
+				BrileRoVUi3.Current.Settings.Save();
 			}
 		} 
 
@@ -442,7 +442,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         internal BrileRoV()
 		{
-            App.Current = (App)this;
+            App.Current = this;
             InitLog();
 		}
 
