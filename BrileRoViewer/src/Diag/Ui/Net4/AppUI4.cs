@@ -77,7 +77,7 @@ namespace Alvovio.Diag.Ui.Net4
 		/// only on XP or above, we simply check for one location and save resume
 		/// file in that directory.
 		/// </summary>
-		public string DataFolder1
+		public string DataFolder
 		{
 			get
 			{
