@@ -178,10 +178,10 @@ namespace Alvovio.Help
                 CertLogger.IsWrite("VerifyAll DllVerifyException, Message: " + exception.Message, source);
                 throw;
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                CertLogger.IsWrite("VerifyAll() Exception, Message: " + exception2.Message, source);
-                throw new DllVerifyException(exception2, string.Empty, string.Empty);
+                CertLogger.IsWrite("VerifyAll() Exception, Message: " + exception.Message, source);
+                throw new DllVerifyException(exception, string.Empty, string.Empty);
             }
         }
 
@@ -225,10 +225,10 @@ namespace Alvovio.Help
                 CertLogger.IsWrite("Verify(file) DllVerifyException, Message: " + exception.Message + " for file: " + file, source);
                 throw;
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                CertLogger.IsWrite("Verify(file) Exception, Message: " + exception2.Message + " for file: " + file, source);
-                throw new DllVerifyException(exception2, string.Empty, string.Empty);
+                CertLogger.IsWrite("Verify(file) Exception, Message: " + exception.Message + " for file: " + file, source);
+                throw new DllVerifyException(exception, string.Empty, string.Empty);
             }
         }
 
@@ -421,7 +421,7 @@ namespace Alvovio.Help
         /// </summary>
         public static bool VerifyForServiceStart()
         {
-            string mainKey, baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            string mainKey;
             try
             {
                 string mainModuleFile = Process.GetCurrentProcess().MainModule.FileName;
@@ -632,8 +632,7 @@ namespace Alvovio.Help
                 // service pack. Version 6.0 and plain 6.1 keep the default flags.
                 if ((Environment.OSVersion.Version.Major > 6) || ((Environment.OSVersion.Version.Major == 6) && (Environment.OSVersion.Version.Minor > 1)) || ((Environment.OSVersion.Version.Major == 6) && (Environment.OSVersion.Version.Minor == 1) && !string.IsNullOrEmpty(Environment.OSVersion.ServicePack)))
                 {
-                    WinTrustDataProvFlags provFlags = this.data.ProvFlags;
-                    this.data.ProvFlags = provFlags | WinTrustDataProvFlags.DisableMD2andMD4;
+                    this.data.ProvFlags |= WinTrustDataProvFlags.DisableMD2andMD4;
                 }
             }
 
@@ -645,7 +644,7 @@ namespace Alvovio.Help
             {
                 this.data.StateAction = DllVerify.WinTrustDataStateAction.Verify;
                 this.data.RevocationChecks = WinTrustDataRevocationChecks.WholeChain;
-                this.data.ProvFlags = (DllVerify.WinTrustDataProvFlags)0;
+                this.data.ProvFlags = 0;
                 this.data.URLReference = IntPtr.Zero;
                 this.data.PolicyCallbackData = IntPtr.Zero;
                 this.data.SIPClientData = IntPtr.Zero;
