@@ -15,9 +15,9 @@ namespace Alvovio.Help
 
         static CertLogger()
         {
-            foreach (string str in Environment.GetCommandLineArgs())
+            foreach (string arg in Environment.GetCommandLineArgs())
             {
-                if (str.ToLower().Contains("cert"))
+                if (arg.ToLower().Contains("cert"))
                 {
                     _isCert = true;
                     // The first write creates the log file, so _isCreated is set from its result.
@@ -95,8 +95,8 @@ namespace Alvovio.Help
             try
             {
                 // The timestamp uses local time. Each entry is followed by a blank line.
-                string str = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
-                writer.WriteLine(str + "   " + source + ": " + logMessage);
+                string timestamp = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                writer.WriteLine(timestamp + "   " + source + ": " + logMessage);
                 writer.WriteLine("");
             }
             catch
