@@ -252,11 +252,11 @@ namespace Alvovio.Diag.Ui.Net4
 				return true;
 			}
 
-            string v;
+            string versionString;
 			OpenReportFile.ReportFileVersion version =
 				OpenReportFile.DetectReportVersion(
 					BrileRoV.Current.CmdLine.OpenFilename,
-					out v);
+					out versionString);
 
 			switch ( version )
 			{
@@ -271,7 +271,7 @@ namespace Alvovio.Diag.Ui.Net4
 					// report file.
 					if ( OpenReportFile.LaunchCompatibleViewer(
 						version,
-                        v,
+                        versionString,
 						BrileRoV.Current.CmdLine.OpenFilename) )
 					{
 						Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
@@ -316,16 +316,16 @@ namespace Alvovio.Diag.Ui.Net4
 
 		void InitMenu()
 		{
-			var d = AppUi3.Current;
-			if ( d != null )
+			var appUi = AppUi3.Current;
+			if ( appUi != null )
 			{
-				d.Menus.Clear();
-				d.Menus.Add( new FileMenu() );
-				d.Menus.Add( new Diag.Ui.Net3.LangMenu() );
-				d.Menus.Add( new EditMenu() );
-				d.Menus.Add( new ViewMenu() );
-				d.Menus.Add( new ExportMenu() );
-				d.Menus.Add( new HelpMenu() );
+				appUi.Menus.Clear();
+				appUi.Menus.Add( new FileMenu() );
+				appUi.Menus.Add( new Diag.Ui.Net3.LangMenu() );
+				appUi.Menus.Add( new EditMenu() );
+				appUi.Menus.Add( new ViewMenu() );
+				appUi.Menus.Add( new ExportMenu() );
+				appUi.Menus.Add( new HelpMenu() );
 			}
 		} // InitMenu
 
