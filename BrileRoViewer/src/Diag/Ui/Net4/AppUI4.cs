@@ -77,7 +77,7 @@ namespace Alvovio.Diag.Ui.Net4
 		/// only on XP or above, we simply check for one location and save resume
 		/// file in that directory.
 		/// </summary>
-		public string DataFolder1
+		public string DataFolder
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         internal BrileRoVUi3()
         {
-            AppUi3.Current = (AppUi3)this;
+            AppUi3.Current = this;
             Settings = new UserSettings();
             this.Closing += new EventHandler(BrileRoVUi3_Closing);
         }

@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Ui.Net4
 				break;
 
 			case RunMode.DisplaySdr:
-				(((AppUi)BrileRoVUi3.Current).Settings as UserSettings).LoadSettings();
+				(BrileRoVUi3.Current.Settings as UserSettings).LoadSettings();
 
                 startup.BeginOpenSdb();
 
@@ -113,7 +113,7 @@ namespace Alvovio.Diag.Ui.Net4
 				break;
 
 			default:
-				(((AppUi)BrileRoVUi3.Current).Settings as UserSettings).LoadSettings();
+				(BrileRoVUi3.Current.Settings as UserSettings).LoadSettings();
 				CreateMainUi();
 				break;
 			}
@@ -252,11 +252,11 @@ namespace Alvovio.Diag.Ui.Net4
 				return true;
 			}
 
-            string v;
+            string versionString;
 			OpenReportFile.ReportFileVersion version =
 				OpenReportFile.DetectReportVersion(
 					BrileRoV.Current.CmdLine.OpenFilename,
-					out v);
+					out versionString);
 
 			switch ( version )
 			{
@@ -271,7 +271,7 @@ namespace Alvovio.Diag.Ui.Net4
 					// report file.
 					if ( OpenReportFile.LaunchCompatibleViewer(
 						version,
-                        v,
+                        versionString,
 						BrileRoV.Current.CmdLine.OpenFilename) )
 					{
 						Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
@@ -316,16 +316,16 @@ namespace Alvovio.Diag.Ui.Net4
 
 		void InitMenu()
 		{
-			var d = AppUi3.Current;
-			if ( d != null )
+			var appUi = AppUi3.Current;
+			if ( appUi != null )
 			{
-				d.Menus.Clear();
-				d.Menus.Add( new FileMenu() );
-				d.Menus.Add( new Diag.Ui.Net3.LangMenu() );
-				d.Menus.Add( new EditMenu() );
-				d.Menus.Add( new ViewMenu() );
-				d.Menus.Add( new ExportMenu() );
-				d.Menus.Add( new HelpMenu() );
+				appUi.Menus.Clear();
+				appUi.Menus.Add( new FileMenu() );
+				appUi.Menus.Add( new Diag.Ui.Net3.LangMenu() );
+				appUi.Menus.Add( new EditMenu() );
+				appUi.Menus.Add( new ViewMenu() );
+				appUi.Menus.Add( new ExportMenu() );
+				appUi.Menus.Add( new HelpMenu() );
 			}
 		} // InitMenu
 
@@ -334,9 +334,9 @@ namespace Alvovio.Diag.Ui.Net4
 		
 		public void OnExit(ExitEventArgs e)
 		{
-			if ( (((AppUi)BrileRoVUi3.Current).Settings as UserSettings).HasChanged )
+			if ( (BrileRoVUi3.Current.Settings as UserSettings).HasChanged )
 			{
-				((AppUi)BrileRoVUi3.Current).Settings.Save();
+				BrileRoVUi3.Current.Settings.Save();
 			}
 		} 
 
@@ -442,7 +442,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         internal BrileRoV()
 		{
-            App.Current = (App)this;
+            App.Current = this;
             InitLog();
 		}
 
