@@ -41,7 +41,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         string m_DLedFileDir;
 
-        long m_totalBytesRead = 0l;
+        long m_totalBytesRead = 0L;
 
         SdVersion m_NewVersion;
         string m_MD5;                
@@ -108,7 +108,7 @@ namespace Alvovio.Diag.Ui.Net4
 		/// </summary>
 		WebVersionAvailable GetVersion()
 		{
-			WebVersionAvailable m_WebVersion = WebVersionAvailable.Unknown;
+			WebVersionAvailable webVersion = WebVersionAvailable.Unknown;
 			string version = "";
             
 			// Create a request for the  version file
@@ -138,7 +138,7 @@ namespace Alvovio.Diag.Ui.Net4
 							fileName == "." || fileName == ".." ||
 							!string.Equals(fileName, Path.GetFileName(fileName), StringComparison.Ordinal))
 						{
-							m_WebVersion = WebVersionAvailable.Error;
+							webVersion = WebVersionAvailable.Error;
 						}
 						else
 						{
@@ -146,25 +146,25 @@ namespace Alvovio.Diag.Ui.Net4
 							m_DLFilename = fileName;
 							string [] md5 = strSplitter[2].Split(new Char[] {':'});
 							m_MD5 = md5[1].Trim();
-							m_WebVersion = WebVersionAvailable.Yes;
+							webVersion = WebVersionAvailable.Yes;
 						}
 					}
 					else
 					{
-						m_WebVersion = WebVersionAvailable.Error;
+						webVersion = WebVersionAvailable.Error;
 					}
 				}
 				else
 				{
-					m_WebVersion = WebVersionAvailable.No;
+					webVersion = WebVersionAvailable.No;
 				}
 			}
 			catch 
 			{
-				m_WebVersion = WebVersionAvailable.Error;
+				webVersion = WebVersionAvailable.Error;
 			}  
 						  
-			return m_WebVersion;			
+			return webVersion;			
 		}
 		
 		/// <summary>
@@ -172,7 +172,7 @@ namespace Alvovio.Diag.Ui.Net4
 		/// </summary>
         public WebDownloadStatus DownLoad(BackgroundWorker bw = null)
         {
-            m_totalBytesRead = 0l;
+            m_totalBytesRead = 0L;
             var DLfrom = STV_SITE_DL_HTTP + m_DLFilename;
             return DownLoad(DLfrom, DLFileFullName, bw);
         }
@@ -188,7 +188,7 @@ namespace Alvovio.Diag.Ui.Net4
 			WebDownloadStatus downloadStatus = WebDownloadStatus.Unknown;
 			try 
 			{
-			    long totalBytes = -1l;
+			    long totalBytes = -1L;
 
                 using (SdWebResponse response = SdWebRequest.GetResponse(
                     url, null,
@@ -204,7 +204,7 @@ namespace Alvovio.Diag.Ui.Net4
                         }
                         catch
                         {
-                            totalBytes = -1l;
+                            totalBytes = -1L;
                         }
 
                         int count;
