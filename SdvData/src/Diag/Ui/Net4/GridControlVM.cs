@@ -32,11 +32,11 @@ namespace Alvovio.Diag.Ui.Net4
 			: base(grid)
 		{
 			Columns = new List<GridControlColumn>();
-			ShowColumnsStr = (LtString)"ShowColumns_LT";
-			ShowAllColumnsStr = (LtString)"ShowAllColumns_LT";
-			HideColumnStr = (LtString)"HideColumn_LT";
-			CollapseLinesStr = (LtString)"GridCollapseToFirstLine_LT";
-			ShowAllLinesStr = (LtString)"GridShowAllLines_LT";
+			ShowColumnsStr = "ShowColumns_LT";
+			ShowAllColumnsStr = "ShowAllColumns_LT";
+			HideColumnStr = "HideColumn_LT";
+			CollapseLinesStr = "GridCollapseToFirstLine_LT";
+			ShowAllLinesStr = "GridShowAllLines_LT";
 			InitStatusBar();
 		}
 
@@ -158,9 +158,9 @@ namespace Alvovio.Diag.Ui.Net4
 
 		private void InitStatusBar()
 		{
-			TotalStr = (LtString)"Total_LT"; // language dependent!!
-			DisplayedStr = (LtString)"Displayed_LT"; // language dependent!!
-			SelectedStr = (LtString)"Selected_LT"; // language dependent!!
+			TotalStr = "Total_LT"; // language dependent!!
+			DisplayedStr = "Displayed_LT"; // language dependent!!
+			SelectedStr = "Selected_LT"; // language dependent!!
 			StatusBarItem item;
 			item = new StatusBarItem();
 			BindingOperations.SetBinding(item, StatusBarItem.TitleProperty, new Binding("TotalStr") { Source = this });
@@ -614,7 +614,6 @@ namespace Alvovio.Diag.Ui.Net4
 
 		private void ExportTableRowsToCSV(string filename, bool entire_table, BackgroundWorker bw = null)
 		{
-			var cnames = GetVisibleColumnsInDisplayOrder();
 			System.Collections.IEnumerable rows = View.DataGrid.Items;
 			if (!entire_table)
 				rows = GetSelectedRowsInDisplayOrder();
