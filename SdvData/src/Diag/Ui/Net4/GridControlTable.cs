@@ -7,7 +7,6 @@ using System.Text;
 using System.Data;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
-using LTString = Alvovio.Diag.Framework.LtString;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -309,8 +308,8 @@ namespace Alvovio.Diag.Ui.Net4
                     bw.CheckForCancel();
 
                 var row = dt.NewRow();
-                GridControlRow row2 = r as GridControlRow;
-                if (row2 != null)
+                GridControlRow gridRow = r as GridControlRow;
+                if (gridRow != null)
                 {
                     for (int i = 0; i < Columns.Count; ++i)
                     {
@@ -318,11 +317,11 @@ namespace Alvovio.Diag.Ui.Net4
                         {
                             // When the typed value does not fit the column, the cell falls back to
                             // its text form.
-                            row[i] = Columns[i].GetCellValue(row2);
+                            row[i] = Columns[i].GetCellValue(gridRow);
                         }
                         catch
                         {
-                            row[i] = Columns[i].GetCellText(row2);
+                            row[i] = Columns[i].GetCellText(gridRow);
                         }
                     }
                 }
@@ -352,8 +351,7 @@ namespace Alvovio.Diag.Ui.Net4
                 // until the next one is requested; consumers must copy it before moving on.
                 dt.Clear();
                 var row = dt.NewRow();
-                GridControlRow row2 = r;
-                if (row2 != null)
+                if (r != null)
                 {
                     for (int i = 0; i < Columns.Count; ++i)
                     {
@@ -361,15 +359,15 @@ namespace Alvovio.Diag.Ui.Net4
                         {
                             // DateTime cells are written as text here instead of typed values.
                             if (Columns[i].DataType == typeof(DateTime))
-                                row[i] = (object)Columns[i].GetCellText(row2) ?? DBNull.Value;
+                                row[i] = (object)Columns[i].GetCellText(r) ?? DBNull.Value;
                             else
-                                row[i] = Columns[i].GetCellValue(row2) ?? DBNull.Value;
+                                row[i] = Columns[i].GetCellValue(r) ?? DBNull.Value;
                         }
                         catch
                         {
                             try
                             {
-                                row[i] = (object)Columns[i].GetCellText(row2) ?? DBNull.Value;
+                                row[i] = (object)Columns[i].GetCellText(r) ?? DBNull.Value;
                             }
                             catch
                             {
