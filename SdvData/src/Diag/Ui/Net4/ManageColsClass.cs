@@ -241,8 +241,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             // A new object with the same values and no event subscribers. The caller must attach
             // its own handlers.
-            GridColumn newColumn = new GridColumn(Index, ColumnName, IsVisible, DefaultIsVisible);
-            return newColumn;
+            return new GridColumn(Index, ColumnName, IsVisible, DefaultIsVisible);
         }
 
         private void OnIsVisibleChanged()
