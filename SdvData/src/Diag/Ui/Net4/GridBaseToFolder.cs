@@ -13,7 +13,6 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Ui;
 
 using Alvovio.Diag.Framework.Language;
-using CSVConverter = Alvovio.Diag.Framework.CSVWriter;
 
 namespace Alvovio.Diag.Ui.Net4
 {
@@ -156,7 +155,7 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     // Headers go first as one row, then each data row with every cell converted by
                     // ToString.
-                    CSVConverter csvWriter = new CSVConverter(writer, true);
+                    CSVWriter csvWriter = new CSVWriter(writer, true);
 
                     ICollection<string> gridRows = new List<string>();
                     ICollection<string> columnNames = new List<string>();
