@@ -179,9 +179,9 @@ namespace Alvovio.Diag.Ui.Net4
 
                     where.And(Tables.SdVarClassTbl.Source, SqlWhere.Operator.Equals, viewObject.ViewType);
 
-                    var sidVarc = Tables.SdVarClass.Lookup(db, where);
+                    var varClass = Tables.SdVarClass.Lookup(db, where);
 
-                    object myclass = sidVarc.GetObject(App.Current.ExecutionDir);
+                    object myclass = varClass.GetObject(App.Current.ExecutionDir);
                     PropertyInfo[] property = myclass.GetType().GetProperties();
 
                     var dt = new DataTable("VarClassTable");
