@@ -61,12 +61,12 @@ namespace Alvovio.Diag.Ui.Net4
         ExportOptions _ExportOption;
 
         private System.ComponentModel.IContainer components = null;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblFilename;
         private System.Windows.Forms.TextBox txtFilename;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblDir;
         private System.Windows.Forms.Button btnDirPick;
         private System.Windows.Forms.TextBox txtDir;
-        private System.Windows.Forms.GroupBox groupBox1;
+        private System.Windows.Forms.GroupBox grpFormat;
         private System.Windows.Forms.ListBox listFormat;
         private System.Windows.Forms.GroupBox ToAppGroupBox;
         private System.Windows.Forms.ListBox listApplication;
@@ -206,12 +206,12 @@ namespace Alvovio.Diag.Ui.Net4
                     {
                         if (Option2.Checked == true)
                         {
-                            this.groupBox1.Visible = false;
+                            this.grpFormat.Visible = false;
                             this.ToAppGroupBox.Visible = false;
                         }
                         else
                         {
-                            this.groupBox1.Visible = true;
+                            this.grpFormat.Visible = true;
                             this.ToAppGroupBox.Visible = true;
                         }
                     }
@@ -404,12 +404,12 @@ namespace Alvovio.Diag.Ui.Net4
 
         private void InitializeComponent()
         {
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblFilename = new System.Windows.Forms.Label();
             this.txtFilename = new System.Windows.Forms.TextBox();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblDir = new System.Windows.Forms.Label();
             this.btnDirPick = new System.Windows.Forms.Button();
             this.txtDir = new System.Windows.Forms.TextBox();
-            this.groupBox1 = new System.Windows.Forms.GroupBox();
+            this.grpFormat = new System.Windows.Forms.GroupBox();
             this.listFormat = new System.Windows.Forms.ListBox();
             this.ToAppGroupBox = new System.Windows.Forms.GroupBox();
             this.listApplication = new System.Windows.Forms.ListBox();
@@ -418,19 +418,19 @@ namespace Alvovio.Diag.Ui.Net4
             this.grpGroupOption = new System.Windows.Forms.GroupBox();
             this.Option2 = new System.Windows.Forms.RadioButton();
             this.Option1 = new System.Windows.Forms.RadioButton();
-            this.groupBox1.SuspendLayout();
+            this.grpFormat.SuspendLayout();
             this.ToAppGroupBox.SuspendLayout();
             this.grpGroupOption.SuspendLayout();
             this.SuspendLayout();
             // 
-            // label1
+            // lblFilename
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(33, 15);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(49, 13);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "Filename";
+            this.lblFilename.AutoSize = true;
+            this.lblFilename.Location = new System.Drawing.Point(33, 15);
+            this.lblFilename.Name = "lblFilename";
+            this.lblFilename.Size = new System.Drawing.Size(49, 13);
+            this.lblFilename.TabIndex = 0;
+            this.lblFilename.Text = "Filename";
             // 
             // txtFilename
             // 
@@ -439,14 +439,14 @@ namespace Alvovio.Diag.Ui.Net4
             this.txtFilename.Size = new System.Drawing.Size(395, 20);
             this.txtFilename.TabIndex = 1;
             // 
-            // label2
+            // lblDir
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(33, 51);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(49, 13);
-            this.label2.TabIndex = 2;
-            this.label2.Text = "Directory";
+            this.lblDir.AutoSize = true;
+            this.lblDir.Location = new System.Drawing.Point(33, 51);
+            this.lblDir.Name = "lblDir";
+            this.lblDir.Size = new System.Drawing.Size(49, 13);
+            this.lblDir.TabIndex = 2;
+            this.lblDir.Text = "Directory";
             // 
             // btnDirPick
             // 
@@ -466,15 +466,15 @@ namespace Alvovio.Diag.Ui.Net4
             this.txtDir.TabIndex = 4;
             this.txtDir.TextChanged += new System.EventHandler(this.txtDir_TextChanged);
             // 
-            // groupBox1
+            // grpFormat
             // 
-            this.groupBox1.Controls.Add(this.listFormat);
-            this.groupBox1.Location = new System.Drawing.Point(197, 95);
-            this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(121, 114);
-            this.groupBox1.TabIndex = 5;
-            this.groupBox1.TabStop = false;
-            this.groupBox1.Text = "Export Format";
+            this.grpFormat.Controls.Add(this.listFormat);
+            this.grpFormat.Location = new System.Drawing.Point(197, 95);
+            this.grpFormat.Name = "grpFormat";
+            this.grpFormat.Size = new System.Drawing.Size(121, 114);
+            this.grpFormat.TabIndex = 5;
+            this.grpFormat.TabStop = false;
+            this.grpFormat.Text = "Export Format";
             // 
             // listFormat
             // 
@@ -566,15 +566,15 @@ namespace Alvovio.Diag.Ui.Net4
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnExport);
             this.Controls.Add(this.ToAppGroupBox);
-            this.Controls.Add(this.groupBox1);
+            this.Controls.Add(this.grpFormat);
             this.Controls.Add(this.txtDir);
             this.Controls.Add(this.btnDirPick);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.lblDir);
             this.Controls.Add(this.txtFilename);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.lblFilename);
             this.Name = "GridExport";
             this.Text = "Export to ";
-            this.groupBox1.ResumeLayout(false);
+            this.grpFormat.ResumeLayout(false);
             this.ToAppGroupBox.ResumeLayout(false);
             this.grpGroupOption.ResumeLayout(false);
             this.grpGroupOption.PerformLayout();
