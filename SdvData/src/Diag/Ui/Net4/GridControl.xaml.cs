@@ -63,10 +63,9 @@ namespace Alvovio.Diag.Ui.Net4
 
 
         /// <summary>
-        /// Hides the inherited CellDoubleClick name, so subscribers only receive the cell
-        /// double-clicks raised from the cell style.
+        /// Raised for the cell double-clicks that come from the cell style.
         /// </summary>
-        public new event MouseButtonEventHandler CellDoubleClick;
+        public event MouseButtonEventHandler CellDoubleClick;
         private void Cell_DoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (CellDoubleClick != null)
