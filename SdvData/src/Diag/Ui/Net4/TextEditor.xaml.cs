@@ -1,109 +1,175 @@
+using Alvovio.Diag.Ui.Net3;
 using System.Collections.Generic;
-using System.ComponentModel;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Newtonsoft.Json;
+using System.ComponentModel;
+using System.Windows.Threading;
+using System.Reflection.Emit;
 
 namespace Alvovio.Diag.Ui.Net4
 {
-    public partial class TextEditor2 : UserControl, IStvUserControl
+    /// <summary>
+    /// Interaction logic for TextEditor.xaml
+    /// </summary>
+    public partial class TextEditor : System.Windows.Controls.UserControl, IStvUserControl
     {
-        WebBrowser _webBrowser;
-        
-        internal TextEditor2Vm ViewModel { get { return this.DataContext as TextEditor2Vm; } }
-        public ViewSpecificMenuItems ViewSpecificMenuItems { get { return this.ViewModel.ViewSpecificMenuItems; } }
+        internal TextEditorViewModel ViewModel
+        {
+            get { return DataContext as TextEditorViewModel; }
+        }
 
-        public TextEditor2(SdvTabView view, TextEditor2Data textEditor2Data)
+        public enum LoadFileResult { Ok, FileTooLarge, Error };
+
+        public TextEditor(SdvTabView view)
         {
             InitializeComponent();
-            this.DataContext = new TextEditor2Vm(this, textEditor2Data, view);
-            this.Loaded += TextEditor_Loaded;
+            DataContext = new TextEditorViewModel(this,view);
+            Loaded += TextEditor_Loaded;
         }
 
-        /// <summary>
-        /// The browser is created on first use and then reused for later calls.
-        /// </summary>
-        internal void ShowHtml(System.IO.Stream stream)
+        public ViewSpecificMenuItems ViewSpecificMenuItems
         {
-            CreateWebBrowser();
-            _webBrowser.NavigateToStream(stream);
-            _webBrowser.Visibility = Visibility.Visible;
+            get { return ViewModel.ViewSpecificMenuItems; }
         }
 
-        internal void HideHtml()
+        private void TextEditor_Loaded(object sender, RoutedEventArgs e)
         {
-            if (_webBrowser != null)
-                _webBrowser.Visibility = Visibility.Collapsed;
-        }
+            Loaded -= TextEditor_Loaded;
 
-        void CreateWebBrowser()
-        {
-            if (_webBrowser == null)
-            {
-                _webBrowser = new WebBrowser();
-                Container.Children.Add(_webBrowser);
-            }
-        }
-        /// <summary>
-        /// Navigating to a blank page before disposing releases the current document. The field is
-        /// then cleared, so the next ShowHtml creates a new browser.
-        /// </summary>
-        internal void DisposeWebBrowser()
-        {
-            if (_webBrowser != null)
-            {
-                Container.Children.Remove(_webBrowser);
-                _webBrowser.Navigate("about:blank");
-                _webBrowser.Dispose();
-                _webBrowser = null;
-            }
-        }
+            // Select a sensible font if using the default...
 
-        void TextEditor_Loaded(object sender, RoutedEventArgs e)
-        {
-            // Unsubscribes itself so the defaults are applied only on the first load and later
-            // reloads keep the user's choice.
-            this.Loaded -= TextEditor_Loaded;
-            fontlst.SelectedIndex = FindItemIndex(fontlst.Items, "Verdana", "Arial Unicode MS", "Arial", "Microsoft Sans Serif");
+            fontlst.SelectedIndex = FindItemIndex(fontlst.Items,
+                                      "Verdana", "Arial Unicode MS", "Arial", "Microsoft Sans Serif");
+
+            // Select black if using the default...
+
             foreclr.SelectedIndex = FindItemIndex(foreclr.Items, "Black");
         }
 
         /// <summary>
-        /// Returns the index of the first name given, if present; otherwise the earliest name on
-        /// the list that matches, then 0. An empty list gives -1. For example, with items [Arial,
-        /// Tahoma, Verdana] and names Verdana, Arial, the result is 2.
+        /// Returns the index of the first preferred name present, e.g. "Arial" when "Verdana" is
+        /// missing; -1 for an empty list and 0 when none match.
         /// </summary>
         private int FindItemIndex(ItemCollection items, params string[] desired_names)
         {
             if (items.Count == 0)
                 return -1;
 
-            int?[] desired_indexes = new int?[desired_names.Length];
-            int index = 0;
-            foreach (var item in items)
+            var idxs = new int?[desired_names.Length];
+            int i = 0;
+
+            foreach (var x in items)
             {
-                for (int i = 0; i < desired_names.Length; i++)
+                for (int j = 0; j < desired_names.Length; ++j)
                 {
-                    if (item.ToString() == desired_names[i])
+                    if (x.ToString() == desired_names[j])
                     {
-                        if (i == 0)
-                            return index;
-                        // When an item appears more than once, the last match is kept.
-                        desired_indexes[i] = index;
+                        // The first name wins outright, so scanning stops at its first match.
+                        if (j == 0)
+                            return i;
+                        // A later duplicate of a fallback name overwrites the earlier index.
+                        idxs[j] = i;
                     }
                 }
-
-                index++;
+                ++i;
             }
 
-            foreach (var i in desired_indexes)
-                if ((i ?? -1) >= 0)
-                    return i.Value;
+            foreach (var idx in idxs)
+            {
+                if ((idx ?? -1) >= 0)
+                    return (int)idx;
+            }
+
             return 0;
         }
 
-        void EditControl_SelectedTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        public TextEditor Initialize(FileDirItemModel file, string tabName, string tabPath)
         {
-            this.ViewModel.SelectedText = e.NewValue as string;
+            ViewModel.File = file;
+            ViewModel.TabName = tabName;
+            // The tab path is the given parent path with the tab name appended after a backslash.
+            ViewModel.TabPath = tabPath + "\\" + tabName;
+            ViewModel.Initialize();
+            return this;
         }
+
+        /// <summary>
+        /// Initialize the file Editor
+        /// </summary>
+        public TextEditor Initialize(ViewTreeItem viewTreeItem)
+        {
+            ViewModel.Initialize(viewTreeItem);
+            return this;
+        }
+
+        /// <summary>
+        /// Loads the file so that we can find out the size before making the decision about
+        /// how to render it.
+        /// </summary>
+        public LoadFileResult PreloadFile()
+        {
+            return ViewModel.PreloadFile();
+        }
+
+        /// <summary>
+        /// Loads the file so that we can find out the size before making the decision about
+        /// how to render it.
+        /// </summary>
+        /// <param name="delete_file">True if file should be deleted after it is read</param>
+        public LoadFileResult PreloadFileFromFileSystem(string path, bool delete_file = false)
+        {
+            return ViewModel.PreloadFileFromFileSystem(path, delete_file);
+        }
+
+        private void EditControl_SelectedTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ViewModel.SelectedText = e.NewValue as string;
+        }
+
+        /// <summary>
+        /// The browser is created on first use and then reused; it is added after the editor, so it
+        /// draws over it.
+        /// </summary>
+        internal void ShowHtml(Stream stream)
+        {
+            this.CreateWebBrowser();
+            _WebBrowser.NavigateToStream(stream);
+            _WebBrowser.Visibility = Visibility.Visible;
+        }
+
+        internal void HideHtml()
+        {
+            if (_WebBrowser != null)
+                _WebBrowser.Visibility = Visibility.Hidden;
+        }
+
+        private void CreateWebBrowser()
+        {
+            if (_WebBrowser == null)
+            {
+                _WebBrowser = new WebBrowser();
+                Container.Children.Add(_WebBrowser);
+            }
+        }
+
+        /// <summary>
+        /// Navigating to a blank page before disposing releases the shown content; the field is
+        /// cleared so the next ShowHtml creates a fresh browser.
+        /// </summary>
+        internal void DisposeWebBrowser()
+        {
+            if (_WebBrowser != null)
+            {
+                Container.Children.Remove(_WebBrowser);
+                _WebBrowser.Navigate("about:blank");
+                _WebBrowser.Dispose();
+                _WebBrowser = null;
+            }
+        }
+
+        private WebBrowser _WebBrowser = null;
     }
 }
