@@ -14,7 +14,7 @@ using Alvovio.Diag.Ui.Net3;
 namespace Alvovio.Diag.Ui.Net4
 {
     /// <summary>
-    /// Interaction logic for FiddlerViewUi.xaml
+    /// Interaction logic for ToolsViewUi.xaml
     /// </summary>
     public partial class ToolsViewUi : IStvUserControl
     {
