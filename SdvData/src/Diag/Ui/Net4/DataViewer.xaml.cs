@@ -73,7 +73,7 @@ namespace Alvovio.Diag.Ui.Net4
             }
         }
 
-        private void treeViewAdv_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ViewerDockingPanel_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Clears a wait cursor that may still be set from an earlier ReloadViews.
             Mouse.OverrideCursor = null;            // restore it if in case its set
@@ -271,9 +271,9 @@ namespace Alvovio.Diag.Ui.Net4
     }
 
     #region Models
-    public class DataViewerModela
+    public class DataViewerModel
     {
-        public DataViewerModela ()
+        public DataViewerModel ()
         {
         }
     }

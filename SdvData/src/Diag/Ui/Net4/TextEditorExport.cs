@@ -26,14 +26,14 @@ namespace Alvovio.Diag.Ui.Net4
             Application
         }
         ExportDestinationTypes _ExportType;
-        TextEditorHost _EditControl1;
+        TextEditorHost _EditControl;
         string _Filename;
         long _FileID;
 
-        public TextEditorExport(ExportDestinationTypes exportType, TextEditorHost editControl1, long fileid, string filename)
+        public TextEditorExport(ExportDestinationTypes exportType, TextEditorHost editControl, long fileid, string filename)
         {
             _ExportType = exportType;
-            _EditControl1 = editControl1;
+            _EditControl = editControl;
             _FileID = fileid;
             _Filename = filename;
             // InitializeComponent must come before Init, because Init sets properties on
@@ -192,7 +192,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 // Encoding.GetBytes emits no byte-order mark. File.Create truncates any
                 // existing file of that name.
-                byte [] data = System.Text.Encoding.UTF8.GetBytes(_EditControl1.Text);
+                byte [] data = System.Text.Encoding.UTF8.GetBytes(_EditControl.Text);
                 outstream.Write(data, 0, data.Length);
                 outstream.Flush();
                 outstream.Close();
