@@ -310,7 +310,7 @@ namespace Alvovio.Diag.Ui.Net4
         string[] ListPipes(string prefix)
         {
             
-            var enumerator = new List<string>();
+            var pipes = new List<string>();
 
             FileSystem.WIN32_FIND_DATA findData;
             IntPtr findHandle;
@@ -318,11 +318,11 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 do
                 {
-                    enumerator.Add(@"\\.\pipe\" + findData.cFileName);
+                    pipes.Add(@"\\.\pipe\" + findData.cFileName);
                 } while (FileSystem.FindNextFile(findHandle, out findData));
                 FileSystem.FindClose(findHandle);
             }
-            return enumerator.ToArray();
+            return pipes.ToArray();
         }
         
         private String GetNewPipeName(String SDBZFilename)

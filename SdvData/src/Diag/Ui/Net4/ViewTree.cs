@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         public ViewTree()
         {
-            ViewTreeItem root = null;
+            ViewTreeItem item = null;
 
             try
             {
@@ -60,27 +60,27 @@ namespace Alvovio.Diag.Ui.Net4
                             long viewRowId = Convert.ToInt64(row.ItemArray[1]);
                             string displayedBy = row.ItemArray[2].ToString();
 
-                            root = new ViewTreeItem(viewRowId, name, displayedBy);
+                            item = new ViewTreeItem(viewRowId, name, displayedBy);
 
                             // The tools node is only added when at least one plugin was loaded.
                             // LoadToolPlugins attaches the tools as children of the node before it
                             // is added.
                             if (name.Equals("CustomTools_LT"))
                             {
-                                LoadToolPlugins(root);
+                                LoadToolPlugins(item);
 
                                 if (ToolsList.Count > 0)
-                                    AddView(root, path);
+                                    AddView(item, path);
                             }
                             else if (name.Equals("FilesInArchive_LT"))
                             {
                                 // The archive file-list view only appears when an archive is
                                 // present.
                                 if (App.Current.IsArchivePresent == true)
-                                    AddView(root, path);
+                                    AddView(item, path);
                             }
                             else
-                                AddView(root, path);
+                                AddView(item, path);
                         }
                     }
                 }
