@@ -128,7 +128,7 @@ namespace Alvovio.Diag.Ui.Net4
                 var item = vi as ViewTreeItem;
                 if (item != null && item.IsSeparator == false)
                 {
-                    (vi as ViewTreeItem).IsSelected = true;
+                    item.IsSelected = true;
                     return;
                 }
             }

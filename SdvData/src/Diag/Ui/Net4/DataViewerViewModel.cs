@@ -661,9 +661,8 @@ namespace Alvovio.Diag.Ui.Net4
 
         private bool ExpandCollapseTreeviewItem(string ViewPath, bool bCheckWith)
         {
-            ViewTreeItem item = null;
             bool actionToCallInView = true;
-            item = this.ViewTree.GetItemFromDictionary(ViewPath);
+            ViewTreeItem item = this.ViewTree.GetItemFromDictionary(ViewPath);
             if (item != null)
             {
                 // bCheckWith is the state the item must currently be in. A request that is already
@@ -688,9 +687,8 @@ namespace Alvovio.Diag.Ui.Net4
 
         private bool SelectTreeviewItem(string ViewPath)
         {
-            ViewTreeItem item = null;
             bool actionToCallInView = true;
-            item = this.ViewTree.GetItemFromDictionary(ViewPath);
+            ViewTreeItem item = this.ViewTree.GetItemFromDictionary(ViewPath);
             if (item != null)
             {
                 // Selecting an item that is already selected counts as no action, so the flag is
@@ -715,9 +713,8 @@ namespace Alvovio.Diag.Ui.Net4
 
         private bool LoadTreeviewItem(string ViewPath)
         {
-            ViewTreeItem item = null;
             bool actionToCallInView = true;
-            item = this.ViewTree.GetItemFromDictionary(ViewPath);
+            ViewTreeItem item = this.ViewTree.GetItemFromDictionary(ViewPath);
             if (item != null)
             {
                 if (item.IsSelected)
@@ -775,7 +772,6 @@ namespace Alvovio.Diag.Ui.Net4
         private bool CloseTabView(string ViewPath)
         {
             bool actionToCallInView = false;
-            int i = 0;
             foreach (DockingTabItem tab in DataViewerTab.Instance.DocumentContainer.Tabs)
             {
                 // The tab is removed from the container before its view is closed.
@@ -787,7 +783,6 @@ namespace Alvovio.Diag.Ui.Net4
 
                     break;
                 }
-                i++;
             }
 
             return actionToCallInView;

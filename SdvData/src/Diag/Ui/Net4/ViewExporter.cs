@@ -294,10 +294,9 @@ namespace Alvovio.Diag.Ui.Net4
         private SdvExportableTabView CreateViewForItem(ViewTreeItem item)
         {
             // Create the view
-            SdvTabView v = null;
             // The view's data is loaded here, on the worker thread. The view is never added to the
             // UI.
-            v = DataViewerViewModel.CreateView(item);
+            SdvTabView v = DataViewerViewModel.CreateView(item);
 
             // Load and close
             if (v != null)

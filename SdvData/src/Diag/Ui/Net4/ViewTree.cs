@@ -345,7 +345,7 @@ namespace Alvovio.Diag.Ui.Net4
                 // A null path throws inside ContainsKey. The catch turns that into a null result.
                 if (_ViewTreeDictionary.ContainsKey(path) == true)
                 {
-                    ViewTreeItem itemCheck = null;
+                    ViewTreeItem itemCheck;
                     if (_ViewTreeDictionary.TryGetValue(path, out itemCheck))
                         return itemCheck;
                 }
@@ -468,9 +468,8 @@ namespace Alvovio.Diag.Ui.Net4
                 }
                 else
                 {
-                    int t = (int)Priority;
                     StringBuilder sb = new StringBuilder();
-                    for (int i = 0; i < t; i++)
+                    for (int i = 0; i < Priority; i++)
                         sb.Append('!');
                     sb.Append(this.Name.Text);
                     return sb.ToString();
