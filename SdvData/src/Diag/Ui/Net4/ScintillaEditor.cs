@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Ui.Net4
                         // available the font is left unchanged.
                         while (!f.IsStyleAvailable(style))
                         {
-                            style = (System.Drawing.FontStyle)style + 1;
+                            style = style + 1;
                             if ((int)style >= 8)
                                 return;
                         }

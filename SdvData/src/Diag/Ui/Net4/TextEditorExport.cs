@@ -187,8 +187,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         void WriteFileFromEditText(string file)
         {
-            Stream outstream;
-            using (outstream = System.IO.File.Create(file))  
+            using (Stream outstream = System.IO.File.Create(file))
             {
                 // Encoding.GetBytes emits no byte-order mark. File.Create truncates any
                 // existing file of that name.

@@ -32,8 +32,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// </summary>
         public static string FormatXml(string input)
         {
-            XmlFormatter formatter = new XmlFormatter(input);
-            return formatter.Format();
+            return new XmlFormatter(input).Format();
         }
 
         private void WriteElement()
@@ -219,8 +218,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// </summary>
         private string TagName(int offset)
         {
-            int name_end = 0;
-            name_end = _ElementStart + offset;
+            int name_end = _ElementStart + offset;
 
             for (; name_end < _Input.Length; name_end++)
             {
