@@ -19,9 +19,9 @@ namespace Alvovio.Diag.Ui.Net4
             this.LogName = logName;
             if (this.LogName.Contains(' '))
             {
-                string temp = string.Empty;
-                this.LogName.BisectAtLast(' ', out temp);
-                this.FileName = temp + ".evt";
+                string lastWord;
+                this.LogName.BisectAtLast(' ', out lastWord);
+                this.FileName = lastWord + ".evt";
             }
             else
             {

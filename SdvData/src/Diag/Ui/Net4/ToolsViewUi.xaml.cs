@@ -86,7 +86,7 @@ namespace Alvovio.Diag.Ui.Net4
     /// </summary>
     class ToolsViewUiVM : SdvTabViewModel<ToolsViewUi>
     {
-        new public Alvovio.Diag.Plugins.ToolsPlugin Plugin;
+        public Alvovio.Diag.Plugins.ToolsPlugin Plugin;
         internal readonly ViewSpecificMenuItems ViewSpecificMenuItems = new ViewSpecificMenuItems();
         public ToolsViewUiVM(ToolsViewUi view) : base(view) { }
         internal void Initialize(Alvovio.Diag.Plugins.ToolInfo info)
