@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         public ViewTree()
         {
-            ViewTreeItem root = null;
+            ViewTreeItem item = null;
 
             try
             {
@@ -60,27 +60,27 @@ namespace Alvovio.Diag.Ui.Net4
                             long viewRowId = Convert.ToInt64(row.ItemArray[1]);
                             string displayedBy = row.ItemArray[2].ToString();
 
-                            root = new ViewTreeItem(viewRowId, name, displayedBy);
+                            item = new ViewTreeItem(viewRowId, name, displayedBy);
 
                             // The tools node is only added when at least one plugin was loaded.
                             // LoadToolPlugins attaches the tools as children of the node before it
                             // is added.
                             if (name.Equals("CustomTools_LT"))
                             {
-                                LoadToolPlugins(root);
+                                LoadToolPlugins(item);
 
                                 if (ToolsList.Count > 0)
-                                    AddView(root, path);
+                                    AddView(item, path);
                             }
                             else if (name.Equals("FilesInArchive_LT"))
                             {
                                 // The archive file-list view only appears when an archive is
                                 // present.
                                 if (App.Current.IsArchivePresent == true)
-                                    AddView(root, path);
+                                    AddView(item, path);
                             }
                             else
-                                AddView(root, path);
+                                AddView(item, path);
                         }
                     }
                 }
@@ -345,7 +345,7 @@ namespace Alvovio.Diag.Ui.Net4
                 // A null path throws inside ContainsKey. The catch turns that into a null result.
                 if (_ViewTreeDictionary.ContainsKey(path) == true)
                 {
-                    ViewTreeItem itemCheck = null;
+                    ViewTreeItem itemCheck;
                     if (_ViewTreeDictionary.TryGetValue(path, out itemCheck))
                         return itemCheck;
                 }
@@ -468,9 +468,8 @@ namespace Alvovio.Diag.Ui.Net4
                 }
                 else
                 {
-                    int t = (int)Priority;
                     StringBuilder sb = new StringBuilder();
-                    for (int i = 0; i < t; i++)
+                    for (int i = 0; i < Priority; i++)
                         sb.Append('!');
                     sb.Append(this.Name.Text);
                     return sb.ToString();
