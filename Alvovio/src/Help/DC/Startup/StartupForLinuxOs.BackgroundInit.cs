@@ -18,11 +18,7 @@ namespace Alvovio.Help.DC.Startup
         private void SetArchitecture()
         {
             // uname -m reports the machine hardware name.
-            string lExeName = "uname";
-            string lArgs = "-m";
-            var lCmd = new NixExe(lExeName, lArgs);
-            string lExeReturn = NixCmd.StringOut(lCmd);
-            lExeReturn = lExeReturn.Trim();
+            string lExeReturn = NixCmd.StringOut(new NixExe("uname", "-m")).Trim();
             // A machine name holding 64 (x86_64, aarch64, ppc64le, ...) counts as 64-bit; every
             // other answer is recorded as x86.
             if (lExeReturn.Contains("64"))
