@@ -1316,7 +1316,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             return true;
         }
 
-        private bool LookupFileUID2(ref long uid, string expectedPath)
+        private bool LookupFileUID(ref long uid, string expectedPath)
 		{
 		    _count_lookup_file_uid++;
 		    // Uids come from a path hash, and a clash is resolved by stepping to the next uid
@@ -1324,7 +1324,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 		    // unused uid is where the new record goes.
 		    while (true)
 		    {
-		        string path = LookupFileUID2(_db, uid);
+		        string path = LookupFilePath(_db, uid);
 		        if (String.IsNullOrEmpty(path)) return false;
                 if (path == expectedPath)
 		        {
@@ -1335,7 +1335,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 		    }
 		}
 
-		string LookupFileUID2(Db db, long uid)
+		string LookupFilePath(Db db, long uid)
 		{
             if (db == null) throw new ArgumentNullException("db");
             if (uid == 0) return String.Empty;
@@ -1432,12 +1432,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 				path = UnixPath.GetCanonicalPath(path);
                 // Constructed for its side effect of validating the path; the object is discarded.
                 new UnixSymbolicLinkInfo(path);
-                // Starting probe value; LookupFileUID2 may move it to the first free or matching
+                // Starting probe value; LookupFileUID may move it to the first free or matching
                 // slot.
                 long uid = SdGuid.Id(path);
 
 				// Check to see if uid exists in FsFiles, and for the correct path
-				if (!LookupFileUID2(ref uid, path))
+				if (!LookupFileUID(ref uid, path))
 				{
 				    // Doesn't yet exist, store the parent dir.
                     long parent_uid = CollectCanonicalDirectoryInfo(UnixPath.GetDirectoryName(path));
