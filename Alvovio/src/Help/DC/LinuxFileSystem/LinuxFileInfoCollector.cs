@@ -848,8 +848,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 					}
 					else
 					{
-						SdCmdLog cld = new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "CollectFilesInfo() path not found: " + path);
-                        cld.Write(_db);
+						new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "CollectFilesInfo() path not found: " + path).Write(_db);
 					}
 				}
 			}
@@ -1178,11 +1177,10 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 					ufv.Store(_db);
 				}
 			}
-			catch (Exception single)
+			catch (Exception)
 			{
-                // The exception is only touched; the file is stored with the given error code
+                // The exception is dropped; the file is stored with the given error code
                 // instead.
-                single.ToString();
                 UnixFileInfoSd newFile = new UnixFileInfoSd(path, uid, parent_uid, error_code);
 				newFile.Store(_db);
 			}
@@ -1307,8 +1305,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             }
             else
             {
-                SdCmdLog cld = new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "Directory does not exist: " + canonical_path);
-                cld.Write(_db);
+                new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "Directory does not exist: " + canonical_path).Write(_db);
                 UnixDirecoryInfoSd newDir = new UnixDirecoryInfoSd(canonical_path, uid, parent_uid, -1);
                 newDir.Store(_db);
             }
@@ -1575,8 +1572,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             // Check to see if uid exists in FsDirectories, and for the correct path
             if (!LookupDirectoryUID(ref uid, canonical_path))
             {
-                string parentDir = String.Empty;
-                parentDir = UnixPath.GetDirectoryName(canonical_path);
+                string parentDir = UnixPath.GetDirectoryName(canonical_path);
 
                 long parent_uid = 0;
                 // The root has no parent and ends the recursion with parent uid 0.
@@ -1821,13 +1817,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 			System.Security.Cryptography.HashAlgorithm algoSha256 = new System.Security.Cryptography.SHA256Managed();
 			// Both hashes are fed from one 1 MB read buffer, so the file is read only once.
 			byte[] pBuffer = new byte[1048576];
-			int num = 0;
-			num = fs.Read(pBuffer, 0, pBuffer.Length);
-			while (num > 0)
+			int bytesRead = fs.Read(pBuffer, 0, pBuffer.Length);
+			while (bytesRead > 0)
 			{
-				algoMd5.TransformBlock(pBuffer, 0, num, null, 0);
-				algoSha256.TransformBlock(pBuffer, 0, num, null, 0);
-				num = fs.Read(pBuffer, 0, pBuffer.Length);
+				algoMd5.TransformBlock(pBuffer, 0, bytesRead, null, 0);
+				algoSha256.TransformBlock(pBuffer, 0, bytesRead, null, 0);
+				bytesRead = fs.Read(pBuffer, 0, pBuffer.Length);
 			}
 			// Per docs http://msdn.microsoft.com/en-us/library/system.security.cryptography.hashalgorithm.transformfinalblock(v=VS.90).aspx for an empty file
 			algoMd5.TransformFinalBlock(pBuffer, 0, 0);
