@@ -211,7 +211,7 @@ namespace Alvovio.Diag.Os.Linux
       // example, "cron.service loaded active running Regular jobs" gives state
       // "loaded-active-running".
       int count = 0;
-      bool wasLastCharWhitepsace = true;
+      bool wasLastCharText = true;
       StringBuilder sb = service;
       // A leading failed-unit marker ("\u25cf", "*" outside UTF-8, or "???" when read in ASCII) is
       // stripped so that it does not become part of the unit name.
@@ -226,24 +226,24 @@ namespace Alvovio.Diag.Os.Linux
 
         if (c == ' ')
         {
-          if (wasLastCharWhitepsace)
+          if (wasLastCharText)
           {
             if (++count == 1)
             {
               sb = state;
-              wasLastCharWhitepsace = false;
+              wasLastCharText = false;
               continue;
             }
             else if (count == 2 || count == 3)
             {
               sb.Append("-");
-              wasLastCharWhitepsace = false;
+              wasLastCharText = false;
             }
           }
           continue;
         }
         sb.Append(c);
-        wasLastCharWhitepsace = true;
+        wasLastCharText = true;
       }
     }
 
@@ -397,23 +397,23 @@ namespace Alvovio.Diag.Os.Linux
         return Tables.SdCmdTbl.Status.OK;
       }
       // The same error is written under both view paths so that each page shows why it is empty.
-      var uncontinued = new InvalidOperationException("systemctl and service were not present");
-      new ExceptionView(uncontinued, new ObjectName(this), @"Os_LT\Processes_LT\Services_LT").Write(Db);
-      new ExceptionView(uncontinued, new ObjectName(this), @"Os_LT\Services_LT").Write(Db);
-      uncontinued.ReportTo(Db);
+      var notPresent = new InvalidOperationException("systemctl and service were not present");
+      new ExceptionView(notPresent, new ObjectName(this), @"Os_LT\Processes_LT\Services_LT").Write(Db);
+      new ExceptionView(notPresent, new ObjectName(this), @"Os_LT\Services_LT").Write(Db);
+      notPresent.ReportTo(Db);
       Sql.TransactionEnd(Db);
       return Tables.SdCmdTbl.Status.Fail;
 
     }
     void WriteView()
     {
-      var wb = new ObjectName();
+      var source = new ObjectName();
       var sql = new Sql(Db, NixServiceTbl.ToString());
       sql.AddFields(NixServiceTbl.ProcessId_LTH, NixServiceTbl.ServiceName_LTH, NixServiceTbl.Status_LTHD);
       sql.AddOrderBy(NixServiceTbl.ServiceName_LTH, SqlInst.OrderBy.Ascending);
       // The same query is shown in two places in the view tree.
-      new ScGridView(sql, wb, @"Os_LT\Processes_LT\Services_LT").Write(Db);
-      new ScGridView(sql, wb, @"Os_LT\Services_LT").Write(Db);
+      new ScGridView(sql, source, @"Os_LT\Processes_LT\Services_LT").Write(Db);
+      new ScGridView(sql, source, @"Os_LT\Services_LT").Write(Db);
 
     }
   }
