@@ -32,13 +32,13 @@ namespace Alvovio.Help.DC
 
     private void CmdLscpu()
     {
-      string[] stuff = NixCmd.StringsOut ( _lscpuExe, StringSplitOptions.RemoveEmptyEntries );
-      if (stuff == null)
+      string[] lines = NixCmd.StringsOut ( _lscpuExe, StringSplitOptions.RemoveEmptyEntries );
+      if (lines == null)
       {
         _lscpuExe.Status = NixExeTbl.Status.Failed;
         return;
       }
-      foreach (var line in stuff)
+      foreach (var line in lines)
       {
         // Each lscpu line holds one "name: value" pair split at its first colon; a header line
         // such as "Caches (sum of all):" gives an empty value.
@@ -68,15 +68,15 @@ namespace Alvovio.Help.DC
     }
     private void CmdDmidecode()
     {
-      string[] stuff = NixCmd.StringsOut(_dmidecodeExe, StringSplitOptions.RemoveEmptyEntries);
-      if (stuff == null)
+      string[] lines = NixCmd.StringsOut(_dmidecodeExe, StringSplitOptions.RemoveEmptyEntries);
+      if (lines == null)
       {
         _dmidecodeExe.Status = NixExeTbl.Status.Failed;
         return;
       }
       bool hasVersion = false;
       bool hasSpeed = false;
-      foreach (var line in stuff)
+      foreach (var line in lines)
       {
         // Only the first Version and Max Speed lines are used, and reading stops once both are
         // found.
