@@ -94,8 +94,7 @@ namespace Alvovio.Help.DC
                 }
                 try
                 {
-                    var result = NixCmd.StringOut(_unameExe);
-                    _OsType = result.ToString().Trim('\n');
+                    _OsType = NixCmd.StringOut(_unameExe).Trim('\n');
                 }
                 catch (Exception)
                 { }
