@@ -36,7 +36,7 @@ namespace Alvovio.Help.DC
                 OsType = SdOs.OsType.UnixLinux
             };
             // Read only to fill the cached uname result before Run uses it.
-            string lOsNum = OsPlatformType;
+            string lOsPlatformType = OsPlatformType;
         }
         public override SdCmdTbl.Status Run()
         {
@@ -79,7 +79,7 @@ namespace Alvovio.Help.DC
             _unameExe.Write(Db);
 
         }
-        string _OsType;
+        string _OsPlatformType;
         /// <summary>
         /// Caches the trimmed output of uname -s; it stays null if the command throws, and is
         /// retried on the next read.
@@ -88,17 +88,17 @@ namespace Alvovio.Help.DC
         {
             get
             {
-                if (!string.IsNullOrEmpty(_OsType))
+                if (!string.IsNullOrEmpty(_OsPlatformType))
                 {
-                    return _OsType;
+                    return _OsPlatformType;
                 }
                 try
                 {
-                    _OsType = NixCmd.StringOut(_unameExe).Trim('\n');
+                    _OsPlatformType = NixCmd.StringOut(_unameExe).Trim('\n');
                 }
                 catch (Exception)
                 { }
-                return _OsType;
+                return _OsPlatformType;
             }
         }
         string _osName;
