@@ -17,8 +17,7 @@ namespace Alvovio.Help.DC
       {
         try
         {
-          GetLinuxVariables LinEnv = new GetLinuxVariables();
-          LinEnv.Run(out list);
+          new GetLinuxVariables().Run(out list);
         }
         catch
         { }
