@@ -119,9 +119,8 @@ namespace Alvovio.Help.DC
                 CollectNetworkHardeningInfo();
                 CollectIpTables();
                 CollectNameServerInfo();
-                ObjectName lObjN = new ObjectName(this);
                 // Stored last, so it is not written if an earlier step throws.
-                DbVar.Set<string>(Db, "DomainName.Nic", _DomainName, lObjN);
+                DbVar.Set<string>(Db, "DomainName.Nic", _DomainName, new ObjectName(this));
             }
             catch (Exception ex)
             {
