@@ -364,23 +364,23 @@ namespace Alvovio.Help.DC.LinuxFileSystem
         {
             // ReadAllBytes never returns null; for an empty file, "" is returned so that it is not
             // confused with binary data.
-            byte[] temp = File.ReadAllBytes(file_path);
-            if (temp == null)
+            byte[] contents = File.ReadAllBytes(file_path);
+            if (contents == null)
             {
                 return null;
             }
-            else if (temp.Length == 0)
+            else if (contents.Length == 0)
             {
                 return "";
             }
             else
             {
-                switch (Blob.DetectEncoding(temp))
+                switch (Blob.DetectEncoding(contents))
                 {
-                    case Blob.EncodingType.ANSI: return System.Text.Encoding.Default.GetString(temp);
-                    case Blob.EncodingType.UTF8: return System.Text.Encoding.UTF8.GetString(temp);
-                    case Blob.EncodingType.UCS2: return System.Text.Encoding.Unicode.GetString(temp);
-                    case Blob.EncodingType.Locale: return System.Text.Encoding.Default.GetString(temp);
+                    case Blob.EncodingType.ANSI: return System.Text.Encoding.Default.GetString(contents);
+                    case Blob.EncodingType.UTF8: return System.Text.Encoding.UTF8.GetString(contents);
+                    case Blob.EncodingType.UCS2: return System.Text.Encoding.Unicode.GetString(contents);
+                    case Blob.EncodingType.Locale: return System.Text.Encoding.Default.GetString(contents);
                     case Blob.EncodingType.Binary:
                     default:
                         return null;
