@@ -848,8 +848,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 					}
 					else
 					{
-						SdCmdLog cld = new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "CollectFilesInfo() path not found: " + path);
-                        cld.Write(_db);
+						new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "CollectFilesInfo() path not found: " + path).Write(_db);
 					}
 				}
 			}
@@ -1178,11 +1177,10 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 					ufv.Store(_db);
 				}
 			}
-			catch (Exception single)
+			catch (Exception)
 			{
-                // The exception is only touched; the file is stored with the given error code
+                // The exception is dropped; the file is stored with the given error code
                 // instead.
-                single.ToString();
                 UnixFileInfoSd newFile = new UnixFileInfoSd(path, uid, parent_uid, error_code);
 				newFile.Store(_db);
 			}
@@ -1307,8 +1305,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             }
             else
             {
-                SdCmdLog cld = new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "Directory does not exist: " + canonical_path);
-                cld.Write(_db);
+                new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDrop, "Directory does not exist: " + canonical_path).Write(_db);
                 UnixDirecoryInfoSd newDir = new UnixDirecoryInfoSd(canonical_path, uid, parent_uid, -1);
                 newDir.Store(_db);
             }
@@ -1316,7 +1313,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             return true;
         }
 
-        private bool LookupFileUID2(ref long uid, string expectedPath)
+        private bool LookupFileUID(ref long uid, string expectedPath)
 		{
 		    _count_lookup_file_uid++;
 		    // Uids come from a path hash, and a clash is resolved by stepping to the next uid
@@ -1324,7 +1321,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 		    // unused uid is where the new record goes.
 		    while (true)
 		    {
-		        string path = LookupFileUID2(_db, uid);
+		        string path = LookupFilePath(_db, uid);
 		        if (String.IsNullOrEmpty(path)) return false;
                 if (path == expectedPath)
 		        {
@@ -1335,7 +1332,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 		    }
 		}
 
-		string LookupFileUID2(Db db, long uid)
+		string LookupFilePath(Db db, long uid)
 		{
             if (db == null) throw new ArgumentNullException("db");
             if (uid == 0) return String.Empty;
@@ -1432,12 +1429,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 				path = UnixPath.GetCanonicalPath(path);
                 // Constructed for its side effect of validating the path; the object is discarded.
                 new UnixSymbolicLinkInfo(path);
-                // Starting probe value; LookupFileUID2 may move it to the first free or matching
+                // Starting probe value; LookupFileUID may move it to the first free or matching
                 // slot.
                 long uid = SdGuid.Id(path);
 
 				// Check to see if uid exists in FsFiles, and for the correct path
-				if (!LookupFileUID2(ref uid, path))
+				if (!LookupFileUID(ref uid, path))
 				{
 				    // Doesn't yet exist, store the parent dir.
                     long parent_uid = CollectCanonicalDirectoryInfo(UnixPath.GetDirectoryName(path));
@@ -1575,8 +1572,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             // Check to see if uid exists in FsDirectories, and for the correct path
             if (!LookupDirectoryUID(ref uid, canonical_path))
             {
-                string parentDir = String.Empty;
-                parentDir = UnixPath.GetDirectoryName(canonical_path);
+                string parentDir = UnixPath.GetDirectoryName(canonical_path);
 
                 long parent_uid = 0;
                 // The root has no parent and ends the recursion with parent uid 0.
@@ -1821,13 +1817,12 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 			System.Security.Cryptography.HashAlgorithm algoSha256 = new System.Security.Cryptography.SHA256Managed();
 			// Both hashes are fed from one 1 MB read buffer, so the file is read only once.
 			byte[] pBuffer = new byte[1048576];
-			int num = 0;
-			num = fs.Read(pBuffer, 0, pBuffer.Length);
-			while (num > 0)
+			int bytesRead = fs.Read(pBuffer, 0, pBuffer.Length);
+			while (bytesRead > 0)
 			{
-				algoMd5.TransformBlock(pBuffer, 0, num, null, 0);
-				algoSha256.TransformBlock(pBuffer, 0, num, null, 0);
-				num = fs.Read(pBuffer, 0, pBuffer.Length);
+				algoMd5.TransformBlock(pBuffer, 0, bytesRead, null, 0);
+				algoSha256.TransformBlock(pBuffer, 0, bytesRead, null, 0);
+				bytesRead = fs.Read(pBuffer, 0, pBuffer.Length);
 			}
 			// Per docs http://msdn.microsoft.com/en-us/library/system.security.cryptography.hashalgorithm.transformfinalblock(v=VS.90).aspx for an empty file
 			algoMd5.TransformFinalBlock(pBuffer, 0, 0);
