@@ -92,7 +92,7 @@ namespace Alvovio.Diag.Ui.Net4
 
         private void AddTreeDirsRecursive(ExpTreeItem to, Tree<ArchiveItemModel>.Node from)
         {
-            List<ExpTreeItem> items = new List<ExpTreeItem>(); ;
+            List<ExpTreeItem> items = new List<ExpTreeItem>();
 
             if (from != null)
             {

@@ -196,7 +196,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 			if(native_path == null) {
 				return false;
 			}
-			return FileDirItemModel.ExportToFile(_file.filename, native_path, false, (Alvovio.Diag.Framework.UserSdbKey)null);
+			return FileDirItemModel.ExportToFile(_file.filename, native_path, false, null);
 		}
 
 		/// <summary>

@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Ui.Net4
             var viewBinaryList = objectFromXml as ViewBinaryFileList;
             if (viewBinaryList != null)
             {
-                FillFrombinaryFileList(objectFromXml as ViewBinaryFileList);
+                FillFrombinaryFileList(viewBinaryList);
                 return;
             }
             else

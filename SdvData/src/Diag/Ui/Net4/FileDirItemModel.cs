@@ -632,7 +632,7 @@ namespace Alvovio.Diag.Ui.Net4
             try
             {
                 // open db and get file info and data
-                using (Db sdb = (App.Current.Sdb).OpenDb())
+                using (Db sdb = App.Current.Sdb.OpenDb())
                 {
                     Transform? transform;
                     Blob blob = TextFileCollector.GetFileData(sdb, fileinfo.UID, out transform, FormatType.Text, preferred_transforms);

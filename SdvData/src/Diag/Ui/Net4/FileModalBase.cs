@@ -43,8 +43,7 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     try
                     {
-                        Blob blob = null;
-                        blob = Blob.GetBlob(db, info.ContentsID);
+                        Blob blob = Blob.GetBlob(db, info.ContentsID);
                         // Create truncates a file of the same name, so none of its old bytes stay.
                         using (FileStream file = System.IO.File.Create(Path.Combine(DestPath, info.Name)))
                         {

@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Ui.Net4
         {
             using (Db db = App.Current.Sdb.OpenDb())
             {
-                foreach (StRegKey @key in StRegKey.LookupItemsInGroup(db, fileList.Groups))
+                foreach (StRegKey key in StRegKey.LookupItemsInGroup(db, fileList.Groups))
                 {
                     // Add throws on a duplicate UID, and a second call also throws because the
                     // maps are never cleared.

@@ -302,8 +302,7 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     using (var db = App.Current.Sdb.OpenDb())
                     {
-                        SecurityDescriptor sd = null;
-                        sd = RegKeySecurityDescriptor.Lookup(db, _key.UID);
+                        SecurityDescriptor sd = RegKeySecurityDescriptor.Lookup(db, _key.UID);
                         if (sd != null)
                         {
                             foreach (var d in sd.GetPermissions())
