@@ -104,9 +104,9 @@ namespace Alvovio.Diag.Ui.Net4 {
 
 		public override Int32 GetItemType() {
 			if(_dir != null) {
-				return 0;
+				return (int)FileDirListModel.FileType.Directory;
 			}
-			return 6;
+			return (int)FileDirListModel.FileType.BinaryFile;
 		}
 
 		/// <summary>

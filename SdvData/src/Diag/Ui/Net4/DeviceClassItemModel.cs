@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 		Win_HWClass _item;
 
 		public override Int32 GetItemType() {
-			return 0;
+			return (int)FileDirListModel.FileType.Directory;
 		}
 		/// <summary>
 		/// The row id is negated, which keeps these UIDs apart from positive ids of other rows

@@ -24,11 +24,11 @@ namespace Alvovio.Diag.Ui.Net4
             Description
         };
         /// <summary>
-        /// Fixed item type 20, also returned as the Icon column value.
+        /// Fixed item type HardDrive, also returned as the Icon column value.
         /// </summary>
         public override int GetItemType()
         {
-            return 20;
+            return (int)FileDirListModel.FileType.HardDrive;
         }
         public override long UID
         {

@@ -69,7 +69,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
         public override int DefaultSortColumnIndex
         {
-            get { return 2; }
+            get { return (int)FileDirItemModel.Columns.Filename; }
         }
         protected override ICollection<string> IconResourceNames
         {

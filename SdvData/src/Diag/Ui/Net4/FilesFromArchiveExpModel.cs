@@ -68,9 +68,9 @@ namespace Alvovio.Diag.Ui.Net4
         }
 
         /// <summary>
-        /// Sorts by column index 2 by default.
+        /// Sorts by the Filename column by default.
         /// </summary>
-        public override int DefaultSortColumnIndex { get { return 2; } }
+        public override int DefaultSortColumnIndex { get { return (int)ArchiveItemModel.Columns.Filename; } }
 
         protected override ICollection<string> IconResourceNames
         {

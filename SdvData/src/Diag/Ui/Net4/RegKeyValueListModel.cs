@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
         public override int DefaultSortColumnIndex
         {
-            get { return 2; }
+            get { return (int)RegKeyValueModel.Columns.Name; }
         }
         protected override ICollection<string> IconResourceNames
         {

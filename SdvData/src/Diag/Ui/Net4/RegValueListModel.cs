@@ -18,7 +18,7 @@ namespace Alvovio.Diag.Ui.Net4
         }
         public override int DefaultSortColumnIndex
         {
-            get { return 2; }
+            get { return (int)RegValueModel.Columns.Name; }
         }
         protected override ICollection<string> IconResourceNames
         {
