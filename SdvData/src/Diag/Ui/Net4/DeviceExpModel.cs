@@ -61,22 +61,22 @@ namespace Alvovio.Diag.Ui.Net4
             computer.IsExpanded = true;
             using (var db = App.Current.Sdb.OpenDb())
             {
-                List<Win_HWClass> devicesClassGuid = new List<Win_HWClass>(Win_HWClass.LookupList(db));
+                List<Win_HWClass> deviceClasses = new List<Win_HWClass>(Win_HWClass.LookupList(db));
                 // Case-insensitive order by class name; a null ClassName throws here, outside the
                 // per-class catch.
-                devicesClassGuid.Sort(delegate(Win_HWClass a, Win_HWClass b)
+                deviceClasses.Sort(delegate(Win_HWClass a, Win_HWClass b)
                 {
                     return a.ClassName.ToLowerInvariant().CompareTo(b.ClassName.ToLowerInvariant());
                 });
-                foreach (var classId in devicesClassGuid)
+                foreach (var deviceClass in deviceClasses)
                 {
                     try
                     {
                         ExpTreeItem classTreeItem = null;
                         // Class GUIDs may be stored with or without braces, so both forms are
                         // matched.
-                        SqlWhere condition = new SqlWhere().And(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.Like, "{" + classId.ClassGUID + "}");
-                        condition.Or(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.Like, classId.ClassGUID);
+                        SqlWhere condition = new SqlWhere().And(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.Like, "{" + deviceClass.ClassGUID + "}");
+                        condition.Or(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.Like, deviceClass.ClassGUID);
                         List<Win_Hardware> devices = new List<Win_Hardware>(Win_Hardware.LookupList(db, condition));
                         devices.Sort(delegate(Win_Hardware a, Win_Hardware b)
                             {
@@ -99,7 +99,7 @@ namespace Alvovio.Diag.Ui.Net4
                             // Created lazily so classes with no devices never appear in the tree.
                             if (classTreeItem == null)
                             {
-                                classTreeItem = new ExpTreeItem(new DeviceClassItemModel(classId), computer, false, false);
+                                classTreeItem = new ExpTreeItem(new DeviceClassItemModel(deviceClass), computer, false, false);
                                 computer.Items.Add(classTreeItem);
                             }
                             classTreeItem.Items.Add(new ExpTreeItem(new DeviceItemModel(device), classTreeItem, false, false));

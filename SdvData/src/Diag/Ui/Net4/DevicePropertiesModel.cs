@@ -310,47 +310,47 @@ namespace Alvovio.Diag.Ui.Net4 {
 		/// whole sheet, so no values are left over from an earlier selection.
 		/// </summary>
 		public void FillFrom(ExpTreeItem item) {
-			var ntitem = item.ItemAsDeviceItem;
+			var device = item.ItemAsDeviceItem;
 			// A null device item means the selection is of another kind; Clear keeps every field
 			// set, so bound controls show empty text rather than old values.
-			if(ntitem == null) {
+			if(device == null) {
 				this.Clear();
 				return;
 			}
-			DeviceDescription           = ntitem.ItemName;
-			DeviceID                    = ntitem.DeviceId;
-			DeviceAddress               = ntitem.DeviceAddress;
-			DeviceBusNumber             = ntitem.BusNumber;
-			DeviceBusType               = ntitem.BusTypeGUID;
-			DeviceCapabilities          = ntitem.Capabilities;
-			DeviceCharacteristics       = ntitem.Characteristics;
-			DeviceCompatibleIDs         = ntitem.CompatibleIDs;
-			DeviceConfigFlags           = ntitem.ConfigFlags;
+			DeviceDescription           = device.ItemName;
+			DeviceID                    = device.DeviceId;
+			DeviceAddress               = device.DeviceAddress;
+			DeviceBusNumber             = device.BusNumber;
+			DeviceBusType               = device.BusTypeGUID;
+			DeviceCapabilities          = device.Capabilities;
+			DeviceCharacteristics       = device.Characteristics;
+			DeviceCompatibleIDs         = device.CompatibleIDs;
+			DeviceConfigFlags           = device.ConfigFlags;
 			// These three power fields have no source on the device item and are always shown
 			// empty.
 			DeviceLastPowerState        = "";
 			DeviceSupportedPowerStates  = "";
 			DeviceWakeUpLatencies       = "";
-			DeviceType                  = ntitem.Type;
-			DeviceDriverKey             = ntitem.DriverKey;
-			DeviceEnumerator            = ntitem.EnumName;
-			DeviceExclusivity           = ntitem.Exclusivity;
-			DeviceFriendlyName          = ntitem.FriendlyName;
-			DeviceHWIDs                 = ntitem.HardwareIDs;
-			DeviceInstallState          = ntitem.InstallState;
-			DeviceLegacyBusType         = ntitem.LegacyBusType;
-			DeviceLocationInfo          = ntitem.LocationInformation;
-			DeviceLocationPaths         = ntitem.LocationPaths;
-			DeviceLowerFilters          = ntitem.LowerFilters;
-			DeviceUpperFilters          = ntitem.UpperFilters;
-			DeviceManufacturer          = ntitem.Manufacturer;
-			DevicePhysicalName          = ntitem.PhysicalName;
-			DeviceRemovalPolicy         = ntitem.RemovalPolicy;
-			DeviceDefaultRemovalPolicy  = ntitem.DefaultRemovalPolicy;
-			DeviceOverrideRemovalPolicy = ntitem.OverrideRemovalPolicy;
-			DeviceSecurityDescriptor    = ntitem.SecurityDescriptor;
-			DeviceServiceName           = ntitem.ServiceName;
-			DeviceDriverInfo            = ntitem.DriverDetails;
+			DeviceType                  = device.Type;
+			DeviceDriverKey             = device.DriverKey;
+			DeviceEnumerator            = device.EnumName;
+			DeviceExclusivity           = device.Exclusivity;
+			DeviceFriendlyName          = device.FriendlyName;
+			DeviceHWIDs                 = device.HardwareIDs;
+			DeviceInstallState          = device.InstallState;
+			DeviceLegacyBusType         = device.LegacyBusType;
+			DeviceLocationInfo          = device.LocationInformation;
+			DeviceLocationPaths         = device.LocationPaths;
+			DeviceLowerFilters          = device.LowerFilters;
+			DeviceUpperFilters          = device.UpperFilters;
+			DeviceManufacturer          = device.Manufacturer;
+			DevicePhysicalName          = device.PhysicalName;
+			DeviceRemovalPolicy         = device.RemovalPolicy;
+			DeviceDefaultRemovalPolicy  = device.DefaultRemovalPolicy;
+			DeviceOverrideRemovalPolicy = device.OverrideRemovalPolicy;
+			DeviceSecurityDescriptor    = device.SecurityDescriptor;
+			DeviceServiceName           = device.ServiceName;
+			DeviceDriverInfo            = device.DriverDetails;
 		}
 
 		/// <summary>
