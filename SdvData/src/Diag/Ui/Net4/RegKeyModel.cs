@@ -61,18 +61,18 @@ namespace Alvovio.Diag.Ui.Net4
                 FillFromRegKeyValueList(objectFromXml as ViewRegKeyList);
         }
 
-        private void FillFromRegKeyValueList(ViewRegKeyList fileList)
+        private void FillFromRegKeyValueList(ViewRegKeyList keyList)
         {
             using (Db db = App.Current.Sdb.OpenDb())
             {
-                foreach (StRegKey key in StRegKey.LookupItemsInGroup(db, fileList.Groups))
+                foreach (StRegKey key in StRegKey.LookupItemsInGroup(db, keyList.Groups))
                 {
                     // Add throws on a duplicate UID, and a second call also throws because the
                     // maps are never cleared.
                     _keys.Add(key.UID, new RegKeyValueModel(key));
                 }
 
-                foreach (StRegValue reg_value in StRegValue.LookupItemsInGroup(db, fileList.Groups))
+                foreach (StRegValue reg_value in StRegValue.LookupItemsInGroup(db, keyList.Groups))
                 {
                     // Each value does its own lookup of the parent key, so there is one query per
                     // value.

@@ -58,12 +58,12 @@ namespace Alvovio.Diag.Ui.Net4
                 sql = new SqlWhere();
                 sql.Or(RegistryValueTbl.Exists_LTHD, SqlWhere.Operator.Equals, false);
                 sql.Or(RegistryValueTbl.Error_LTHD, SqlWhere.Operator.NotEquals, 0);
-                System.Collections.Generic.Dictionary<long, StRegKey> list;
+                Dictionary<long, StRegKey> parentKeys;
                 // The lookup also returns the parent keys by UID. Indexing that map throws if a
                 // parent is absent.
-                foreach (StRegValue reg_value in StRegValue.LookupWithConditions(db, sql, out list))
+                foreach (StRegValue reg_value in StRegValue.LookupWithConditions(db, sql, out parentKeys))
                 {
-                    _values[reg_value.UID] = new RegKeyValueModel(list[reg_value.ParentUID], reg_value);
+                    _values[reg_value.UID] = new RegKeyValueModel(parentKeys[reg_value.ParentUID], reg_value);
                 }
             }
         }

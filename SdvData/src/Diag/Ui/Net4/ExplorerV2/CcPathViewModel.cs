@@ -39,10 +39,10 @@ namespace Alvovio.Diag.Ui.Net4.ExplorerV2
                 _ccPath.Path = UserSdbEncryption.Decrypt(_ccPath.Path, UserSdb.Current.Sdb.UserSdbKey);
                 _ccPath.IsDecrypted = true;
             }
-            var m = parent as CcPathViewModel;
+            var parentViewModel = parent as CcPathViewModel;
             // Children inherit the parent's grid; root nodes get theirs from SettingsTab after
             // construction.
-            SdDataGridVm = m?.SdDataGridVm;
+            SdDataGridVm = parentViewModel?.SdDataGridVm;
         }
         public long RowId => _ccPath.RowId;
         public override string Name => _ccPath.Name;
