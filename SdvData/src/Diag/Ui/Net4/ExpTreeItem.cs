@@ -265,7 +265,7 @@ namespace Alvovio.Diag.Ui.Net4
             {
                 this._ImageClosed = type_images[item_type];
 
-                if (item_type < 2)
+                if (item_type < (int)FileDirListModel.FileType.MissingDirectory)
                 {
                     this._ImageOpen = FolderOpenImage;
                 }
