@@ -104,9 +104,9 @@ namespace Alvovio.Diag.Ui.Net4 {
 
 		public override Int32 GetItemType() {
 			if(_dir != null) {
-				return 0;
+				return (int)FileDirListModel.FileType.Directory;
 			}
-			return 6;
+			return (int)FileDirListModel.FileType.BinaryFile;
 		}
 
 		/// <summary>
@@ -196,7 +196,7 @@ namespace Alvovio.Diag.Ui.Net4 {
 			if(native_path == null) {
 				return false;
 			}
-			return FileDirItemModel.ExportToFile(_file.filename, native_path, false, (Alvovio.Diag.Framework.UserSdbKey)null);
+			return FileDirItemModel.ExportToFile(_file.filename, native_path, false, null);
 		}
 
 		/// <summary>
